@@ -1,0 +1,496 @@
+using Rhino;
+using Rhino.Geometry;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Grasshopper.Kernel.Data;
+using Rhino.Geometry.Collections;
+using Rhino.Geometry.Intersect;
+
+namespace Lanlalor.Geometry
+{
+	/// <summary>
+	/// Extension helpers on Brep and GeometryBase; every tolerance here falls back to the active
+	/// document's absolute tolerance, so a document must be open.
+	/// </summary>
+	public static class LanlalorBrep
+	{
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Brep[] SortBrepFaces(this Brep brep)
+		{
+			if ((object)brep == null)
+			{
+				return null;
+			}
+			// Join tolerance is just over twice the model tolerance, so faces whose shared edges
+			// sit up to one tolerance apart on each side still rejoin.
+			double num = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
+			BrepFaceList faces = brep.Faces;
+			List<Brep> list = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
+			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			// Face 0 seeds the walk with order 0; every other face starts at -1, meaning not yet
+			// reached.
+			dictionary.Add(0, 0);
+			for (int i = 1; i < faces.Count; i++)
+			{
+				dictionary.Add(i, -1);
+			}
+			List<int> current = new List<int>();
+			current.Add(0);
+			int order = 0;
+			// Breadth-first walk over face adjacency; each pass takes one ring of neighbours, and
+			// faces.Count passes are enough to reach every connected face.
+			for (int j = 0; j < faces.Count; j++)
+			{
+				List<int> next = new List<int>();
+				foreach (int index in current)
+				{
+					int[] array = faces[index].AdjacentFaces();
+					for (int k = 0; k < array.Count<int>(); k++)
+					{
+						// Stops scanning neighbours once no face is left at -1.
+						if (dictionary.Values.Where((int values) => values == -1).ToList<int>().Count == 0)
+						{
+							break;
+						}
+						if (dictionary[array[k]] == -1)
+						{
+							// Order numbers rise by one per newly reached face, so faces come out
+							// in the order the rings reach them.
+							dictionary[array[k]] = order + 1;
+							next.Add(array[k]);
+							order++;
+						}
+					}
+				}
+				current = next;
+			}
+			// Inverts face-to-order into order-to-face. A face never reached keeps -1, so several
+			// faces share that key and only the last one kept survives.
+			Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
+			foreach (int key in dictionary.Keys)
+			{
+				dictionary2[dictionary[key]] = key;
+			}
+			List<Brep> list2 = new List<Brep>();
+			// Keys 0..Count-1 are read as order numbers here; an order that was never given makes
+			// the lookup throw.
+			foreach (int key in dictionary.Keys)
+			{
+				list2.Add(list[dictionary2[key]]);
+			}
+			return Brep.JoinBreps(list2, num);
+		}
+
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Brep[] SortBrepFaces(this Brep brep, Curve curve)
+		{
+			if ((object)brep == null)
+			{
+				return null;
+			}
+			if ((object)curve == null)
+			{
+				return null;
+			}
+			double num = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
+			List<Brep> list = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
+			// Samples each surface at half of each domain midpoint, not at the midpoint itself: a
+			// domain 0..10 gives parameter 2.5. Surfaces are read from brep.Surfaces, so the face
+			// list and the point list line up only while faces and surfaces share indices.
+			List<Point3d> list2 = brep.Surfaces.Select((Surface srf) => srf.PointAt(srf.Domain(0).Mid / 2.0, srf.Domain(1).Mid / 2.0)).ToList<Point3d>();
+			List<int> indexs = new List<int>();
+			// The indexes that come back order the faces by where their sample points fall along
+			// the curve.
+			LanlalorPoint.SortAlongCurve(list2, curve, out indexs);
+			List<Brep> list3 = new List<Brep>();
+			foreach (int index in indexs)
+			{
+				list3.Add(list[index]);
+			}
+			return Brep.JoinBreps(list3, num);
+		}
+
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool BrepMatchBrep(this Brep brep1, Brep brep2, double tolerance)
+		{
+			if ((object)brep1 == null)
+			{
+				return false;
+			}
+			if ((object)brep2 == null)
+			{
+				return false;
+			}
+			// A tolerance of exactly zero means use the model tolerance.
+			if (tolerance == 0.0)
+			{
+				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			}
+			// Quick path: an exact topological duplicate within the tolerance is a match without
+			// sampling points.
+			if (brep1.IsDuplicate(brep2, tolerance))
+			{
+				return true;
+			}
+			Brep brep = null;
+			List<Point3d> list = new List<Point3d>();
+			// The larger shape, measured by volume, bounding box or area, becomes the target, and
+			// the vertices of the smaller one are tested against it.
+			if (brep1.IsSolid && brep2.IsSolid)
+			{
+				if (brep1.GetVolume() >= brep2.GetVolume())
+				{
+					brep = brep1;
+					list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				}
+				else
+				{
+					brep = brep2;
+					list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				}
+			}
+			else if (brep1.IsSolid || brep2.IsSolid)
+			{
+				// When only one shape is solid, volume cannot compare both, so world-aligned
+				// bounding box volumes are used.
+				Plane plane = Plane.WorldXY;
+				Box box = LanlalorBoundingBox.ToBox(brep1.GetBoundingBox(plane), plane);
+				Box box2 = LanlalorBoundingBox.ToBox(brep2.GetBoundingBox(plane), plane);
+				if (box.Volume > box2.Volume)
+				{
+					brep = brep1;
+					list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				}
+				else
+				{
+					brep = brep2;
+					list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				}
+			}
+			else if (brep1.GetArea() >= brep2.GetArea())
+			{
+				brep = brep1;
+				list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+			}
+			else
+			{
+				brep = brep2;
+				list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+			}
+			List<bool> toCheck = new List<bool>();
+			foreach (Point3d point3d2 in list)
+			{
+				Point3d point3d = brep.ClosestPoint(point3d2);
+				if (point3d.DistanceTo(point3d2) < tolerance)
+				{
+					toCheck.Add(true);
+				}
+				else
+				{
+					toCheck.Add(false);
+				}
+			}
+			// True only when every vertex lies within tolerance of the target. A shape with no
+			// vertices gives an empty list and so false.
+			List<bool> list2 = toCheck.Distinct<bool>().ToList<bool>();
+			if (list2.Count != 1)
+			{
+				return false;
+			}
+			return list2[0];
+		}
+
+
+		/// <summary>
+		/// Determine if they are coincidence
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool IsDuplicate(this GeometryBase brep1, GeometryBase brep2, double tolerance, bool subBrep = false)
+		{
+			if ((object)brep1 == null)
+			{
+				return false;
+			}
+			if ((object)brep2 == null)
+			{
+				return false;
+			}
+			if (tolerance == 0.0)
+			{
+				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			}
+			// Both inputs go through TryToBrep and are cast to Brep, so non-Brep results must be
+			// handled there.
+			Brep brep3 = (Brep)LanlalorGeometryBase.TryToBrep(brep1);
+			Brep brep4 = (Brep)LanlalorGeometryBase.TryToBrep(brep2);
+			if (!brep3.IsValid || !brep4.IsValid)
+			{
+				return false;
+			}
+			if (brep3.IsDuplicate(brep4, tolerance))
+			{
+				return true;
+			}
+			bool flag = false;
+			// Compares volumes for two solids, otherwise areas; the same tolerance value is used
+			// as an absolute difference in volume or area units.
+			if (brep3.IsSolid && brep4.IsSolid)
+			{
+				if (Math.Abs(brep3.GetVolume() - brep4.GetVolume()) < tolerance)
+				{
+					flag = true;
+				}
+			}
+			else if (Math.Abs(brep3.GetArea() - brep4.GetArea()) < tolerance)
+			{
+				flag = true;
+			}
+			bool flag2 = BrepMatchBrep(brep3, brep4, tolerance);
+			// With subBrep, only the vertex test counts, so a smaller shape lying on a larger one
+			// also matches.
+			if (subBrep)
+			{
+				return flag2;
+			}
+			return flag2 & flag;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static List<GeometryBase> DeleteDup(this IEnumerable<GeometryBase> geos, ref List<int> indexs)
+		{
+			List<GeometryBase> list = new List<GeometryBase>();
+			List<int> list2 = new List<int>();
+			int num = 0;
+			// Keeps the first of each group of equal geometries and records its input index.
+			foreach (GeometryBase value in geos)
+			{
+				if (!list.Any((GeometryBase o) => GeometryBase.GeometryEquals(o, value)))
+				{
+					list.Add(value);
+					list2.Add(num);
+				}
+				num++;
+			}
+			indexs = list2;
+			return list;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static List<List<GeometryBase>> DupGroup(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
+		{
+			if (geos == null)
+			{
+				return null;
+			}
+			List<int> indexs2 = new List<int>();
+			List<GeometryBase> list = DeleteDup(geos, ref indexs2);
+			int count = list.Count;
+			List<List<GeometryBase>> list2 = new List<List<GeometryBase>>();
+			List<List<int>> list3 = new List<List<int>>();
+			for (int i = 0; i < count; i++)
+			{
+				List<int> list4 = new List<int>();
+				List<GeometryBase> list5 = new List<GeometryBase>();
+				// Count and ElementAt walk the sequence again on every step, so each group costs
+				// O(n²) over a lazy input.
+				for (int j = 0; j < geos.Count<GeometryBase>(); j++)
+				{
+					if (GeometryBase.GeometryEquals(list[i], geos.ElementAt(j)))
+					{
+						list5.Add(geos.ElementAt(j));
+						list4.Add(j);
+					}
+				}
+				list2.Add(list5);
+				list3.Add(list4);
+			}
+			indexs = list3;
+			return list2;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static List<List<GeometryBase>> DupGroupTask(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
+		{
+			if (geos == null)
+			{
+				return null;
+			}
+			List<int> list = new List<int>();
+			List<GeometryBase> dupGeos = DeleteDup(geos, ref list);
+			int num = dupGeos.Count;
+			ConcurrentDictionary<int, ConcurrentBag<GeometryBase>> outDictGeos = new ConcurrentDictionary<int, ConcurrentBag<GeometryBase>>();
+			ConcurrentDictionary<int, ConcurrentBag<int>> outDictIndexs = new ConcurrentDictionary<int, ConcurrentBag<int>>();
+			Parallel.For(0, num, (int index) =>
+			{
+				ConcurrentBag<GeometryBase> geoBag = new ConcurrentBag<GeometryBase>();
+				ConcurrentBag<int> indexBag = new ConcurrentBag<int>();
+				for (int i = 0; i < geos.Count<GeometryBase>(); i++)
+				{
+					if (GeometryBase.GeometryEquals(dupGeos[index], geos.ElementAt(i)))
+					{
+						geoBag.Add(geos.ElementAt(i));
+						indexBag.Add(i);
+					}
+				}
+				// Each index is written by just one iteration, so the key check never finds an
+				// entry already there.
+				if (!outDictGeos.ContainsKey(index))
+				{
+					outDictGeos.TryAdd(index, geoBag);
+					outDictIndexs.TryAdd(index, indexBag);
+				}
+			});
+			Parallel.For(0, num, (int index) =>
+			{
+				GeometryBase[] geoArray = outDictGeos[index].ToArray();
+				int[] indexArray = outDictIndexs[index].ToArray();
+				// Sorts both arrays by input index, then reverses them. A new ConcurrentBag lists
+				// items last-added-first, so the reversed arrays read back in ascending index
+				// order.
+				Array.Sort<int, GeometryBase>(indexArray, geoArray);
+				IEnumerable<GeometryBase> sortedGeos = geoArray.Reverse<GeometryBase>();
+				IEnumerable<int> sortedIndexs = indexArray.Reverse<int>();
+				outDictGeos[index] = new ConcurrentBag<GeometryBase>(sortedGeos);
+				outDictIndexs[index] = new ConcurrentBag<int>(sortedIndexs);
+			});
+			// The groups come out in the dictionary's key enumeration order, which is not
+			// guaranteed to be the order of the distinct list.
+			indexs = outDictIndexs.Values.Select((ConcurrentBag<int> o) => o.ToList<int>()).ToList<List<int>>();
+			return outDictGeos.Values.Select((ConcurrentBag<GeometryBase> o) => o.ToList<GeometryBase>()).ToList<List<GeometryBase>>();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static List<GeometryBase> DeleteDup(this List<GeometryBase> geos, double tolerance, ref List<int> indexs, bool subBrep = false)
+		{
+			List<GeometryBase> list = new List<GeometryBase>();
+			List<int> list2 = new List<int>();
+			List<MySortData<double, GeometryBase>> sortMemory = new List<MySortData<double, GeometryBase>>();
+			for (int i = 0; i < geos.Count; i++)
+			{
+				BoundingBox boundingBox = geos[i].GetBoundingBox(true);
+				// Sorts by bounding box volume, largest first, so the larger shape of a
+				// near-duplicate pair is the one kept.
+				sortMemory.Add(new MySortData<double, GeometryBase>(boundingBox.Volume, i, geos[i]));
+			}
+			sortMemory.Sort();
+			sortMemory.Reverse();
+			List<GeometryBase> list3 = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myData).ToList<GeometryBase>();
+			List<int> list4 = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myIndex).ToList<int>();
+			if (tolerance == 0.0)
+			{
+				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			}
+			int num = 0;
+			foreach (GeometryBase geo in list3)
+			{
+				if (!list.Any((GeometryBase x) => IsDuplicate(x, geo, tolerance, subBrep)))
+				{
+					list.Add(geo);
+					list2.Add(list4[num]);
+				}
+				num++;
+			}
+			indexs = list2;
+			return list;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Grasshopper.DataTree<GeometryBase> DupGroup(this List<GeometryBase> geos, ref Grasshopper.DataTree<int> indexs, double tolerance, bool subBrep = false)
+		{
+			if (geos == null)
+			{
+				return null;
+			}
+			if (tolerance == 0.0)
+			{
+				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			}
+			Grasshopper.DataTree<GeometryBase> value = new Grasshopper.DataTree<GeometryBase>();
+			Grasshopper.DataTree<int> value2 = new Grasshopper.DataTree<int>();
+			List<int> list = new List<int>();
+			List<GeometryBase> list2 = DeleteDup(geos, tolerance, ref list, subBrep);
+			for (int num = 0; num < list2.Count; num++)
+			{
+				List<int> list6 = new List<int>();
+				List<GeometryBase> list7 = new List<GeometryBase>();
+				for (int i = 0; i < geos.Count; i++)
+				{
+					// A failing comparison is skipped, which leaves that item out of this group.
+					try
+					{
+						if (IsDuplicate(list2[num], geos[i], tolerance, subBrep))
+						{
+							list7.Add(geos[i]);
+							list6.Add(i);
+						}
+					}
+					catch (Exception)
+					{
+					}
+				}
+				value.AddRange(list7, new GH_Path(num));
+				value2.AddRange(list6, new GH_Path(num));
+			}
+			indexs = value2;
+			return value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static List<Brep> Split(this Brep brep, List<Curve> curves)
+		{
+			if (curves == null || 0 == curves.Count)
+			{
+				List<Brep> evenLineList = new List<Brep>();
+				evenLineList.Add(brep);
+				return evenLineList;
+			}
+			// Split tolerance is one tenth of the model tolerance; the pull uses the model
+			// tolerance and the intersection fallback uses ten times it.
+			double num = 0.1 * RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			List<Curve> list = new List<Curve>();
+			Plane bestIfit = Plane.WorldXY;
+			// Only the first face is used. When it is planar, the curves are projected onto its
+			// plane before pulling.
+			bool flag2 = brep.Faces[0].TryGetPlane(out bestIfit);
+			foreach (Curve curve in curves)
+			{
+				Curve curve2 = curve;
+				if (flag2)
+				{
+					curve2 = Curve.ProjectToPlane(curve, bestIfit);
+				}
+				// Pulls each curve onto the face. When nothing comes back, the curve-brep
+				// intersection overlap curves are used instead.
+				Curve[] array = curve2.PullToBrepFace(brep.Faces[0], num * 10.0);
+				if (array == null || array.Length == 0)
+				{
+					Point3d[] array2 = null;
+					Intersection.CurveBrep(curve2, brep, 100.0 * num, out array, out array2);
+				}
+				list.AddRange(array);
+			}
+			if (list.Count == 0)
+			{
+				List<Brep> evenLineList2 = new List<Brep>();
+				evenLineList2.Add(brep);
+				return evenLineList2;
+			}
+			Brep source = brep.Faces[0].Split(list, num);
+			if (source == null)
+			{
+				return null;
+			}
+			List<Brep> list2 = new List<Brep>();
+			int count = source.Faces.Count;
+			for (int i = 0; i < count; i++)
+			{
+				list2.Add(source.Faces[i].DuplicateFace(false));
+			}
+			return list2;
+		}
+
+	}
+}

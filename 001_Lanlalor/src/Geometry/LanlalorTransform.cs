@@ -1,0 +1,42 @@
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Geometry;
+using Grasshopper.Kernel.Geometry.SpatialTrees;
+using Grasshopper.Kernel.Types;
+using Grasshopper.Kernel.Types.Transforms;
+using Rhino;
+using Rhino.Collections;
+using Rhino.Display;
+using Rhino.DocObjects;
+using Rhino.DocObjects.Tables;
+using Rhino.Geometry;
+using Rhino.Geometry.Collections;
+using Rhino.Geometry.Intersect;
+using System.Runtime.CompilerServices;
+
+namespace Lanlalor.Geometry
+{
+    public static class LanlalorTransform
+    {
+        /// <summary>
+        /// Joins the transforms in the order given into one compound transform.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static GH_Transform TransformCompound(params ITransform[] trans)
+        {
+            var gf = new GH_Transform();
+            var xrr = gf.CompoundTransforms;
+
+            foreach (var tr in trans)
+            {
+                // Duplicates keep the result apart from later changes to the inputs.
+                xrr.Add(tr.Duplicate());
+            }
+
+            // Clearing the caches keeps a stale cached matrix from outliving the new compound
+            // list.
+            gf.ClearCaches();
+
+            return gf;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Geometry;
+using Grasshopper.Kernel.Geometry.SpatialTrees;
+using Rhino;
+using Rhino.Collections;
+using Rhino.Display;
+using Rhino.DocObjects;
+using Rhino.DocObjects.Tables;
+using Rhino.Geometry;
+using Rhino.Geometry.Collections;
+using Rhino.Geometry.Intersect;
+using System.Runtime.CompilerServices;
+
+namespace Lanlalor.Geometry
+{
+    /// <summary>
+    /// Helpers for directions and lines.
+    /// </summary>
+    public static class LanlalorVector3d
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double MyVector3dAngle(this Vector3d vec1, Vector3d vec2)
+        {
+            // VectorAngle is always zero or positive. The sign comes from the test below.
+            double value = Vector3d.VectorAngle(vec1, vec2);
+            Vector3d axis = Vector3d.CrossProduct(vec1, vec2);
+            // Turning vec1 about the cross product by the found angle should land on vec2. If it
+            // does not, the angle is made negative. Since the test is an exact comparison with
+            // 0.0, rounding can flip the sign. Parallel vectors give a zero axis.
+            vec1.Rotate(value, axis);
+            if (Vector3d.VectorAngle(vec1, vec2) != 0.0)
+            {
+                value = 0 - value;
+            }
+            return value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line TryToLine(this Vector3d vec, Point3d startPt)
+        {
+            // The line has the same length as the vector, so its end is startPt plus vec.
+            return new Line(startPt, vec, vec.Length);
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using BriviMex.Properties;
+using Grasshopper.Kernel;
+using System;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+
+namespace BriviMex
+{
+	public class BriviMexInfo : GH_AssemblyInfo
+	{
+		/// <summary>
+		/// This is always the Chinese full name, whatever Display says.
+		/// </summary>
+		public override string Name
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ProjectInfo.FullNameZh;
+			}
+		}
+
+		public override Bitmap Icon
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return Resources._P;
+			}
+		}
+
+
+
+		/// <summary>
+		/// Uses the same bitmap as Icon.
+		/// </summary>
+		public override Bitmap AssemblyIcon
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return Resources._P;
+			}
+		}
+
+		public override string Description
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ProjectInfo.DescriptionGH2;
+			}
+		}
+
+		/// <summary>
+		/// This must match the Guid that DataInteractionClass passes to FindAssembly. Otherwise the
+		/// lookup fails and the language choice silently stays English.
+		/// </summary>
+		public override Guid Id
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return new Guid(ProjectKey.BriviMex);
+			}
+		}
+
+		public override string AuthorName
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ProjectInfo.Author;
+			}
+		}
+
+		public override string AuthorContact
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ProjectInfo.AuthorByC;
+			}
+		}
+
+		public override string AssemblyVersion
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ProjectInfo.VersionGH2;
+			}
+		}
+
+
+
+		public BriviMexInfo()
+		{
+		}
+
+	}
+}

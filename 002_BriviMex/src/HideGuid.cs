@@ -1,0 +1,344 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
+using Rhino;
+using Rhino.DocObjects.Tables;
+using Rhino.UI;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+
+namespace BriviMex
+{
+    public partial class HideGuid : GH_Component, ILanlalorUpdataInterface
+    {
+        /// <summary>
+        /// Exposes the same list that HelpDescription reads from.
+        /// </summary>
+        public List<string> GetParam
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                List<string> result;
+                result = PE26OlDlEW;
+                return result;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                PE26OlDlEW = value;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            // The one list input at index 0, read by SolveInstance and refreshed by UpdateParam.
+            HideGuid.AddInputParam(pManager, new Param_Guid(), HideGuid.LookupString(20654), HideGuid.LookupString(20654), HideGuid.inputTexts[1], GH_ParamAccess.list);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void CreateAttributes()
+        {
+            // The toggle button attributes supply the on-canvas control; this component has no
+            // outputs and acts only through that control.
+            m_attributes = new ComponentButtonUi.ToggleButtonAttributes(this);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            // The collected ids are kept in the field for HideGuids and ShowGuids; nothing is
+            // hidden or shown during the solve itself.
+            if (!DA.GetDataList<Guid>(0, bNO6J44sro))
+            {
+                return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void BeforeSolveInstance()
+        {
+            // Empties the stored ids before each solve so a failed or empty input does not leave
+            // ids from an earlier run to be hidden or shown.
+            HideGuid.ClearGuids(bNO6J44sro);
+        }
+
+        protected override string HelpDescription
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                // Appends the third entry of the parameter text list to the base description, so
+                // that list must hold at least three entries when help is requested.
+                return (string)HideGuid.ConcatStrings(HideGuid.GetDescription(this), PE26OlDlEW[2]);
+            }
+        }
+
+        private static List<string> componentInfo;
+
+        private static List<string> inputTexts;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static HideGuid()
+        {
+            // Runs before the text tables are filled, since every LookupString call below depends
+            // on it.
+            HideGuid.RunStartup();
+            List<string> list2 = new List<string>();
+            list2.Add((string)HideGuid.LookupString(41384));
+            list2.Add((string)HideGuid.LookupString(41410));
+            list2.Add((string)HideGuid.LookupString(41434));
+            list2.Add((string)HideGuid.LookupString(41476));
+            list2.Add((string)HideGuid.LookupString(41498));
+            // Five component text entries, indexed by position elsewhere.
+            HideGuid.componentInfo = list2;
+            List<string> list = new List<string>();
+            list.Add((string)HideGuid.LookupString(41520));
+            list.Add((string)HideGuid.LookupString(41032));
+            list.Add((string)HideGuid.LookupString(41566));
+            list.Add((string)HideGuid.LookupString(41696));
+            list.Add((string)HideGuid.LookupString(41754));
+            // Five input text entries; index 1 supplies the description of the id input registered
+            // above.
+            HideGuid.inputTexts = list;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void HideGuids()
+        {
+            // The list is created elsewhere, so a null list means nothing to act on and no redraw
+            // happens.
+            if (bNO6J44sro == null)
+            {
+                return;
+            }
+            RhinoDoc activeDoc = (RhinoDoc)HideGuid.GetActiveDoc();
+            ObjectTable objectTable = (ObjectTable)HideGuid.GetObjectTable(activeDoc);
+            // Batches of 2000 or more ids take the slower path that closes the object properties
+            // panel while the objects change; smaller batches skip the panel calls entirely.
+            if (HideGuid.GetCount(bNO6J44sro) < 2000)
+            {
+                foreach (Guid current in bNO6J44sro)
+                {
+                    // The second argument false is passed straight to ObjectTable.Hide; its return
+                    // value is ignored, so ids that match no object are passed over without error.
+                    HideGuid.HideObject(objectTable, current, false);
+                }
+            }
+            else
+            {
+                Guid panelId = HideGuid.GetObjectPropertiesPanelId();
+                // The visibility is captured before closing so the panel is reopened only if the
+                // user had it open; a panel that was closed stays closed.
+                bool isPanelVisible = HideGuid.IsPropertiesPanelVisible(panelId);
+                if (isPanelVisible)
+                {
+                    HideGuid.ClosePropertiesPanel(panelId);
+                }
+                foreach (Guid current in bNO6J44sro)
+                {
+                    HideGuid.HideObject(objectTable, current, false);
+                }
+                if (isPanelVisible)
+                {
+                    // The panel id is fetched again rather than reusing panelId; both calls read
+                    // the same PanelIds.ObjectProperties value.
+                    HideGuid.OpenPropertiesPanel(HideGuid.GetObjectPropertiesPanelId());
+                }
+            }
+            // One redraw after the whole batch instead of one per object; it also runs when the
+            // list is empty.
+            HideGuid.RedrawViews(HideGuid.GetViewTable(activeDoc));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ShowGuids()
+        {
+            if (bNO6J44sro == null)
+            {
+                return;
+            }
+            RhinoDoc activeDoc = (RhinoDoc)HideGuid.GetActiveDoc();
+            ObjectTable objectTable = (ObjectTable)HideGuid.GetObjectTable(activeDoc);
+            // Same 2000 threshold as HideGuids.
+            if (HideGuid.GetCount(bNO6J44sro) < 2000)
+            {
+                foreach (Guid current in bNO6J44sro)
+                {
+                    HideGuid.ShowObject(objectTable, current, false);
+                }
+            }
+            else
+            {
+                Guid panelId = HideGuid.GetObjectPropertiesPanelId();
+                bool isPanelVisible = HideGuid.IsPropertiesPanelVisible(panelId);
+                if (isPanelVisible)
+                {
+                    HideGuid.ClosePropertiesPanel(panelId);
+                }
+                foreach (Guid current in bNO6J44sro)
+                {
+                    HideGuid.ShowObject(objectTable, current, false);
+                }
+                if (isPanelVisible)
+                {
+                    HideGuid.OpenPropertiesPanel(HideGuid.GetObjectPropertiesPanelId());
+                }
+            }
+            HideGuid.RedrawViews(HideGuid.GetViewTable(activeDoc));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateParam(List<string> pa)
+        {
+            base.Description = pa[0];
+            base.Params.Input[0].Description = pa[1];
+        }
+
+        public override GH_Exposure Exposure
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return GH_Exposure.primary;
+            }
+        }
+
+        protected override Bitmap Icon
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                Bitmap hideGuid;
+                hideGuid = (Bitmap)HideGuid.GetIconResource();
+                return hideGuid;
+            }
+        }
+
+        public override Guid ComponentGuid
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                // The component id must stay constant across builds, or saved definitions lose
+                // this component.
+                return new Guid((string)HideGuid.LookupString(41308));
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RunStartup()
+        {
+            global::RuntimeBootstrap.Instance.ztpYUp5zhj1Lk();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object LookupString(int b)
+        {
+            return global::StringTable.Default.p3FUn4AA20(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int AddInputParam(object b, object c, object e, object f, object g, GH_ParamAccess i)
+        {
+            return ((GH_Component.GH_InputParamManager)b).AddParameter((IGH_Param)c, (string)e, (string)f, (string)g, i);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void ClearGuids(object b)
+        {
+            ((List<Guid>)b).Clear();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetDescription(object b)
+        {
+            return ((GH_InstanceDescription)b).Description;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatStrings(object b, object c)
+        {
+            return (string)b + (string)c;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetActiveDoc()
+        {
+            return RhinoDoc.ActiveDoc;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetObjectTable(object b)
+        {
+            return ((RhinoDoc)b).Objects;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetCount(object b)
+        {
+            return ((List<Guid>)b).Count;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool HideObject(object b, Guid c, bool e)
+        {
+            return ((ObjectTable)b).Hide(c, e);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Guid GetObjectPropertiesPanelId()
+        {
+            return PanelIds.ObjectProperties;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsPropertiesPanelVisible(Guid b)
+        {
+            return Panels.IsPanelVisible(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void ClosePropertiesPanel(Guid b)
+        {
+            Panels.ClosePanel(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void OpenPropertiesPanel(Guid b)
+        {
+            Panels.OpenPanel(b);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetViewTable(object b)
+        {
+            return ((RhinoDoc)b).Views;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RedrawViews(object b)
+        {
+            ((ViewTable)b).Redraw();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool ShowObject(object b, Guid c, bool e)
+        {
+            return ((ObjectTable)b).Show(c, e);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetIconResource()
+        {
+            return Properties.Resources.TXaHDvwGqP();
+        }
+    }
+}
