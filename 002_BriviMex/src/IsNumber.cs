@@ -18,6 +18,8 @@ namespace BriviMex {
             "数値判定",
         };
 
+        public IsNumber() : base(name[0], name[1], name[3], "Lanlalor", name[4]) { }
+
         protected override Bitmap Icon => BriviMex.Properties.Resources.Condition相当;
         public override GH_Exposure Exposure => GH_Exposure.primary;
         public override Guid ComponentGuid => new Guid("31aa12be-e86b-4fd8-9a09-1230a2080e48");

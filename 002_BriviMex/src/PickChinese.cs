@@ -8,6 +8,10 @@ namespace BriviMex
 {
     public class PickChinese : GH_Component, ILanlalorUpdataInterface
     {
+        public PickChinese() : base("PickChinese", "PickChinese", "文字列から中国語のみ抽出します", "", "Lanlalor")
+        {
+        }
+
         static List<string> outputDescriptions = new List<string> { "Description", "Description", "Description", "Description" };
         /// <summary>
         /// Indices 1 to 3 feed the text input, delete flag and name output; index 0 is not used at

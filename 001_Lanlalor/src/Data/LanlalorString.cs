@@ -42,10 +42,10 @@ namespace Lanlalor.Data
         {
             // All four patterns are built once here. The two-argument Pick methods reuse only
             // their pattern text, not these instances or their options.
-            DeleteNullCharRegex = new Regex("", RegexOptions.Compiled);
-            PickNumberRegex = new Regex("", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-            PickEnglishRegex = new Regex("", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-            PickChineseRegex = new Regex("", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            DeleteNullCharRegex = new Regex(@"\s", RegexOptions.Compiled);
+            PickNumberRegex = new Regex(@"-?\d+(\.\d+)?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            PickEnglishRegex = new Regex(@"[a-zA-Z]+", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            PickChineseRegex = new Regex(@"[\u4e00-\u9fa5]+", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         }
 
 

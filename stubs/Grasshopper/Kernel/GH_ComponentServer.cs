@@ -19,6 +19,7 @@ namespace Grasshopper.Kernel
         public virtual string AuthorName => null;
         public virtual string AuthorContact => null;
         public virtual string AssemblyVersion => Assembly?.GetName().Version.ToString();
+        public virtual string Version => AssemblyVersion;
         public string Location { get; internal set; }
         public Assembly Assembly { get; internal set; }
     }
