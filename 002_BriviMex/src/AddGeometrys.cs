@@ -84,7 +84,7 @@ namespace BriviMex
                 // Every target point is assigned to one source id. splitIndexList records the
                 // original point indices of each branch so the scale, angle and plane lists can be
                 // regrouped the same way.
-                var pointDataTree = LanlalorDataTree.ListToTree<Point3d>(LanlalorTools.RandomSplitList<Point3d>(pointList, weightList, count, ref splitIndexList));
+                var pointDataTree = LanlalorDataTree.ListToTree<Point3d>(LanlalorTools.RandomSplitList<Point3d>(pointList, weightList, count, out splitIndexList));
                 var indexDataTree = LanlalorDataTree.ListToTree<int>(splitIndexList);
                 //各オブジェクトのBoundingBoxの底面中心を基準平面とする
                 var centerDataTree = new DataTree<Plane>();

@@ -187,7 +187,7 @@ namespace BriviMex
                     List<object> userObjects = objectAttributesList.Select(o => (object)o).ToList();
 
                     Guid guid = Guid.Empty;
-                    string result = LanlalorBlock.BakeBlock(list, name, point3d, userObjects, xform, ref guid);
+                    string result = LanlalorBlock.BakeBlock(list, name, point3d, userObjects, xform, out guid);
                     // A result is kept only when a block id came back, so the outputs hold one
                     // branch per baked block and may have fewer branches than the input, with
                     // output indices no longer matching input paths.

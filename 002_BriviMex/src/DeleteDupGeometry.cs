@@ -80,17 +80,17 @@ namespace BriviMex
             if (isEnabled)
             {
                 var rep = new List<int>();
-                var geo = LanlalorBrep.DeleteDup(geoList, out rep);
+                var geo = LanlalorBrep.DeleteDup(geoList, ref rep);
                 dupGeo.Add(geo);
                 pIndices.Add(rep);
             }
             else if (!use_Tasks)
             {
-                dupGeo = LanlalorBrep.DupGroup(geoList, out pIndices);
+                dupGeo = LanlalorBrep.DupGroup(geoList, ref pIndices);
             }
             else
             {
-                dupGeo = LanlalorBrep.DupGroupTask(geoList, out pIndices);
+                dupGeo = LanlalorBrep.DupGroupTask(geoList, ref pIndices);
             }
             DA.SetDataTree(0, Split_Curves.ListToTree_Components(dupGeo.Select(p => p.Select(t => (IGH_GeometricGoo)GH_Convert.ToGeometricGoo(t))), tempGHP));
             DA.SetDataTree(1, Split_Curves.ListToTree_Components(pIndices.Select(t => t.Select(p => new GH_Number(p))), tempGHP));

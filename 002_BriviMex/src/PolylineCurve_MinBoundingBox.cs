@@ -97,7 +97,7 @@ namespace BriviMex
             // WorldXY is only a starting value; GetMinBoundingBox replaces it through the ref
             // argument with the plane of the rectangle it returns.
             Plane tempMinPlane = Plane.WorldXY;
-            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(b, ref tempMinPlane);
+            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(b, out tempMinPlane);
 
             results.MinPlane = tempMinPlane;
             results.MinRectangle = tempMinRectangle;

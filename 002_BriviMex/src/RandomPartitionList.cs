@@ -109,7 +109,7 @@ namespace BriviMex
                 data,
                 ratio,
                 count,
-                ref indices);
+                out indices);
 
             DA.SetDataTree(
                 0,

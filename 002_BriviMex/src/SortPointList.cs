@@ -57,7 +57,7 @@ namespace BriviMex
                 // The original uncculled list is ordered here, so duplicates removed for the fit
                 // still appear in the output, and parameterList receives each sorted point's index
                 // in the input list.
-                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, ref parameterList);
+                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, out parameterList);
                 DA.SetDataList(1, parameterList);
                 DA.SetDataList(0, sortedList);
                 return;

@@ -2,7 +2,6 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.FileIO;
 using Rhino.Geometry;
-using Rhino.Commands;
 using System;
 using System.Collections.Generic;
 using System.Linq;

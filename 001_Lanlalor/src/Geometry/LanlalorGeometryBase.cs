@@ -1,6 +1,4 @@
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
-using Grasshopper.Kernel.Geometry.SpatialTrees;
 using Rhino;
 using Rhino.Collections;
 using Rhino.Display;
@@ -9,8 +7,6 @@ using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using Rhino.Input.Custom;
-using Rhino.PlugIns;
 using System;
 using System.CodeDom;
 using System.Linq;

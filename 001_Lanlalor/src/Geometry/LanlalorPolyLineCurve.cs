@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Rhino;
 using Rhino.Collections;
-using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using Rhino.Input;
-using Rhino.Input.Custom;
-using Rhino.Runtime;
 using System.Runtime.CompilerServices;
 using Lanlalor.Tools;
 

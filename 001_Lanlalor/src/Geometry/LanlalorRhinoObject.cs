@@ -1,14 +1,10 @@
 using Grasshopper;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Parameters.Hints;
 using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Types.Transforms;
-using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.UI;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
-using Grasshopper.Kernel.Geometry.SpatialTrees;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Types.Transforms;
 using Rhino;

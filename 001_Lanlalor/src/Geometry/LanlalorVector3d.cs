@@ -1,6 +1,4 @@
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
-using Grasshopper.Kernel.Geometry.SpatialTrees;
 using Rhino;
 using Rhino.Collections;
 using Rhino.Display;

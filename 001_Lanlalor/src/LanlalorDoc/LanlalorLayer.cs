@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Lanlalor.Geometry;
+using Rhino.DocObjects;
 
 namespace Lanlalor.LanlalorDoc
 {

@@ -1,0 +1,11 @@
+namespace Lanlalor
+{
+    /// <summary>
+    /// 库内用到的文字 (plain texts)
+    /// </summary>
+    public static class ResourceStrings
+    {
+        /// <summary>LanlalorBlock 创建图块时写入的描述</summary>
+        public static string CreateBlockDescription => "Block created by Lanlalor";
+    }
+}
