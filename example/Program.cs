@@ -199,7 +199,7 @@ namespace Example
             switch (value)
             {
                 case Point3d p: return P(p);
-                case Curve c: return $"{c.GetType().Name} from {P(c.PointAtStart)} to {P(c.PointAtEnd)}{(c.IsClosed ? " closed" : "")}";
+                case Curve c: return $"{c.GetType().Name} length {GH_Format.Num(c.GetLength())} from {P(c.PointAtStart)} to {P(c.PointAtEnd)}{(c.IsClosed ? " closed" : "")}";
                 case Brep b: return DescribeSolid("Brep", b, b.GetBoundingBox(true));
                 case Extrusion e: return DescribeSolid("Extrusion", e.ToBrep(), e.GetBoundingBox(true));
                 case Box bx: return DescribeSolid("Box", bx.ToBrep(), bx.BoundingBox);
@@ -210,7 +210,8 @@ namespace Example
 
         static string BoxText(BoundingBox b) => $"box {GH_Format.Point(b.Min)}-{GH_Format.Point(b.Max)}";
 
-        static string DescribeSolid(string kind, Brep b, BoundingBox box) => $"{kind}{(b.IsSolid ? " solid" : "")} {BoxText(box)}";
+        static string DescribeSolid(string kind, Brep b, BoundingBox box) =>
+            $"{kind}{(b.IsSolid ? " solid volume " + GH_Format.Num(b.GetVolume()) : " area " + GH_Format.Num(b.GetArea()))} {BoxText(box)}";
 
         static void PrintDrawCalls(RhinoDoc rhino, TextWriter w)
         {

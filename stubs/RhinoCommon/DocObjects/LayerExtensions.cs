@@ -1,6 +1,7 @@
-// Stand-in for RhinoCommon: Layer.IsValidName, which Rhino3dm lacks. A name is valid when it is not
-// empty, has no leading or trailing blanks, no control characters, no "::" (the path separator) and
-// does not start with '(', '[' or '{'.
+// Stand-in for RhinoCommon: Layer.IsValidName, which Rhino3dm lacks. A name is valid when
+// Rhino3dm's component-name rule accepts it; a full path ("Parent::Child") is valid when each of
+// its parts is.
+using System;
 using System.Linq;
 
 namespace Rhino.DocObjects
@@ -10,8 +11,7 @@ namespace Rhino.DocObjects
         extension(Layer)
         {
             public static bool IsValidName(string name) =>
-                !string.IsNullOrEmpty(name) && name.Trim() == name && !name.Any(char.IsControl)
-                && !name.Contains("::") && "([{".IndexOf(name[0]) < 0;
+                !string.IsNullOrEmpty(name) && name.Split(new[] { "::" }, StringSplitOptions.None).All(ModelComponent.IsValidComponentName);
         }
     }
 }
