@@ -316,7 +316,7 @@ namespace Rhino.Geometry
                         var dir2 = onSrf - from;
                         if (!dir2.Unitize()) break;
                         added.Add(onSrf);
-                        bool edge = !surface.Domain(0).IncludesParameter(u, true) || !surface.Domain(1).IncludesParameter(v, true);
+                        bool edge = (!surface.IsClosed(0) && !surface.Domain(0).IncludesParameter(u, true)) || (!surface.IsClosed(1) && !surface.Domain(1).IncludesParameter(v, true));
                         if (edge) break;
                         dir = dir2; from = onSrf;
                     }

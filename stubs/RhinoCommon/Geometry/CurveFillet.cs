@@ -28,8 +28,13 @@ namespace Rhino.Geometry
         static Curve Extended(Curve c, double length) =>
             c.IsClosed ? c.DuplicateCurve() : c.Extend(CurveEnd.Both, length, CurveExtensionStyle.Smooth) ?? c.DuplicateCurve();
 
-        static Curve Keep(Curve c, double t, double pick) =>
-            pick < t ? c.Trim(c.Domain.T0, t) : c.Trim(t, c.Domain.T1);
+        /// <summary>The part of the original curve on the pick's side of t, reaching t on its extension e where needed.</summary>
+        static Curve Keep(Curve e, Curve original, double t, double pick)
+        {
+            e.ClosestPoint(original.PointAtStart, out double s0);
+            e.ClosestPoint(original.PointAtEnd, out double s1);
+            return pick < t ? e.Trim(Math.Min(s0, t), t) : e.Trim(t, Math.Max(s1, t));
+        }
 
         extension(Curve)
         {
@@ -76,17 +81,17 @@ namespace Rhino.Geometry
                     var x = Intersection.CurveCurve(e0, e1, tolerance, tolerance);
                     if (x == null || x.Count == 0) return null;
                     var hit = x.OrderBy(ev => ev.PointA.DistanceTo(point0) + ev.PointA.DistanceTo(point1)).First();
-                    result.Add(trim ? Keep(e0, hit.ParameterA, pick0) : curve0.DuplicateCurve());
-                    result.Add(trim ? Keep(e1, hit.ParameterB, pick1) : curve1.DuplicateCurve());
+                    result.Add(trim ? Keep(e0, curve0, hit.ParameterA, pick0) : curve0.DuplicateCurve());
+                    result.Add(trim ? Keep(e1, curve1, hit.ParameterB, pick1) : curve1.DuplicateCurve());
                 }
                 else
                 {
                     if (!Curve.GetFilletPoints(e0, e1, radius, pick0, pick1, out double t0, out double t1, out Plane _)) return null;
                     // The arc leaves curve0 heading away from its kept part, towards the corner.
                     var arc = new Arc(e0.PointAt(t0), pick0 < t0 ? e0.TangentAt(t0) : -e0.TangentAt(t0), e1.PointAt(t1));
-                    result.Add(trim ? Keep(e0, t0, pick0) : curve0.DuplicateCurve());
+                    result.Add(trim ? Keep(e0, curve0, t0, pick0) : curve0.DuplicateCurve());
                     result.Add(new ArcCurve(arc));
-                    result.Add(trim ? Keep(e1, t1, pick1) : curve1.DuplicateCurve());
+                    result.Add(trim ? Keep(e1, curve1, t1, pick1) : curve1.DuplicateCurve());
                 }
                 if (join)
                 {

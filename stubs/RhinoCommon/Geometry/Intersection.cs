@@ -175,7 +175,13 @@ namespace Rhino.Geometry.Intersect
                 for (int i = 0; i + 1 < baseTs.Count; i++)
                     for (int k = 0; k < 16; k++) ts.Add(baseTs[i] + (baseTs[i + 1] - baseTs[i]) * k / 16);
                 ts.Add(baseTs[baseTs.Count - 1]);
-                var on = ts.Select(t => { var p = curve.PointAt(t); return brep.ClosestPoint(p).DistanceTo(p) <= tolerance; }).ToArray();
+                bool On(double t) { var p = curve.PointAt(t); return brep.ClosestPoint(p).DistanceTo(p) <= tolerance; }
+                double Edge(double inside, double outside)
+                {
+                    for (int k = 0; k < 40; k++) { double m = 0.5 * (inside + outside); if (On(m)) inside = m; else outside = m; }
+                    return inside;
+                }
+                var on = ts.Select(On).ToArray();
                 var overlaps = new List<Curve>();
                 var ranges = new List<Interval>();
                 for (int i = 0; i < ts.Count;)
@@ -183,7 +189,12 @@ namespace Rhino.Geometry.Intersect
                     if (!on[i]) { i++; continue; }
                     int j = i;
                     while (j + 1 < ts.Count && on[j + 1]) j++;
-                    if (j > i) { ranges.Add(new Interval(ts[i], ts[j])); overlaps.Add(curve.Trim(ts[i], ts[j])); }
+                    if (j > i)
+                    {
+                        double a = i > 0 ? Edge(ts[i], ts[i - 1]) : ts[i], b = j + 1 < ts.Count ? Edge(ts[j], ts[j + 1]) : ts[j];
+                        ranges.Add(new Interval(a, b));
+                        overlaps.Add(curve.Trim(a, b));
+                    }
                     i = j + 1;
                 }
                 var points = new List<Point3d>();
@@ -197,8 +208,8 @@ namespace Rhino.Geometry.Intersect
                             if (MeshExtensions.RayTriangle(p0, dir, a, b, c, out double f) && f >= 0 && f <= 1)
                             {
                                 double t = ts[i] + f * (ts[i + 1] - ts[i]);
-                                if (ranges.Any(r => r.IncludesParameter(t))) continue;
                                 var q = curve.PointAt(t);
+                                if (ranges.Any(r => r.IncludesParameter(t) || curve.PointAt(r.T0).DistanceTo(q) <= tolerance || curve.PointAt(r.T1).DistanceTo(q) <= tolerance)) continue;
                                 if (!points.Any(x => x.DistanceTo(q) <= tolerance)) points.Add(q);
                             }
                 }
