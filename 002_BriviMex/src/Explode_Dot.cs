@@ -11,6 +11,13 @@ namespace BriviMex
 {
     public partial class Explode_Dot : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<string> dCh3xuJfmS;
+        private static List<string> RcY3nUX5BC;
+
+        public Explode_Dot() : base("Explode_Dot", "Explode_Dot", dCh3xuJfmS[0], "Lanlalor", "Block")
+        {
+        }
+
         /// <summary>
         /// Registers all the input parameters for this component.
         /// </summary>

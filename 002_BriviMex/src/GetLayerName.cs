@@ -31,6 +31,13 @@ namespace BriviMex
 			RG.Texts["Ctrl00_00Description"]
 		};
 
+		private static List<string> sIJ3Slsdhg = DataInteractionClass.DisplayChinese(DescriptionTexts, ParamDescriptions);
+
+		public GetLayerName() : base("GetLayerName", "GetLayerName", sIJ3Slsdhg[0], "Lanlalor", "Layer")
+		{
+			UpdateParam(sIJ3Slsdhg);
+		}
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
 			pManager.AddBooleanParameter(RG.Texts["Btn00_00Name"], RG.Texts["Btn00_00NickName"], ParamDescriptions[1], GH_ParamAccess.item, false);
