@@ -48,6 +48,13 @@ namespace BriviMex
             ResolveText(19936)
         };
 
+        public static List<string> HelpTexts = DataInteractionClass.DisplayChinese(OutputNames, InputNames);
+
+        public Bake_Block() : base("Bake_Block", "Bake_Block", HelpTexts[0], "Lanlalor", "Block")
+        {
+            UpdateParam(HelpTexts);
+        }
+
         private List<List<string>> results = new List<List<string>>();
         private List<List<Guid>> blockIds = new List<List<Guid>>();
 
@@ -187,7 +194,7 @@ namespace BriviMex
                     List<object> userObjects = objectAttributesList.Select(o => (object)o).ToList();
 
                     Guid guid = Guid.Empty;
-                    string result = LanlalorBlock.BakeBlock(list, name, point3d, userObjects, xform, ref guid);
+                    string result = LanlalorBlock.BakeBlock(list, name, point3d, userObjects, xform, out guid);
                     // A result is kept only when a block id came back, so the outputs hold one
                     // branch per baked block and may have fewer branches than the input, with
                     // output indices no longer matching input paths.

@@ -21,6 +21,11 @@ namespace BriviMex
         internal static List<string> Descriptions;
         internal static List<string> HelpTexts;
 
+        public ExplodeText() : base("ExplodeText", "ExplodeText", HelpTexts[0], "Lanlalor", "Block")
+        {
+            UpdateParam(HelpTexts);
+        }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddParameter(new Param_Guid(), LookupString(20654), LookupString(9790), Descriptions[1], GH_ParamAccess.list);
@@ -288,8 +293,7 @@ namespace BriviMex
         {
             get
             {
-                // HelpTexts must be assigned and hold at least ten entries before this is read;
-                // the static constructor does not fill it.
+                // HelpTexts holds ten entries, set by the static constructor.
                 var s = Description + HelpTexts[9];
                 return s;
             }
@@ -324,6 +328,7 @@ namespace BriviMex
             daughter.Add(LookupString(40612));
             daughter.Add(LookupString(40662));
             Descriptions = daughter;
+            HelpTexts = DataInteractionClass.DisplayChinese(AlternateDescriptions, Descriptions);
         }
 
         internal static string LookupString(int id)

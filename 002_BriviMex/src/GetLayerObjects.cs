@@ -35,6 +35,11 @@ namespace BriviMex
         public static List<string> ParamNames;
         public static List<string> MenuTexts;
 
+        public GetLayerObjects() : base("GetLayerObjects", "GetLayerObjects", MenuTexts[0], "Lanlalor", "Layer")
+        {
+            UpdateParam(MenuTexts);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -371,6 +376,7 @@ namespace BriviMex
                 "複数探索(Args:True) / 単一探索(Args:False)\n指定ターゲット探索(Args:True) / 指定ターゲット関係なしで探索(Bool:False)"
 
             };
+            MenuTexts = DataInteractionClass.DisplayChinese(DescriptionTexts, ParamNames);
         }
     }
 }

@@ -169,7 +169,15 @@ namespace Rhino
                 file.Settings.ModelAbsoluteTolerance = ModelAbsoluteTolerance;
                 file.Settings.ModelAngleToleranceRadians = ModelAngleToleranceRadians;
                 file.Settings.ModelUnitSystem = ModelUnitSystem;
-                foreach (var layer in Layers) file.AllLayers.Add(layer);
+                // Deleted layers are left out; the others are numbered anew in order, objects follow.
+                var layerIndex = new Dictionary<int, int>();
+                foreach (var layer in Layers) { layerIndex[layer.Index] = file.AllLayers.Count; file.AllLayers.Add(layer); }
+                ObjectAttributes Saved(ObjectAttributes a)
+                {
+                    var copy = a.Duplicate();
+                    if (layerIndex.TryGetValue(a.LayerIndex, out int i)) copy.LayerIndex = i;
+                    return copy;
+                }
                 foreach (var group in Groups)
                 {
                     int gi = file.AllGroups.AddGroup();
@@ -189,7 +197,7 @@ namespace Rhino
                     var live = next.Members.Where(m => !m.Deleted).ToList();
                     if (live.Count == 0) continue;
                     int index = file.AllInstanceDefinitions.Add(next.Name, next.Description ?? "", Point3d.Origin,
-                        live.Select(m => m.Geometry), live.Select(m => m.Attributes));
+                        live.Select(m => m.Geometry), live.Select(m => Saved(m.Attributes)));
                     if (index < 0) continue;
                     file.InstanceDefinitions[index].Id = next.Id;
                     written.Add(next.Id);
@@ -197,7 +205,7 @@ namespace Rhino
                 foreach (var o in Objects.Records.Where(r => !r.Deleted))
                 {
                     if (o.Geometry is InstanceReferenceGeometry r && !written.Contains(r.ParentIdefId)) continue;
-                    file.Objects.Add(o.Geometry, o.Attributes);
+                    file.Objects.Add(o.Geometry, Saved(o.Attributes));
                 }
                 foreach (var view in Views)
                 {

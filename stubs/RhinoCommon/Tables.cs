@@ -1,7 +1,9 @@
 // Stand-in for Rhino's LayerTable, GroupTable and InstanceDefinitionTable. Layers and groups are
 // kept in the document's internal File3dm (Rhino3dm's Layer.FullPath and Group need a model);
 // block definitions are kept as InstanceDefinitions whose members are document records.
-// Names are compared ignoring case, as Rhino does.
+// Names are compared ignoring case, as Rhino does. Rhino3dm's Layer cannot carry the deleted state
+// (its IsDeleted stays false), so the LayerTable keeps it: a deleted layer keeps its index and
+// this[index] still gives it, while enumeration and the lookups by name, path or id skip it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +15,7 @@ namespace Rhino.DocObjects.Tables
     public sealed class LayerTable : IEnumerable<Layer>
     {
         readonly RhinoDoc _doc;
+        readonly HashSet<Guid> _deleted = new HashSet<Guid>();
         internal LayerTable(RhinoDoc doc) { _doc = doc; }
 
         public RhinoDoc Document => _doc;
@@ -49,11 +52,27 @@ namespace Rhino.DocObjects.Tables
         public int Add(string layerName, System.Drawing.Color layerColor) =>
             Add(new Layer { Name = layerName, Color = layerColor });
 
+        /// <summary>
+        /// Deletes the layer; false when it is the current layer, already deleted, has child layers
+        /// or objects (block definition members included) on it.
+        /// </summary>
+        public bool Delete(int layerIndex, bool quiet)
+        {
+            var layer = this[layerIndex];
+            if (layer == null || _deleted.Contains(layer.Id) || layerIndex == CurrentLayerIndex) return false;
+            if (this.Any(l => l.ParentLayerId == layer.Id)) return false;
+            if (_doc.Objects.Records.Concat(_doc.InstanceDefinitions.SelectMany(d => d.Members))
+                .Any(r => !r.Deleted && r.Attributes.LayerIndex == layerIndex)) return false;
+            _deleted.Add(layer.Id);
+            return true;
+        }
+
+        /// <summary>Layers that are not deleted, by index.</summary>
         public IEnumerator<Layer> GetEnumerator()
         {
             var list = new List<Layer>();
             for (int i = 0; i < Count; i++) list.Add(_doc.Model.AllLayers.FindIndex(i));
-            return list.GetEnumerator();
+            return list.Where(l => !_deleted.Contains(l.Id)).ToList().GetEnumerator();
         }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
