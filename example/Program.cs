@@ -118,13 +118,23 @@ namespace Example
             return (GH_Component)Activator.CreateInstance(type);
         }
 
-        /// <summary>Connects a panel (a text parameter) to each input that is given a value.</summary>
+        /// <summary>
+        /// Connects a panel (a text parameter) to each input that is given a value. Values past the
+        /// inputs there are go to the inputs a menu item adds later (a file mode's path input).
+        /// </summary>
         public static void SetInputs(GH_Component component, IList<string> values)
         {
+            int present = component.Params.Input.Count;
+            Connect(component, values, 0);
+            if (values.Count > present) component.Params.ParameterChanged += (s, e) => Connect(component, values, present);
+        }
+
+        static void Connect(GH_Component component, IList<string> values, int from)
+        {
             var doc = component.OnPingDocument();
-            for (int i = 0; i < values.Count && i < component.Params.Input.Count; i++)
+            for (int i = from; i < values.Count && i < component.Params.Input.Count; i++)
             {
-                if (values[i] == "-") continue;
+                if (values[i] == "-" || component.Params.Input[i].SourceCount > 0) continue;
                 var panel = new Param_String { NickName = "Panel" };
                 panel.SetPersistentData(values[i].Split(';').Cast<object>().ToArray());
                 doc?.AddObject(panel, false);

@@ -13,7 +13,6 @@ using Rhino.DocObjects.Tables;
 
 using Lanlalor.Data;
 using Lanlalor.Geometry;
-using Lanlalor.Systems;
 using System.Windows;
 
 namespace BriviMex

@@ -205,7 +205,11 @@ namespace Rhino
                 foreach (var o in Objects.Records.Where(r => !r.Deleted))
                 {
                     if (o.Geometry is InstanceReferenceGeometry r && !written.Contains(r.ParentIdefId)) continue;
-                    file.Objects.Add(o.Geometry, Saved(o.Attributes));
+                    // File3dm's Objects.Add takes no TextEntity: texts go in through AddText.
+                    if (o.Geometry is TextEntity t)
+                        file.Objects.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", t.Font?.Bold == true,
+                            t.Font?.Italic == true, t.Justification, Saved(o.Attributes));
+                    else file.Objects.Add(o.Geometry, Saved(o.Attributes));
                 }
                 foreach (var view in Views)
                 {
