@@ -2,13 +2,16 @@ namespace BriviMex
 {
     /// <summary>
     /// The plug-in's own display texts for components written with keys (Explode_Block): the
-    /// category and subcategory names, the separator between description lines and df, which turns
+    /// category and subcategory names, the separator between description sentences and df, which turns
     /// a key into its display text.
     /// </summary>
     public static class Strings
     {
-        /// <summary>Separator between the lines of a description.</summary>
-        public const char symbol = '\n';
+        /// <summary>
+        /// Separator between the sentences of a description; it also leads a component's name, so
+        /// it is a space rather than a line break.
+        /// </summary>
+        public const char symbol = ' ';
 
         public const string primitiveLanlalor = "Lanlalor";
 
