@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Grasshopper;
-using Grasshopper.Kernel.Geometry;
 using Rhino;
 using Rhino.Geometry;
 using System.Drawing;
@@ -17,13 +16,17 @@ namespace BriviMex
 
     public class CameraPlane : GH_Component, ILanlalorUpdataInterface
     {
+        public CameraPlane() : base("Camera Plane", "CameraPlane", CameraPlane.strings[0], "Lanlalor", "View")
+        {
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddPointParameter("Point", "原点", CameraPlane.strings[1], GH_ParamAccess.item, new Point3d(0, 0, 0));
+            pManager.AddPointParameter("Point", "原点", CameraPlane.strings[2], GH_ParamAccess.item, new Point3d(0, 0, 0));
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddPlaneParameter("Plane", "视口", CameraPlane.strings[2], GH_ParamAccess.item);
+            pManager.AddPlaneParameter("Plane", "视口", CameraPlane.strings[3], GH_ParamAccess.item);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)

@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 using Rhino.DocObjects;
 using System.Windows.Forms;
-using Lanlalor.Utils;
 using Rhino;
 using Rhino.Display;
 using System.Drawing;
@@ -17,6 +16,16 @@ namespace BriviMex
 {
     public partial class GeometryFaceToCamera : GH_Component, ILanlalorUpdataInterface
     {
+        public GeometryFaceToCamera() : base("Geometry Face To Camera", "FaceToCamera", g_up[0], "Lanlalor", "View") { }
+
+        #region Fields
+        private bool m_active_viewport;
+        private List<Guid> m_geometry_guid = new List<Guid>();
+        private Line m_camera_line;
+        private List<RotatedObjectPreview> ActiveObject = new List<RotatedObjectPreview>();
+        private BoundingBox UpdateBox = BoundingBox.Empty;
+        #endregion
+
         #region UpdateParame
         /// <summary>
         /// This is the component's update instructions

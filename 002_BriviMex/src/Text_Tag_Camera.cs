@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Lanlalor.UI;
-using Lanlalor.Parameters;
-using Lanlalor.Tag.Util;
 
 namespace BriviMex {
     public class Text_Tag_Camera : GH_Component, ILanlalorUpdataInterface {

@@ -1,5 +1,6 @@
 namespace ViewportRotation {
   using System.Runtime.CompilerServices;
+  using Rhino.Geometry; // brings the stand-in's Mesh.GetNakedEdges extension member into scope
 
     /// <summary>
     /// Turns a fixed list of document objects so that each one's plane normal points along the

@@ -100,7 +100,8 @@ namespace Grasshopper.Kernel
         public GH_ComponentParamServer Params { get; }
         public string Message { get => m_message; set { m_message = value; Attributes?.ExpireLayout(); } }
         public bool Hidden { get; set; }
-        public virtual bool IsPreviewCapable => Params.Output.Any(p => typeof(IGH_GeometricGoo).IsAssignableFrom(p.Type));
+        // As Grasshopper documents it: if a single parameter (input or output) is preview capable, so is the component.
+        public virtual bool IsPreviewCapable => Params.Input.Concat(Params.Output).Any(p => typeof(IGH_GeometricGoo).IsAssignableFrom(p.Type));
         public virtual bool IsBakeCapable => IsPreviewCapable;
         public virtual bool UseTasks { get; set; }
         /// <summary>How many times SolveInstance has run in the current solution (1 in the first iteration).</summary>
