@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Grasshopper.Kernel;
+using Rhino;
+using Rhino.Display;
+using Rhino.Geometry;
+using Xunit;
+
+namespace BriviMex.Tests
+{
+    /// <summary>The viewport and preview components, solved and redrawn as the example does.</summary>
+    public class ViewportComponentTests : IDisposable
+    {
+        readonly RhinoDoc rhino = Host.NewDocuments();
+
+        /// <summary>Takes this test's components off the canvas so later redraws do not draw them.</summary>
+        public void Dispose()
+        {
+            foreach (var o in Host.Document.Objects.ToList()) Host.Document.RemoveObject(o, false);
+        }
+
+        /// <summary>The example's run: active view, solve, redraw, a scheduled solution once more.</summary>
+        GH_Component SolveInView(string view, string className, params string[] values)
+        {
+            rhino.Views.ActiveView = rhino.Views.Find(view, false);
+            var c = Host.Solve(className, values);
+            Redraw();
+            return c;
+        }
+
+        void Redraw()
+        {
+            rhino.Views.Redraw();
+            if (Host.Document.RunScheduledSolution()) rhino.Views.Redraw();
+        }
+
+        RhinoViewport Viewport => rhino.Views.ActiveView.ActiveViewport;
+
+        List<string> Calls(string method) =>
+            rhino.Views.ActiveView.DisplayPipeline.DrawCalls.Where(s => s.StartsWith(method + "(")).ToList();
+
+        static string F(double d) => d.ToString("0.####", CultureInfo.InvariantCulture);
+        static string V(Vector3d v) => "<" + F(v.X) + "," + F(v.Y) + "," + F(v.Z) + ">";
+
+        static readonly Point3d[] RectangleYZ =
+            { new Point3d(0, 0, 0), new Point3d(0, 4, 0), new Point3d(0, 4, 2), new Point3d(0, 0, 2), new Point3d(0, 0, 0) };
+
+        #region CameraPlane
+        [Fact]
+        public void CameraPlaneInTheTopViewFacesUp()
+        {
+            var c = SolveInView("Top", "CameraPlane", "{1,2,3}");
+            var plane = Host.OutValues<Plane>(c, 0).Single();
+            Assert.Equal(new Point3d(1, 2, 3), plane.Origin);
+            Assert.True(plane.ZAxis.EpsilonEquals(Vector3d.ZAxis, 1e-9));
+        }
+
+        [Fact]
+        public void CameraPlaneFollowsTheCameraThroughItsScheduledSolution()
+        {
+            var c = SolveInView("Top", "CameraPlane", "{1,2,3}");
+            rhino.Views.ActiveView = rhino.Views.Find("Front", false);
+            Redraw();
+            var plane = Host.OutValues<Plane>(c, 0).Single();
+            var toCamera = Viewport.CameraLocation - plane.Origin;
+            Assert.Equal(1, plane.ZAxis.IsParallelTo(-Viewport.CameraDirection));
+            Assert.True(plane.ZAxis * toCamera > 0);
+        }
+        #endregion
+
+        #region GeometryFaceToCamera
+        [Fact]
+        public void GeometryFaceToCameraTurnsARectangleToTheFrontCamera()
+        {
+            var id = rhino.Objects.AddPolyline(RectangleYZ);
+            var c = SolveInView("Front", "GeometryFaceToCamera", "true", id.ToString());
+            Assert.True(((Curve)rhino.Objects.FindId(id).Geometry).TryGetPlane(out var plane));
+            Assert.NotEqual(0, plane.ZAxis.IsParallelTo(Vector3d.YAxis));
+            Assert.NotEmpty(Calls("PushModelTransform"));
+            // The line output is the one of the last draw, so the next solution gives it.
+            var line = Host.OutValues<Line>(Host.Resolve(c), 0).Single();
+            Assert.Equal(1, line.Direction.IsParallelTo(-Viewport.CameraDirection));
+        }
+
+        [Fact]
+        public void GeometryFaceToCameraTurnsAnOpenMeshByItsBoundary()
+        {
+            var mesh = new Mesh();
+            foreach (var p in RectangleYZ.Take(4)) mesh.Vertices.Add(p);
+            mesh.Faces.AddFace(0, 1, 2, 3);
+            var id = rhino.Objects.AddMesh(mesh);
+            SolveInView("Front", "GeometryFaceToCamera", "true", id.ToString());
+            var turned = (Mesh)rhino.Objects.FindId(id).Geometry;
+            Assert.All(turned.Vertices, v => Assert.Equal(2, v.Y, 6));
+        }
+
+        [Fact]
+        public void GeometryFaceToCameraLeavesObjectsWhenNotDisplayedOrSeenFromAbove()
+        {
+            var id = rhino.Objects.AddPolyline(RectangleYZ);
+            SolveInView("Front", "GeometryFaceToCamera", "false", id.ToString());
+            Assert.Empty(Calls("PushModelTransform"));
+            SolveInView("Top", "GeometryFaceToCamera", "true", id.ToString());
+            Assert.True(((Curve)rhino.Objects.FindId(id).Geometry).TryGetPlane(out var plane));
+            Assert.NotEqual(0, plane.ZAxis.IsParallelTo(Vector3d.XAxis));
+        }
+        #endregion
+
+        #region Text_Tag_Camera
+        [Fact]
+        public void TextTagCameraDrawsTheLabelFacingTheActiveCamera()
+        {
+            SolveInView("Perspective", "Text_Tag_Camera", "{0,0,0}", "A", "20");
+            Viewport.GetCameraFrame(out var frame);
+            Viewport.GetWorldToScreenScale(Point3d.Origin, out var pixels);
+            Assert.Equal(new[] { $"Draw3dText(\"A\", Black, plane {{0,0,0}} x{V(frame.XAxis)} y{V(frame.YAxis)}, {F(20 / pixels)}, \"Segoe UI\")" },
+                Calls("Draw3dText"));
+        }
+
+        [Fact]
+        public void TextTagCameraWorldCoordinateOffKeepsTheSizeInModelUnits()
+        {
+            var c = SolveInView("Perspective", "Text_Tag_Camera", "{0,0,0}", "A", "20");
+            Example.Program.ClickMenu(c, "World Coordinate");
+            Redraw();
+            Assert.EndsWith(", 20, \"Segoe UI\")", Calls("Draw3dText").Single());
+        }
+        #endregion
+    }
+}
