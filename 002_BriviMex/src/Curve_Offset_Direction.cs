@@ -10,6 +10,27 @@ namespace BriviMex
 {
   public partial class Curve_Offset_Direction : GH_Component, ILanlalorUpdataInterface
   {
+    public Curve_Offset_Direction() : base("Curve Offset Direction", "OffsetDir", InputNames[0], "Lanlalor", "Curve")
+    {
+    }
+
+    /// <summary>
+    /// One arrow of the preview: drawn from StartPoint along DirectionLine in ArrowColour, ArrowStyle is
+    /// the line thickness.
+    /// </summary>
+    private struct OffsetArrow
+    {
+      public System.Drawing.Color ArrowColour;
+      public Line DirectionLine;
+      public int ArrowStyle;
+      public Point3d StartPoint;
+    }
+
+    private readonly List<OffsetArrow> OffsetArrows = new List<OffsetArrow>();
+
+    private static List<string> InputNames;
+    private static List<string> InputDescriptions;
+
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
       pManager.AddCurveParameter("Curve", "Curve", InputNames[1], GH_ParamAccess.item);
