@@ -15,8 +15,10 @@ namespace BriviMex.Tests
     {
         readonly RhinoDoc rhino = Host.NewDocuments();
 
-        /// <summary>Takes this test's components off the canvas so later redraws do not draw them.</summary>
-        public void Dispose()
+        public void Dispose() => ClearCanvas();
+
+        /// <summary>Takes the components off the canvas so later redraws do not draw them.</summary>
+        static void ClearCanvas()
         {
             foreach (var o in Host.Document.Objects.ToList()) Host.Document.RemoveObject(o, false);
         }
@@ -126,6 +128,42 @@ namespace BriviMex.Tests
             Example.Program.ClickMenu(c, "World Coordinate");
             Redraw();
             Assert.EndsWith(", 20, \"Segoe UI\")", Calls("Draw3dText").Single());
+        }
+        #endregion
+
+        #region Curve_Offset_Direction
+        /// <summary>Start and end of each recorded arrow, read back from its text "{x,y,z}-{x,y,z}".</summary>
+        List<Line> Arrows() => Calls("DrawLineArrow").Select(s =>
+        {
+            var n = s.Substring(s.IndexOf('{')).Split('}')[0].Trim('{').Split(',')
+                .Concat(s.Substring(s.IndexOf("-{") + 1).Split('}')[0].Trim('{').Split(','))
+                .Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            return new Line(n[0], n[1], n[2], n[3], n[4], n[5]);
+        }).ToList();
+
+        [Fact]
+        public void CurveOffsetDirectionDrawsArrowsToTheOffsetSideOfACircle()
+        {
+            var id = rhino.Objects.AddCurve(new ArcCurve(new Circle(5)));
+            SolveInView("Top", "Curve_Offset_Direction", id.ToString(), "2", "4");
+            // A closed curve divided into 3 segments gives 3 points (its start is its end).
+            var arrows = Arrows();
+            Assert.Equal(3, arrows.Count);
+            Assert.All(arrows, a => Assert.Equal(5, a.From.DistanceTo(Point3d.Origin), 3));
+            Assert.All(arrows, a => Assert.Equal(1, a.Direction.IsParallelTo(a.From - Point3d.Origin)));
+        }
+
+        [Fact]
+        public void CurveOffsetDirectionArrowsFollowThePlaneNormalAndCount()
+        {
+            var id = rhino.Objects.AddCurve(new ArcCurve(new Circle(5)));
+            var flipped = rhino.Objects.AddCurve(new ArcCurve(new Circle(new Plane(Point3d.Origin, Vector3d.XAxis, -Vector3d.YAxis), 1)));
+            SolveInView("Top", "Curve_Offset_Direction", id.ToString(), "2", "4", flipped.ToString());
+            Assert.All(Arrows(), a => Assert.Equal(-1, a.Direction.IsParallelTo(a.From - Point3d.Origin)));
+            var line = rhino.Objects.AddLine(new Line(0, 0, 0, 10, 0, 0));
+            ClearCanvas();
+            SolveInView("Top", "Curve_Offset_Direction", line.ToString(), "2", "0");
+            Assert.Equal(new Point3d(5, 0, 0), Arrows().Single().From);
         }
         #endregion
     }
