@@ -25,6 +25,34 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
 
     private static List<string> AssemblyPaths;
 
+    /// <summary>
+    /// [2] help text appended to the description, [3] the message when the component is not found
+    /// under its own name, [4] the duplicate warning.
+    /// </summary>
+    private static readonly List<string> Messages = new List<string>
+    {
+        "BifocalsPlus",
+        "Names single-object groups after their object's source file",
+        "\n\nEvery group holding exactly one object is named after the file the object comes from, a separator and the object's name. Removing this component gives the groups their objects' names back.",
+        "BifocalsPlus was not found under its own name in this document and is removed.",
+        "Only one BifocalsPlus is allowed in a document; this copy is removed.",
+    };
+
+    /// <summary>
+    /// Type names of objects that come from a file rather than from a loaded library (clusters and
+    /// script components); they are looked up by name among the plug-in files.
+    /// </summary>
+    private static readonly List<string> TypeNameFilters = new List<string> { "GH_Cluster", "ZuiPythonComponent", "Component_CSNET_Script", "Component_VBNET_Script" };
+
+    /// <summary>
+    /// Grasshopper's own libraries: their objects keep their bare names.
+    /// </summary>
+    private static readonly List<string> KnownAssemblyNames = new List<string> { "Grasshopper", "MathComponents", "CurveComponents", "SurfaceComponents", "VectorComponents", "XformComponents", "IntersectComponents", "TriangulationComponents", "FieldComponents", "GalapagosComponents" };
+
+    public BifocalsPlus() : base((string)GetStringResource(26974), (string)GetStringResource(26930), CommunityToolkitComponent[0], "Lanlalor", (string)GetStringResource(27098))
+    {
+    }
+
     static BifocalsPlus()
     {
         InitStaticResources();

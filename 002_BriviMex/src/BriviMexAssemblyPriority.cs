@@ -675,10 +675,11 @@ namespace BriviMex
         /// <summary>
         /// 选择保存路径
         /// </summary>
-        private string SelectSavePath()
+        protected virtual string SelectSavePath()
         {
             // Returns an empty string when the dialog is cancelled. Callers treat that as "do
-            // nothing".
+            // nothing". Virtual, so a caller that already has the path (a test) can answer this
+            // step in place of the dialog.
             var dialog = new SaveFileDialog();
             dialog.Filter = LookupString(46930);
             dialog.FilterIndex = 1;

@@ -51,6 +51,11 @@ namespace Grasshopper.Kernel
 
         public GH_AssemblyInfo FindAssembly(Guid id) => Libraries.FirstOrDefault(l => l.Id == id);
 
+        /// <summary>The files plug-ins were loaded from: the loaded .gha files (assemblies); the stand-in
+        /// has no user-object folders, so userObjects adds none.</summary>
+        public static List<GH_ExternalFile> ExternalFiles(bool assemblies, bool userObjects) =>
+            assemblies ? Instances.ComponentServer.Libraries.Select(l => new GH_ExternalFile(l.Location)).ToList() : new List<GH_ExternalFile>();
+
         /// <summary>Loads a plug-in file: its assembly info, its priority load and its component types.</summary>
         public GH_AssemblyInfo LoadGHA(string path)
         {

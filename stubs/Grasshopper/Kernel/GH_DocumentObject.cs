@@ -53,7 +53,10 @@ namespace Grasshopper.Kernel
         void RemovedFromDocument(GH_Document document);
         bool Write(GH_IWriter writer);
         bool Read(GH_IReader reader);
+        event GH_SolutionExpiredEventHandler SolutionExpired;
     }
+
+    public delegate void GH_SolutionExpiredEventHandler(IGH_DocumentObject sender, GH_SolutionExpiredEventArgs e);
 
     public abstract class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
     {
@@ -91,7 +94,7 @@ namespace Grasshopper.Kernel
         public virtual void ExpireDownStreamObjects() { }
         public virtual void ExpirePreview(bool redraw) { }
         public GH_UndoRecord RecordUndoEvent(string name) => new GH_UndoRecord(name);
-        public event EventHandler<GH_SolutionExpiredEventArgs> SolutionExpired;
+        public event GH_SolutionExpiredEventHandler SolutionExpired;
         internal void RaiseSolutionExpired() => SolutionExpired?.Invoke(this, new GH_SolutionExpiredEventArgs(this));
 
         #region value table
