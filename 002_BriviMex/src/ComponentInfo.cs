@@ -15,6 +15,10 @@ namespace BriviMex
 {
     public partial class ComponentInfo : GH_Component, ILanlalorUpdataInterface
     {
+        public ComponentInfo() : base("ComponentInfo", "Info", ParamDescriptions[0], "Lanlalor", "Command")
+        {
+        }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {            
             pManager.AddBooleanParameter("WriteInfo",
@@ -199,10 +203,29 @@ namespace BriviMex
         static public List<string> FileExtensions = new List<string> { ".cs", ".cmp", ".txt", ".gaa", ".ghdoc", ".properties" };
 
         static public List<string> GhaFiles =
-                GH_ComponentServer.ExternalFiles(true, true).Select(o => o.FilePath).Where(o => o.Substring(o.Length - 6, 6) == ".gha").ToList();
+                GH_ComponentServer.ExternalFiles(true, true).Select(o => o.FilePath).Where(o => o.Substring(o.Length - 4, 4) == ".gha").ToList();
 
 
         static public List<string> ParamDescriptions = new List<string> { "再版说明", "The link of Video tutorial", "Set command", "Set command", "Run Console", "图标辨析" };
+
+        /// <summary>
+        /// Type names of objects that come from a file rather than from a loaded library (clusters and
+        /// script components); their location is looked up by name among the .gha files.
+        /// </summary>
+        static public List<string> AetsBZtsLr = new List<string> { "GH_Cluster", "ZuiPythonComponent", "Component_CSNET_Script", "Component_VBNET_Script" };
+
+        /// <summary>
+        /// Same layout as ParamDescriptions; [5] is the warning shown when a second copy is added.
+        /// </summary>
+        static public List<string> m0osvPVWHI = new List<string>
+        {
+            "Outputs the library location, namespace and type name of the selected canvas objects",
+            "Keep refreshing while true",
+            "Library location of each selected object",
+            "Namespace of each selected object",
+            "Type name of each selected object",
+            "Only one ComponentInfo is allowed in a document; this copy is removed.",
+        };
 
         #endregion
     }
