@@ -1,5 +1,5 @@
 // Stand-in for Grasshopper: the viewport preview. When Rhino redraws its views (DisplayPipeline's
-// PostDrawObjects), each previewable, visible component of the open documents draws its wires and meshes
+// PostDrawObjects), each previewable, visible component of the canvas's document draws its wires and meshes
 // into the view's pipeline.
 using System.Drawing;
 using System.Linq;
@@ -40,8 +40,9 @@ namespace Grasshopper.Kernel
         private static void DrawDocuments(DisplayPipeline display, RhinoViewport viewport)
         {
             var args = new GH_PreviewArgs(display, viewport);
-            for (int i = 0; i < Instances.DocumentServer.DocumentCount; i++)
-                foreach (var obj in Instances.DocumentServer[i].Objects.OfType<IGH_PreviewObject>().ToList())
+            var doc = Instances.ActiveCanvas?.Document;
+            if (doc != null)
+                foreach (var obj in doc.Objects.OfType<IGH_PreviewObject>().ToList())
                 {
                     if (obj.Hidden || !obj.IsPreviewCapable) continue;
                     obj.DrawViewportMeshes(args);
