@@ -12,6 +12,14 @@ namespace BriviMex
 {
 	public partial class CreateLine: GH_Component, ILanlalorUpdataInterface
 	{
+		private static List<string> Yf5sxmG8JO;
+		private static List<string> bEosnc1aFI;
+		private List<string> RrHslYgdEq = DataInteractionClass.DisplayChinese(Yf5sxmG8JO, bEosnc1aFI);
+
+		public CreateLine() : base("CreateLine", "CreateLine", Yf5sxmG8JO[0], "Lanlalor", "Curve")
+		{
+			UpdateParam(RrHslYgdEq);
+		}
 
 		/// <summary>
 		/// Fills the description lists read when the parameters are registered and the menu is

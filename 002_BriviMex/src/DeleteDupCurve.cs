@@ -14,6 +14,12 @@ namespace BriviMex
     {
         private static List<string> AlternateTexts;
         private static List<string> ParamDescriptions;
+        private List<string> pJKsywYVW1 = DataInteractionClass.DisplayChinese(AlternateTexts, ParamDescriptions);
+
+        public DeleteDupCurve() : base("DeleteDupCurve", "DeleteDupCurve", AlternateTexts[0], "Lanlalor", "Curve")
+        {
+            UpdateParam(pJKsywYVW1);
+        }
 
         static DeleteDupCurve()
         {

@@ -21,6 +21,10 @@ namespace BriviMex
         static List<string> outputDescriptions = new List<string> { "Description", "Description", "Description", "Description" };
         static List<string> inputDescriptions = new List<string> { "Description", "Description", "Description", "Description" };
 
+        public FilletCorners() : base("FilletCorners", "FilletCorners", inputDescriptions[0], "Lanlalor", "Curve")
+        {
+        }
+
         /// <summary>
         /// Registers all the input parameters for this component.
         /// </summary>

@@ -14,6 +14,13 @@ namespace BriviMex
         /// </summary>
         internal static System.Collections.Generic.List<string> ParamDescriptions;
 
+        private System.Collections.Generic.List<string> Messages = DataInteractionClass.DisplayChinese(ParamNames, ParamDescriptions);
+
+        public IsClockwise() : base("IsClockwise", "IsClockwise", ParamNames[0], "Lanlalor", "Curve")
+        {
+            UpdateParam(Messages);
+        }
+
         private static string p_crv { get { return LookupString(78); } }
         private static string p_nick { get { return LookupString(92); } }
         private static string p_pln { get { return LookupString(134); } }

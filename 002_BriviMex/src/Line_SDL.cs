@@ -9,6 +9,13 @@ namespace BriviMex
 {
     public partial class Line_SDL : Grasshopper.Kernel.GH_Component, ILanlalorUpdataInterface
     {
+        private static List<string> OutputNames;
+        private static List<string> InputNames;
+
+        public Line_SDL() : base("Line_SDL", "Line_SDL", InputNames[0], "Lanlalor", "Curve")
+        {
+        }
+
         static Line_SDL()
         {
             OutputNames = new List<string>

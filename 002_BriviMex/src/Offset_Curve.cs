@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Lanlalor.ZodiacHand;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
@@ -14,6 +13,15 @@ namespace BriviMex
 {
     public partial class Offset_Curve:GH_Component,ILanlalorUpdataInterface
     {
+        private static List<string> mrr9viO7L;
+        private static List<string> V8S8tS0fx;
+        private List<string> vSFIZNy2e = DataInteractionClass.DisplayChinese(mrr9viO7L, V8S8tS0fx);
+
+        public Offset_Curve() : base("Offset_Curve", "Offset_Curve", mrr9viO7L[0], "Lanlalor", "Curve")
+        {
+            UpdateParam(vSFIZNy2e);
+        }
+
         /// <summary>
         /// The two static lists are indexed by position, from 1 to 6 for the input and output
         /// descriptions. Their order has to follow the parameter registration order.

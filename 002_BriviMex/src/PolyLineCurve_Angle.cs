@@ -20,6 +20,10 @@ namespace BriviMex
 { 
     public class PolyLineCurve_Angle : GH_Component, ILanlalorUpdataInterface
     {
+        public PolyLineCurve_Angle() : base("PolyLineCurve_Angle", "PolyLineCurve_Angle", "Angles between the segments of a polyline curve", "Lanlalor", "Curve")
+        {
+        }
+
         /// <summary>
         /// Registers all the input parameters for this component.
         /// </summary>

@@ -15,6 +15,15 @@ namespace BriviMex
 {
     public partial class Polygon : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<string> lJc3HugrSZ;
+        private static List<string> Ogr35rYxi3;
+        private List<string> rDD3w6kbCw = DataInteractionClass.DisplayChinese(lJc3HugrSZ, Ogr35rYxi3);
+
+        public Polygon() : base("Polygon", "Polygon", lJc3HugrSZ[0], "Lanlalor", "Curve")
+        {
+            UpdateParam(rDD3w6kbCw);
+        }
+
         /// <summary>
         /// The two lists are used by position elsewhere; index 1 to 6 of the second list name the
         /// inputs and outputs, so reordering them renames the parameters.

@@ -21,6 +21,10 @@ namespace BriviMex
         public static List<string> AltDescList;
         private static double tolerance;
 
+        public PolylineCurve_MinBoundingBox() : base("PolylineCurve_MinBoundingBox", "PolylineCurve_MinBoundingBox", DescList[0], "Lanlalor", "Curve")
+        {
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddCurveParameter("Curve", "cr", DescList[1], GH_ParamAccess.item);
@@ -94,10 +98,10 @@ namespace BriviMex
                 return results;
             }
 
-            // WorldXY is only a starting value; GetMinBoundingBox replaces it through the ref
+            // WorldXY is only a starting value; GetMinBoundingBox replaces it through the out
             // argument with the plane of the rectangle it returns.
             Plane tempMinPlane = Plane.WorldXY;
-            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(b, ref tempMinPlane);
+            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(b, out tempMinPlane);
 
             results.MinPlane = tempMinPlane;
             results.MinRectangle = tempMinRectangle;

@@ -12,6 +12,12 @@ namespace BriviMex
     {
         private static List<string> Instance_names;
         private static List<string> UserDescription;
+        private List<string> Gqm0tFnUlQ = DataInteractionClass.DisplayChinese(Instance_names, UserDescription);
+
+        public Populate_2C() : base("Populate_2C", "Populate_2C", Instance_names[0], "Lanlalor", "Point")
+        {
+            UpdateParam(Gqm0tFnUlQ);
+        }
 
         static Populate_2C()
         {

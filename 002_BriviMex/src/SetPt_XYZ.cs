@@ -13,7 +13,6 @@ using System.Drawing;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 
-using Lanlalor.Parameters;
 using BriviMex.Properties;
 using System.Runtime.CompilerServices;
 
@@ -26,6 +25,13 @@ namespace BriviMex
         // CONSTRUCTORS:
         //###############################################################################################################################################
         #region constructors
+        private static List<String> L3vu4opnO;
+        private static List<String> CxniT4aNJ;
+        private List<String> UyHbpY1Dm = DataInteractionClass.DisplayChinese(L3vu4opnO, CxniT4aNJ);
+        // Text typed in the menu box, applied when the item is clicked; the precision last applied.
+        private string e6wag0AYn;
+        private double mEXLF8IVv;
+
         //Static constructor to fill the name and description lists
         [MethodImpl(MethodImplOptions.NoInlining)]
         static SetPt_XYZ()
@@ -69,7 +75,7 @@ namespace BriviMex
             "Lanlalor",
             (L3vu4opnO[3]))
         {
-
+            UpdateParam(UyHbpY1Dm);
         }
         #endregion
 
@@ -137,9 +143,9 @@ namespace BriviMex
 
             ToolStripMenuItem formatItem = Menu_AppendItem(menu, GetResourceString(2754));
             Menu_AppendTextItem(formatItem.DropDown, GetValue(GetResourceString(2754), (string)null), null, FormatTextChanged, true);
-            // Index 1 is taken to be the item that Menu_AppendTextItem adds to the dropdown, so
-            // the click handler only applies the text after the user confirms it.
-            formatItem.DropDownItems[1].Click += FormatItemClicked;
+            // Index 0 is the text box that Menu_AppendTextItem adds to the dropdown, so the click
+            // handler only applies the text after the user confirms it.
+            formatItem.DropDownItems[0].Click += FormatItemClicked;
             formatItem.ToolTipText = UyHbpY1Dm[6];
         }
 
@@ -174,7 +180,7 @@ namespace BriviMex
             // The absolute value is stored and written back before ValuesChanged, which reads the
             // stored value to update the message.
             mEXLF8IVv = Math.Abs(Convert.ToDouble(e6wag0AYn));
-            SetValue(GetResourceString(2754), mEXLF8IVv);
+            SetValue(GetResourceString(2754), mEXLF8IVv.ToString());
             ValuesChanged();
             ExpireSolution(true);
         }

@@ -10,6 +10,13 @@ namespace BriviMex
 {
     public partial class SortPointList : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<string> ParamDescriptions;
+        private static List<string> ParamNames;
+
+        public SortPointList() : base("SortPointList", "SortPointList", ParamNames[0], "Lanlalor", "Point")
+        {
+        }
+
         /// <summary>
         /// Input and output descriptions come from ParamNames, which the static constructor fills,
         /// by index.
@@ -57,7 +64,7 @@ namespace BriviMex
                 // The original uncculled list is ordered here, so duplicates removed for the fit
                 // still appear in the output, and parameterList receives each sorted point's index
                 // in the input list.
-                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, ref parameterList);
+                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, out parameterList);
                 DA.SetDataList(1, parameterList);
                 DA.SetDataList(0, sortedList);
                 return;

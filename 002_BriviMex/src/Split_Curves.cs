@@ -22,6 +22,10 @@ namespace BriviMex
         public static List<string> AlternateParamNames;
         public static List<string> ParamDescriptions;
 
+        public Split_Curves() : base("Split_Curves", "Split_Curves", ParamDescriptions[0], "Lanlalor", "Curve")
+        {
+        }
+
         static Split_Curves()
         {
             AlternateParamNames = new List<string>();

@@ -11,6 +11,10 @@ namespace BriviMex
 {
     public class Vector3d_IsParallel : GH_Component, ILanlalorUpdataInterface
     {
+        public Vector3d_IsParallel() : base("Vector3d_IsParallel", "Vector3d_IsParallel", englishDescriptions[0], "Lanlalor", "Vector")
+        {
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddVectorParameter(LookupString(12410), LookupString(12428), japaneseDescriptions[1], GH_ParamAccess.item);
