@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
-using Bel = Lanlalor.Bell;
 using Lanlalor.Geometry;
 using BriviMex.Properties;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Data;
-using Lanlalor.Grasshopper.Toolkit;
 using System.Drawing;
 
 namespace BriviMex

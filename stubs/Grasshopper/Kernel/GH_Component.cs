@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using GH_IO.Serialization;
@@ -328,6 +329,9 @@ namespace Grasshopper.Kernel
             : base(name, nickname, description, category, subCategory) { UseTasks = true; }
 
         public List<Task<T>> TaskList { get; } = new List<Task<T>>();
+        private CancellationTokenSource m_cancel = new CancellationTokenSource();
+        /// <summary>Cancelled when the component's data is cleared (its solution expired).</summary>
+        public CancellationToken CancelToken => m_cancel.Token;
         public bool InPreSolve { get; set; }
         void IGH_TaskCapableComponent.ResetResults(bool clearTasks) { m_next = 0; if (clearTasks) TaskList.Clear(); }
 
@@ -339,6 +343,6 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public override void ClearData() { base.ClearData(); TaskList.Clear(); m_next = 0; }
+        public override void ClearData() { base.ClearData(); TaskList.Clear(); m_next = 0; m_cancel.Cancel(); m_cancel = new CancellationTokenSource(); }
     }
 }

@@ -194,7 +194,20 @@ namespace Grasshopper.Kernel.Parameters
     using Rhino.Geometry;
 
     public class Param_Number : GH_PersistentParam<GH_Number> { public Param_Number() : base(new GH_InstanceDescription("Number", "Num", "Contains a collection of floating point numbers", "Params", "Primitive")) { } public override Guid ComponentGuid => new Guid("3e8ca6be-fda8-4aaf-b5c0-3c54c8bb7312"); }
-    public class Param_Integer : GH_PersistentParam<GH_Integer> { public Param_Integer() : base(new GH_InstanceDescription("Integer", "Int", "Contains a collection of integer numbers", "Params", "Primitive")) { } public override Guid ComponentGuid => new Guid("2e3ab970-8545-46bb-836c-1c11e5610bce"); }
+    public class Param_Integer : GH_PersistentParam<GH_Integer>
+    {
+        public Param_Integer() : base(new GH_InstanceDescription("Integer", "Int", "Contains a collection of integer numbers", "Params", "Primitive")) { } public override Guid ComponentGuid => new Guid("2e3ab970-8545-46bb-836c-1c11e5610bce");
+        private readonly List<KeyValuePair<string, int>> m_named = new List<KeyValuePair<string, int>>();
+        /// <summary>A value offered by name in the parameter's menu; choosing it makes it the persistent data.</summary>
+        public void AddNamedValue(string name, int value) => m_named.Add(new KeyValuePair<string, int>(name, value));
+        public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+        {
+            base.AppendAdditionalMenuItems(menu);
+            foreach (var nv in m_named)
+                Menu_AppendItem(menu, nv.Key, (s, e) => { SetPersistentData(nv.Value); ExpireSolution(true); }, true,
+                    PersistentData.AllData(true).OfType<GH_Integer>().Any(g => g.Value == nv.Value));
+        }
+    }
     public class Param_Boolean : GH_PersistentParam<GH_Boolean> { public Param_Boolean() : base(new GH_InstanceDescription("Boolean", "Bool", "Contains a collection of boolean values", "Params", "Primitive")) { } public override Guid ComponentGuid => new Guid("cb95db89-6165-43b6-9c41-5702bc5bf137"); }
     public class Param_String : GH_PersistentParam<GH_String> { public Param_String() : base(new GH_InstanceDescription("Text", "Txt", "Contains a collection of text fragments", "Params", "Primitive")) { } public override Guid ComponentGuid => new Guid("3ede854e-c753-40eb-84cb-b48008f14fd4"); }
     public class Param_FilePath : GH_PersistentParam<GH_String> { public Param_FilePath() : base(new GH_InstanceDescription("File Path", "File", "Contains a collection of file paths", "Params", "Primitive")) { } public string FileFilter { get; set; } public override Guid ComponentGuid => new Guid("06953bda-1d37-4d58-9b38-4b3c74e54c8f"); }
