@@ -10,6 +10,13 @@ namespace BriviMex
 {
     public partial class SortPointList : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<string> ParamDescriptions;
+        private static List<string> ParamNames;
+
+        public SortPointList() : base("SortPointList", "SortPointList", ParamNames[0], "Lanlalor", "Point")
+        {
+        }
+
         /// <summary>
         /// Input and output descriptions come from ParamNames, which the static constructor fills,
         /// by index.
