@@ -9,6 +9,34 @@ namespace BriviMex
 {
   public partial class List_Statistics : GH_Component, ILanlalorUpdataInterface, IGH_VariableParameterComponent
   {
+    private static List<string> InputWarnings;
+    private static List<string> Output_Default_Text;
+    private static List<string> HelpTexts = new List<string>()
+    {"List_Statistics", "List statistics", "Data", "Range", "Indices", "Max", "Medium",
+     "\nZoom in on the outputs and press \"+\" to add Indices, Medium, Min and Max."};
+
+    // Statistics of the current solve by output name; filled in SolveInstance, cleared after it.
+    private Dictionary<string, List<int>> _statistics = new Dictionary<string, List<int>>();
+
+    // The optional outputs that CreateParameter hands out, one instance each per component.
+    private IGH_Param _mIndicesOut = NewOutput("Indices", Output_Default_Text[4], GH_ParamAccess.list);
+    private IGH_Param _mMediumOut = NewOutput("Medium", Output_Default_Text[6], GH_ParamAccess.item);
+    private IGH_Param _mMinOut = NewOutput("Min", "The minimum number from this list.", GH_ParamAccess.item);
+    private IGH_Param _mMaxOut = NewOutput("Max", Output_Default_Text[5], GH_ParamAccess.item);
+    private List<string> _mOutputNames = new List<string>() { "Indices", "Medium", "Min", "Max" };
+    private Dictionary<string, IGH_Param> _mOutputParams;
+
+    public List_Statistics() : base(Output_Default_Text[0], Output_Default_Text[0], Output_Default_Text[1], "Lanlalor", "List")
+    {
+      _mOutputParams = new Dictionary<string, IGH_Param>()
+      {{"Indices", _mIndicesOut}, {"Medium", _mMediumOut}, {"Min", _mMinOut}, {"Max", _mMaxOut}};
+    }
+
+    private static IGH_Param NewOutput(string name, string description, GH_ParamAccess access)
+    {
+      return new Grasshopper.Kernel.Parameters.Param_Integer() { Name = name, NickName = name, Description = description, Access = access };
+    }
+
     static List_Statistics()
     {
       InputWarnings = new List<string>()
@@ -183,5 +211,11 @@ namespace BriviMex
     public override GH_Exposure Exposure =>  GH_Exposure.primary;
 
     public override Guid ComponentGuid => new Guid("5b0c7e2a-3d41-4f86-9a17-c2e8d4f60b39");
+  }
+
+  /// <summary>Keys of List_Statistics' statistics that are also output names.</summary>
+  public static class Dictionary_Keys
+  {
+    public const string Indices = "Indices";
   }
 }
