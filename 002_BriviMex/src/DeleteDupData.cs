@@ -14,6 +14,12 @@ namespace BriviMex
    {
       private static List<string> ChineseTexts;
       private static List<string> EnglishTexts;
+      private List<string> LocalTexts = DataInteractionClass.DisplayChinese(EnglishTexts, ChineseTexts);
+
+      public DeleteDupData() : base("DeleteDupData", "DeleteDupData", EnglishTexts[0], "Lanlalor", "List")
+      {
+         UpdateParam(LocalTexts);
+      }
 
       /// <summary>
       /// Both text lists share one index layout: 0 component description, 1 input, 2 and 3 the two

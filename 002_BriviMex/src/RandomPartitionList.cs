@@ -7,7 +7,6 @@ using Grasshopper.Kernel;
 using GH_IO.Serialization;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Lanlalor.grasshopper;
 
 namespace BriviMex
 {
@@ -20,6 +19,10 @@ namespace BriviMex
         private static List<string> descriptions;
 
         private static List<string> revisedDescriptions;
+
+        public RandomPartitionList() : base("RandomPartitionList", "RandomPartitionList", descriptions[0], "Lanlalor", "List")
+        {
+        }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

@@ -3,10 +3,7 @@ using Rhino.Geometry;
 using Grasshopper.Kernel;
 using GH_IO.Serialization;
 
-using Lanlalor.LanlalorResource;
-using Lanlalor.LanlalorCommand;
 using Lanlalor.Tools;
-using Lanlalor.Forms;
 
 using System;
 using System.Collections.Generic;
@@ -44,6 +41,13 @@ namespace BriviMex
             "",
             ""
         };
+
+        private List<string> ActiveTexts = DataInteractionClass.DisplayChinese(PrimaryTexts, SecondaryTexts);
+
+        public Random_Int() : base("Random_Int", "Random_Int", "ドメインから重複しないランダム数値を生成", "Lanlalor", "List")
+        {
+            UpdateParam(ActiveTexts);
+        }
 
         #region コンポーネント解説
 

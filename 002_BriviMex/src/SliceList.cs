@@ -9,6 +9,10 @@ namespace BriviMex
 {
     public partial class SliceList : GH_Component, ILanlalorUpdataInterface
     {
+        public SliceList() : base(ComponentInfo2[0], ComponentInfo2[0], ComponentInfo2[1], "Lanlalor", "List")
+        {
+        }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter("data", "d", ParamNames[1], GH_ParamAccess.list);
@@ -78,9 +82,9 @@ namespace BriviMex
             get
             {
                 var tt = this.Description;
-                // The help text is the current description plus entry 6 of ComponentInfo and a
+                // The help text is the current description plus entry 6 of ComponentInfo2 and a
                 // blank line.
-                return tt + ComponentInfo[6] + "\n\n";
+                return tt + ComponentInfo2[6] + "\n\n";
             }
         }
 
