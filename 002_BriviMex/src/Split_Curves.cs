@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
-using Bel = Lanlalor.Bell;
 using Lanlalor.Geometry;
 using BriviMex.Properties;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Data;
-using Lanlalor.Grasshopper.Toolkit;
 using System.Drawing;
 
 namespace BriviMex
@@ -21,6 +19,10 @@ namespace BriviMex
     {
         public static List<string> AlternateParamNames;
         public static List<string> ParamDescriptions;
+
+        public Split_Curves() : base("Split_Curves", "Split_Curves", ParamDescriptions[0], "Lanlalor", "Curve")
+        {
+        }
 
         static Split_Curves()
         {
