@@ -212,24 +212,16 @@ namespace Grasshopper.Kernel
                 ((IGH_ParamData)Outputs[index]).EnsurePath(path);
         }
 
-        public bool SetDataTree(int index, IGH_Structure tree)
-        {
-            if (index < 0 || index >= Outputs.Count || tree == null) return false;
-            foreach (var path in tree.Paths)
-            {
-                EnsureBranch(index, path);
-                foreach (var item in tree.get_Branch(path)) Append(index, path, item);
-            }
-            return true;
-        }
+        public bool SetDataTree(int index, IGH_Structure tree) => tree != null && SetBranches(index, tree.Paths, tree.get_Branch);
+        public bool SetDataTree(int index, IGH_DataTree tree) => tree != null && SetBranches(index, tree.Paths, tree.get_Branch);
 
-        public bool SetDataTree(int index, IGH_DataTree tree)
+        private bool SetBranches(int index, IList<GH_Path> paths, Func<GH_Path, IList> branch)
         {
-            if (index < 0 || index >= Outputs.Count || tree == null) return false;
-            foreach (var path in tree.Paths)
+            if (index < 0 || index >= Outputs.Count) return false;
+            foreach (var path in paths)
             {
                 EnsureBranch(index, path);
-                foreach (var item in tree.get_Branch(path)) Append(index, path, item);
+                foreach (var item in branch(path)) Append(index, path, item);
             }
             return true;
         }
