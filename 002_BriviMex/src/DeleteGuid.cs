@@ -30,6 +30,18 @@ namespace BriviMex
             }
         }
 
+        private static List<string> componentTexts;
+        private static List<string> inputTexts;
+
+        private List<string> paramTexts = DataInteractionClass.DisplayChinese(componentTexts, inputTexts);
+        private List<Guid> guids = new List<Guid>();
+        private List<RhinoObject> deletedObjects = new List<RhinoObject>();
+
+        public DeleteGuid() : base("DeleteGuid", "DeleteGuid", componentTexts[0], "Lanlalor", "Document")
+        {
+            UpdateParam(paramTexts);
+        }
+
         static DeleteGuid()
         {
             componentTexts = new List<string> { "GH: Delete", "Instance guid to be deleted", "_lanlalor: delete guid", "22,Component,Grasshopper,bb,demo",

@@ -97,6 +97,16 @@ namespace BriviMex
             Params.Output[0].Description = pa[2];
         }
 
+        private static List<string> B72sr5NHKD;
+        private static List<string> o8QspGi1CZ;
+
+        private List<string> BTasU20OTp = DataInteractionClass.DisplayChinese(B72sr5NHKD, o8QspGi1CZ);
+
+        public Geometry_Location() : base("Geometry_Location", "Geometry_Location", B72sr5NHKD[0], "Lanlalor", "Document")
+        {
+            UpdateParam(BTasU20OTp);
+        }
+
         static Geometry_Location()
         {
             List<string> c = new List<string>();

@@ -85,6 +85,15 @@ namespace BriviMex
 
         private static List<string> inputTexts;
 
+        private List<string> PE26OlDlEW = DataInteractionClass.DisplayChinese(HideGuid.componentInfo, HideGuid.inputTexts);
+
+        private List<Guid> bNO6J44sro = new List<Guid>();
+
+        public HideGuid() : base("HideGuid", "HideGuid", HideGuid.componentInfo[0], "Lanlalor", "Document")
+        {
+            UpdateParam(PE26OlDlEW);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         static HideGuid()
         {

@@ -1,5 +1,6 @@
 using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI;
+using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 
 
@@ -15,6 +16,10 @@ namespace BriviMex
     // 新しいコンポーネントスタイルを作った場合　ComponentAttributes: だけ書き換えればOK => スタイル設定onlyのコンポーネント
     public class LanlalorComponentAttributes : GH_ComponentAttributes
     {
+        public LanlalorComponentAttributes(IGH_Component owner) : base(owner)
+        {
+        }
+
         /// <summary>
         /// A double-click on an ObjectTypeFilters owner toggles its active state. Any other owner
         /// falls through to the default Grasshopper double-click handling.

@@ -203,6 +203,21 @@ namespace BriviMex
         public static List<string> inputNames;
 
         /// <summary>
+        /// 当前使用的组件文本（注册输入时读取）
+        /// </summary>
+        private List<string> paramTexts = componentTexts;
+
+        /// <summary>
+        /// 最近一次计算传入的Guid
+        /// </summary>
+        private List<Guid> lockedGuids = new List<Guid>();
+
+        public LockGuid() : base("LockGuid", "LockGuid", componentTexts[0], "Lanlalor", "Document")
+        {
+            UpdateParam(paramTexts);
+        }
+
+        /// <summary>
         /// 组件图标
         /// </summary>
         protected override System.Drawing.Bitmap Icon

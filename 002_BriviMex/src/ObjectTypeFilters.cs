@@ -15,6 +15,57 @@ namespace BriviMex
   public partial class ObjectTypeFilters : GH_Component, ILanlalorUpdataInterface
   {
     /// <summary>
+    /// Parameter names: 0 component, 1 input, 2 output (also the dialog title).
+    /// </summary>
+    private static List<string> sectorNames = new List<string> { "Object Type Filters", "Clear", "Object Types" };
+
+    /// <summary>
+    /// Nicknames and short texts: 0 component, 1 input, 2 output, 3 unused, 4 menu item, 5 and 6 the
+    /// messages for names and codes, 7 the dialog message.
+    /// </summary>
+    private static List<string> nullName = new List<string> { "TypeFilter", "C", "T", "", "Output Codes", "Names", "Codes", "Check the object types to output." };
+
+    /// <summary>
+    /// Help texts: 0 component, 1 input, 2 output, 3 menu tooltip, 4 appended to the help.
+    /// </summary>
+    private static List<string> helpTexts = new List<string>
+    {
+      "Outputs the object types checked in its dialog, as numeric codes or as names.",
+      "Set to True to clear the checked types.",
+      "The checked object types.",
+      "Checked: numeric type codes; unchecked: type names.",
+      "\nDouble-click the component to check the object types."
+    };
+
+    private static List<string> paramNames;
+
+    private static List<string> paramDescriptions;
+
+    /// <summary>
+    /// The object types offered in the dialog; objectTypeNames holds their names, used as value keys.
+    /// </summary>
+    private List<ObjectType> objectTypes = new List<ObjectType>
+    {
+      ObjectType.Point, ObjectType.PointSet, ObjectType.Curve, ObjectType.Surface, ObjectType.Brep, ObjectType.Extrusion,
+      ObjectType.Mesh, ObjectType.SubD, ObjectType.Light, ObjectType.Annotation, ObjectType.InstanceReference,
+      ObjectType.TextDot, ObjectType.Grip, ObjectType.Detail, ObjectType.Hatch, ObjectType.ClipPlane
+    };
+
+    private List<string> objectTypeNames;
+
+    private List<bool> checkedStates;
+
+    private bool[] checkedArray;
+
+    private IEnumerable<object> outputValues;
+
+    public ObjectTypeFilters() : base(sectorNames[0], nullName[0], helpTexts[0], "Lanlalor", "Document")
+    {
+      objectTypeNames = objectTypes.Select(t => t.ToString()).ToList();
+      checkedStates = objectTypes.Select(t => false).ToList();
+    }
+
+    /// <summary>
     /// Registers all the input parameters for this component.
     /// </summary>
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)

@@ -34,10 +34,11 @@ namespace BriviMex
 
         private List<Guid> guids = new List<Guid>();
 
-        public List<string> GetParam { get; set; }
+        public List<string> GetParam { get; set; } = DataInteractionClass.DisplayChinese(ComponentTexts, ParamTexts);
 
-        public SelectGuid()
+        public SelectGuid() : base("SelectGuid", "SelectGuid", ComponentTexts[0], "Lanlalor", "Document")
         {
+            UpdateParam(GetParam);
         }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)

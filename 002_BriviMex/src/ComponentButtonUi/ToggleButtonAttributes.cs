@@ -11,6 +11,19 @@ namespace ComponentButtonUi
 {
     internal partial class ToggleButtonAttributes : GH_ComponentAttributes
     {
+        private RectangleF outputButtonBounds;
+        private RectangleF cachedOutputBounds;
+        private RectangleF inputButtonBounds;
+        private RectangleF defaultBounds;
+        private bool toggleHeld;
+        private bool buttonPressed;
+        private bool isArmed;
+        private bool isHovered;
+
+        public ToggleButtonAttributes(GH_Component owner) : base(owner)
+        {
+        }
+
         /// <summary>
         /// Reserves two 26x16 buttons below the component body: the hide button at 8 units from the
         /// left edge and the show button at 37.5, leaving a 3.5-unit gap between them.

@@ -23,6 +23,10 @@ namespace ComponentUi
         private bool hover_1;
         private bool hover_2;
 
+        public CustomComponentAttributes(GH_Component owner) : base(owner)
+        {
+        }
+
         protected override void Layout()
         {
             // Starting from an empty rectangle means the unions below extend only the freshly

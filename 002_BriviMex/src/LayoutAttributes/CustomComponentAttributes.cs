@@ -9,6 +9,17 @@ using System.Windows.Forms;
 
 namespace LayoutAttributes {
     internal partial class CustomComponentAttributes : GH_ComponentAttributes {
+        private RectangleF leftButtonBounds;
+        private RectangleF leftButtonSnapshot;
+        private RectangleF rightButtonBounds;
+        private RectangleF rightButtonSnapshot;
+        private bool leftPressed;
+        private bool rightPressed;
+        private bool leftHovered;
+        private bool isHovered;
+
+        public CustomComponentAttributes(GH_Component owner) : base(owner) {
+        }
 
         /// <summary>
         /// Bounds is cleared first so base.Layout rebuilds the body from scratch instead of growing

@@ -59,7 +59,7 @@ namespace Grasshopper.Kernel
     {
         internal GH_Document m_document;
         private readonly SortedDictionary<string, object> m_values = new SortedDictionary<string, object>();
-        private IGH_Attributes m_attributes;
+        protected IGH_Attributes m_attributes;
 
         protected GH_DocumentObject() { }
         protected GH_DocumentObject(string name, string nickname, string description, string category, string subcategory)
