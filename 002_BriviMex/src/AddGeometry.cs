@@ -52,6 +52,12 @@ namespace BriviMex
                 "Group the pasted objects.",
                 "Only the first iteration is solved."
             };
+            pMessage = DataInteractionClass.DisplayChinese(pDescription, pDescriptionSub);
+        }
+
+        public AddGeometry() : base("AddGeometry", "AddGeometry", pDescription[0], "Lanlalor", "Document")
+        {
+            UpdateParam(pMessage);
         }
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -172,7 +178,7 @@ namespace BriviMex
 
                         var tNewZero = new Grasshopper.Kernel.Types.Transforms.Orientation(gPlane, np);
                         var tScale = new Grasshopper.Kernel.Types.Transforms.Scale(np, randScale[i]);
-                        var tRot = new Grasshopper.Kernel.Types.Transforms.Rotation(np.Origin, np.ZAxis, randRot[i]);
+                        var tRot = new Grasshopper.Kernel.Types.Transforms.Rotation(np.Origin, np.ZAxis, Rhino.RhinoMath.ToRadians(randRot[i]));
 
                         // The order is orient, then scale, then rotate. Scaling and rotation both
                         // use np, whose origin is already the insertion point, so the copy stays

@@ -144,7 +144,7 @@ namespace BriviMex
                         var angle = branchAngles[j];
                         var orientation = new Grasshopper.Kernel.Types.Transforms.Orientation(centerPlane, targetPlane);
                         var scaling = new Grasshopper.Kernel.Types.Transforms.Scale(targetPlane, scale);
-                        var rotation = new Grasshopper.Kernel.Types.Transforms.Rotation(targetPlane.Origin, targetPlane.ZAxis, angle);
+                        var rotation = new Grasshopper.Kernel.Types.Transforms.Rotation(targetPlane.Origin, targetPlane.ZAxis, RhinoMath.ToRadians(angle));
                         // Composition order matters: orient from the object's base plane onto the
                         // target, then scale and rotate about the target plane's origin and
                         // normal.
@@ -383,6 +383,12 @@ namespace BriviMex
             LookupString(15838),
              }
             );
+            ActiveTexts = DataInteractionClass.DisplayChinese(DescriptionTexts, InputNames);
+        }
+
+        public AddGeometrys() : base("AddGeometrys", "AddGeometrys", DescriptionTexts[0], "Lanlalor", "Document")
+        {
+            UpdateParam(ActiveTexts);
         }
         #region 属性Attribute
         public static List<string> DescriptionTexts { get; set; }

@@ -18,6 +18,25 @@ namespace BriviMex
 {
     public partial class GetGuid : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<String> _defaultParams;
+        private static List<String> _alternateParams;
+
+        private List<String> _getParam = DataInteractionClass.DisplayChinese(_defaultParams, _alternateParams);
+        private Boolean _orderSelected;
+        // 按物体类型名称保存的选择（类型名称 -> Guid）
+        private Dictionary<String, GH_Structure<GH_Guid>> _guidsAndObjs = new Dictionary<String, GH_Structure<GH_Guid>>();
+        // 按选择顺序记录的物体（Guid -> 选择时间与物体）
+        private Dictionary<Guid, MyData> _objToSelect = new Dictionary<Guid, MyData>();
+        private List<List<Guid>> _getOutGuid = new List<List<Guid>>();
+        private List<List<GeometryBase>> _getOutGeom = new List<List<GeometryBase>>();
+        private List<List<ObjectAttributes>> _getOutGeoAttri = new List<List<ObjectAttributes>>();
+        private List<List<String>> _getTypeGuid = new List<List<String>>();
+
+        public GetGuid() : base("GetGuid", "GetGuid", _defaultParams[0], "Lanlalor", "Document")
+        {
+            this.UpdateParam(this._getParam);
+        }
+
         static GetGuid()
         {
             _alternateParams = new List<string>

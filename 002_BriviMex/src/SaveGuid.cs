@@ -18,6 +18,27 @@ namespace BriviMex
     /// </summary>
     public partial class SaveGuid : GH_Component,ILanlalorUpdataInterface
     {
+        private static List<string> DefaultParam;
+        private static List<string> DefaultParamAlt;
+
+        private List<string> UpdataParam = DataInteractionClass.DisplayChinese(DefaultParam, DefaultParamAlt);
+        // 直前の計算で入力されたGuid
+        private List<GH_Guid> InGuides = new List<GH_Guid>();
+        // 名前ごとに登録したGuidのセット
+        private Dictionary<string, GH_Structure<GH_Guid>> GuidStore = new Dictionary<string, GH_Structure<GH_Guid>>();
+        // 出力用に選択されたセット
+        private Dictionary<string, GH_Structure<GH_Guid>> SavedGuids = new Dictionary<string, GH_Structure<GH_Guid>>();
+        // 制御点の番号と入力リスト内の位置
+        private Dictionary<string, GH_Structure<GH_Integer>> GripIndexStore = new Dictionary<string, GH_Structure<GH_Integer>>();
+        private Dictionary<string, GH_Structure<GH_Integer>> GripPositionStore = new Dictionary<string, GH_Structure<GH_Integer>>();
+        // 登録中のセット名
+        private string EntryName = string.Empty;
+
+        public SaveGuid() : base("SaveGuid", "SaveGuid", DefaultParam[0], "Lanlalor", "Document")
+        {
+            UpdateParam(UpdataParam);
+        }
+
         static SaveGuid()
         {
             DefaultParamAlt = new List<string>

@@ -14,15 +14,30 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 
 using Lanlalor.Data;
-using Lanlalor.IO;
-
-using Lanlalor.Grasshopper.UI;
 
 namespace BriviMex
 
 {
 	public partial class Transform_RhinoObject : GH_Component, ILanlalorUpdataInterface
 	{
+		private static List<string> ParamDescriptions;
+
+		private static List<string> ParamNames;
+
+		private List<string> GFPssfLJ0c = DataInteractionClass.DisplayChinese(ParamDescriptions, ParamNames);
+
+		// 上次计算输出的物体ID,开关关闭时再次输出
+		private GH_Structure<GH_Guid> eAqs3mtTlD = new GH_Structure<GH_Guid>();
+
+		private Rhino.DocObjects.Tables.ObjectTable O0hs61xEKD;
+
+		private RhinoDoc Vp2swGmPiu;
+
+		public Transform_RhinoObject() : base("Transform_RhinoObject", "Transform_RhinoObject", ParamDescriptions[0], "Lanlalor", "Document")
+		{
+			UpdateParam(GFPssfLJ0c);
+		}
+
 		static Transform_RhinoObject()
 		{
 			ParamDescriptions = new List<string>
@@ -65,6 +80,9 @@ namespace BriviMex
 
 		protected override void SolveInstance(IGH_DataAccess DA)
 		{
+			Vp2swGmPiu = RhinoDoc.ActiveDoc;
+			O0hs61xEKD = Vp2swGmPiu.Objects;
+
 			bool flag_Dup_Obj = false;
 
 			if (!DA.GetData(0, ref flag_Dup_Obj))

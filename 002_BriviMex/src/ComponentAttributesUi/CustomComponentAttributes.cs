@@ -15,6 +15,19 @@ namespace ComponentAttributesUi
     internal partial class CustomComponentAttributes :
         Grasshopper.Kernel.Attributes.GH_ComponentAttributes
     {
+        private RectangleF bottomBand;
+        private RectangleF savedBottomBand;
+        private RectangleF topBand;
+        private RectangleF savedTopBand;
+        private bool mousePressed;
+        private bool dragging;
+        private bool hovered;
+        private bool clickArmed;
+
+        public CustomComponentAttributes(GH_Component owner) : base(owner)
+        {
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void Layout()
         {
