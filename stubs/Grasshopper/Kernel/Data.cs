@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using GH_IO.Serialization;
 using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Data
@@ -162,6 +163,45 @@ namespace Grasshopper.Kernel.Data
 
         public IEnumerator<T> GetEnumerator() => FlattenData().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>Each branch as a chunk with its path and one chunk per item (the stand-in's own format).</summary>
+        public bool Write(GH_IWriter writer)
+        {
+            writer.SetInt32("PathCount", PathCount);
+            for (int i = 0; i < PathCount; i++)
+            {
+                var branch = writer.CreateChunk("Path", i);
+                branch.SetString("Path", m_data.Keys[i].ToString());
+                branch.SetInt32("Count", m_data.Values[i].Count);
+                for (int j = 0; j < m_data.Values[i].Count; j++)
+                {
+                    var item = branch.CreateChunk("Item", j);
+                    if (m_data.Values[i][j] is GH_ISerializable s) s.Write(item);
+                    else item.SetBoolean("Null", true);
+                }
+            }
+            return true;
+        }
+
+        public bool Read(GH_IReader reader)
+        {
+            Clear();
+            for (int i = 0; i < reader.GetInt32("PathCount"); i++)
+            {
+                var branch = reader.FindChunk("Path", i);
+                GH_Path.TryParse(branch.GetString("Path"), out var path);
+                var list = EnsurePath(path);
+                for (int j = 0; j < branch.GetInt32("Count"); j++)
+                {
+                    var item = branch.FindChunk("Item", j);
+                    if (item.ItemExists("Null")) { list.Add(default(T)); continue; }
+                    var goo = Activator.CreateInstance<T>();
+                    ((GH_ISerializable)goo).Read(item);
+                    list.Add(goo);
+                }
+            }
+            return true;
+        }
 
         public override string ToString() => $"Tree ({PathCount} branches, {DataCount} items)";
     }

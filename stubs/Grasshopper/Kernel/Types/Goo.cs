@@ -32,7 +32,7 @@ namespace Grasshopper.Kernel.Types
         BoundingBox GetBoundingBox(Transform xform);
     }
 
-    public abstract class GH_Goo<T> : IGH_Goo
+    public abstract class GH_Goo<T> : IGH_Goo, GH_ISerializable
     {
         public T m_value;
 
@@ -223,6 +223,8 @@ namespace Grasshopper.Kernel.Types
         public GH_Integer(int value) : base(value) { }
         public override bool IsValid => true;
         public override IGH_Goo Duplicate() => new GH_Integer(m_value);
+        public override bool Write(GH_IWriter writer) { writer.SetInt32("Integer", m_value); return true; }
+        public override bool Read(GH_IReader reader) { m_value = reader.GetInt32("Integer"); return true; }
         public override bool CastFrom(object source) => GH_Convert.ToInt32(source, out m_value, GH_Conversion.Both);
         public override bool CastTo<Q>(out Q target)
         {
@@ -265,6 +267,8 @@ namespace Grasshopper.Kernel.Types
         public GH_Guid(Guid value) : base(value) { }
         public override bool IsValid => true;
         public override IGH_Goo Duplicate() => new GH_Guid(m_value);
+        public override bool Write(GH_IWriter writer) { writer.SetGuid("Guid", m_value); return true; }
+        public override bool Read(GH_IReader reader) { m_value = reader.GetGuid("Guid"); return true; }
         public override string ToString() => m_value.ToString();
         public override bool CastFrom(object source)
         {
