@@ -131,7 +131,7 @@ namespace Rhino
 
                 foreach (var layer in file.AllLayers.OrderBy(l => l.Index)) doc.Model.AllLayers.Add(layer);
                 if (doc.Layers.Count == 0) doc.Layers.Add(new Layer { Name = "Default" });
-                foreach (var group in file.AllGroups.OrderBy(g => g.Index)) doc.Groups.AddRead(group.Name, group.Id);
+                foreach (var group in file.AllGroups.OrderBy(g => g.Index)) doc.Groups.AddRead(group.Name);
 
                 var objects = new Dictionary<Guid, File3dmObject>();
                 foreach (var o in file.Objects) if (o.Geometry != null) objects[o.Id] = o;
@@ -174,7 +174,6 @@ namespace Rhino
                 {
                     int gi = file.AllGroups.AddGroup();
                     file.AllGroups.FindIndex(gi).Name = group.Name;
-                    file.AllGroups.FindIndex(gi).Id = group.Id;
                 }
                 // Definitions go in so that a nested one is written before those that use it; each
                 // keeps its id, so nested references and block instances still point to it.

@@ -89,11 +89,12 @@ namespace Rhino.DocObjects.Tables
             return index;
         }
 
-        internal void AddRead(string name, Guid id)
+        /// <summary>A group read from a file. It gets a new id: a Group of a File3dm that is given another id
+        /// can no longer be found by Rhino3dm (DocumentCollectedException).</summary>
+        internal void AddRead(string name)
         {
             int index = _doc.Model.AllGroups.AddGroup();
             if (!string.IsNullOrEmpty(name)) _doc.Model.AllGroups.FindIndex(index).Name = name;
-            _doc.Model.AllGroups.FindIndex(index).Id = id;
         }
 
         /// <summary>Puts the object in the group (its attributes record the group index).</summary>
