@@ -91,9 +91,9 @@ namespace Example
                 rhino.Views.ActiveView = rhino.Views.Find(view, false) ?? throw new ArgumentException("no view named " + view);
             foreach (var id in select) rhino.Objects.Select(id, true);
             foreach (var side in addParams) AddParameter(component, side);
+            var before = DocumentState.Take(rhino);
             foreach (var text in menus) ClickMenu(component, text);
 
-            var before = DocumentState.Take(rhino);
             doc.NewSolution(false);
             rhino.Views.Redraw();
             if (doc.RunScheduledSolution()) rhino.Views.Redraw();

@@ -35,7 +35,11 @@ namespace BriviMex
         /// </summary>
         private static double Jingdu;
 
-        private List<string> menuTexts;
+        private List<string> menuTexts = ParamDescriptions;
+
+        public BoxExtrusion() : base(ComponentTexts[0], ComponentTexts[1], ParamDescriptions[0], ComponentTexts[2], ComponentTexts[3])
+        {
+        }
 
         #region 根据类的要求定制的进程面前的东西
 

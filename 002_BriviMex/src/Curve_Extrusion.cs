@@ -38,6 +38,12 @@ namespace BriviMex
             "Bake as extrusion objects",
             "Extrude symmetrically on both sides",
         };
+        List<string> currentTexts = DataInteractionClass.DisplayChinese(texts, alternateTexts);
+
+        public Curve_Extrusion() : base("Curve_Extrusion", "Curve_Extrusion", texts[0], "Lanlalor", "Surface")
+        {
+            UpdateParam(currentTexts);
+        }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

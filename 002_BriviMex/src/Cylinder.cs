@@ -19,6 +19,16 @@ namespace BriviMex
 {
     public partial class Cylinder : GH_Component, ILanlalorUpdataInterface
     {
+        private static List<Extrusion> ExtrusionCache;
+        private static List<string> OutputDescriptions;
+        private static List<string> InputDescriptions;
+        private List<string> MenuTooltips = DataInteractionClass.DisplayChinese(InputDescriptions, OutputDescriptions);
+
+        public Cylinder() : base("Cylinder", "Cylinder", InputDescriptions[0], "Lanlalor", "Surface")
+        {
+            UpdateParam(MenuTooltips);
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddPlaneParameter(LookupText(134), LookupText(148), InputDescriptions[1], GH_ParamAccess.item, Plane.WorldXY);

@@ -1,6 +1,5 @@
 using Grasshopper;
 using Grasshopper.Kernel;
-using Rhino.NodeInCode;
 using Point = Rhino.Geometry.Point;
 using Rhino;
 using Rhino.Collections;
@@ -13,6 +12,8 @@ namespace BriviMex
         // 生成曲线目标
         private sealed partial class ExtendJob
         {
+            public Curve curve;
+            public BrepFace surface;
             public ExtendJob() { }
             /// <summary>
             /// Runs on a pool thread through the same routine as the synchronous path, so both

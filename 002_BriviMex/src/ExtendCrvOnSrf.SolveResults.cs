@@ -1,6 +1,5 @@
 using Grasshopper;
 using Grasshopper.Kernel;
-using Rhino.NodeInCode;
 using Point = Rhino.Geometry.Point;
 using Rhino;
 using Rhino.Collections;

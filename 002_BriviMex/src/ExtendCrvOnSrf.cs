@@ -5,8 +5,6 @@ using System.Drawing;
 using BriviMex;
 using Grasshopper;
 using Grasshopper.Kernel;
-using Grasshopper.GUI.Gradient;
-using Rhino.NodeInCode;
 using Component = Grasshopper.Kernel.GH_Component;
 using Param = Grasshopper.Kernel.GH_Param<Grasshopper.Kernel.Types.IGH_Goo>;
 using Rhino.Geometry.Collections;
@@ -16,6 +14,13 @@ namespace BriviMex
 {
     public partial class ExtendCrvOnSrf : GH_TaskCapableComponent<ExtendCrvOnSrf.SolveResults>, ILanlalorUpdataInterface
     {
+        private static List<string> ParamNames;
+        private static List<string> DefaultParamDescriptions;
+
+        public ExtendCrvOnSrf() : base("ExtendCrvOnSrf", "ExtendCrvOnSrf", DefaultParamDescriptions[0], "Lanlalor", "Surface")
+        {
+        }
+
         #region Interface
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {

@@ -42,6 +42,13 @@ namespace BriviMex
             ""
         };
 
+        private List<string> menuToolTips = DataInteractionClass.DisplayChinese(paramNames, descriptionNames);
+
+        public Tube() : base("Tube", "Tube", paramNames[0], "Lanlalor", "Surface")
+        {
+            UpdateParam(menuToolTips);
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddPlaneParameter("Base", "P", paramNames[1], GH_ParamAccess.item, Plane.WorldXY);
@@ -86,7 +93,7 @@ namespace BriviMex
             var c = new Circle(p, r);
             // Cylinder height is the possibly doubled length, so with Finalize on and the default
             // Length of 4 the tube runs 8 units, from -4 to +4 along the plane normal.
-            var cylind = new Cylinder(c, length);
+            var cylind = new Rhino.Geometry.Cylinder(c, length);
              if (!cylind.IsValid) return ;
             // The second radius comes from the Height input. CreatePipeExtrusion builds the wall
             // between that radius and the cylinder's radius, and the two true arguments cap both

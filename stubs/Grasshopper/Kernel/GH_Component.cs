@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using GH_IO.Serialization;
@@ -210,6 +211,8 @@ namespace Grasshopper.Kernel
             Menu_AppendItem(menu, "Enabled", (s, e) => { Locked = !Locked; ExpireSolution(true); }, true, !Locked);
             Menu_AppendItem(menu, "Bake", (s, e) =>
             {
+                // What the user bakes is the solved result on the canvas: solve first if this has not run yet.
+                if (Phase == GH_SolutionPhase.Blank) OnPingDocument()?.NewSolution(false);
                 var ids = new List<Guid>();
                 BakeGeometry(RhinoDoc.ActiveDoc, new ObjectAttributes(), ids);
                 RhinoDoc.ActiveDoc.Views.Redraw();
@@ -328,6 +331,9 @@ namespace Grasshopper.Kernel
             : base(name, nickname, description, category, subCategory) { UseTasks = true; }
 
         public List<Task<T>> TaskList { get; } = new List<Task<T>>();
+        private CancellationTokenSource m_cancel = new CancellationTokenSource();
+        /// <summary>Cancelled when the component's data is cleared (its solution expired).</summary>
+        public CancellationToken CancelToken => m_cancel.Token;
         public bool InPreSolve { get; set; }
         void IGH_TaskCapableComponent.ResetResults(bool clearTasks) { m_next = 0; if (clearTasks) TaskList.Clear(); }
 
@@ -339,6 +345,6 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public override void ClearData() { base.ClearData(); TaskList.Clear(); m_next = 0; }
+        public override void ClearData() { base.ClearData(); TaskList.Clear(); m_next = 0; m_cancel.Cancel(); m_cancel = new CancellationTokenSource(); }
     }
 }

@@ -451,7 +451,8 @@ namespace Grasshopper.Kernel.Types
             if (u is Surface s) { m_value = s.ToBrep(); return true; }
             if (u is Extrusion e) { m_value = e.ToBrep(); return m_value.Faces.Count == 1 || true; }
             if (u is Brep b && b.Faces.Count == 1) { m_value = b; return true; }
-            return false;
+            // A referenced object (its Guid, or the Guid as text) is looked up and cast by the rules above.
+            return !(u is GeometryBase) && base.CastFrom(source);
         }
         public override bool CastTo<Q>(out Q target)
         {
