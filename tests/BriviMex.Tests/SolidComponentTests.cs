@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using Grasshopper.Kernel;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Xunit;
+
+namespace BriviMex.Tests
+{
+    /// <summary>The surface and solid components (issue 6), solved as the host solves them.</summary>
+    public class SolidComponentTests
+    {
+        static string Text(int id) => StringTable.Default.p3FUn4AA20(id);
+        static string Add(GeometryBase g) => RhinoDoc.ActiveDoc.Objects.Add(g).ToString();
+        static Brep Solid(GH_Component c) => Host.OutValues<Brep>(c, 0).Single();
+        static void Click(GH_Component c, string text) => Example.Program.ClickMenu(c, text);
+        static void Z(double min, double max, Brep b) { var bb = b.GetBoundingBox(true); Assert.Equal(min, bb.Min.Z, 6); Assert.Equal(max, bb.Max.Z, 6); }
+        static string Circle() => Add(new ArcCurve(new Circle(Plane.WorldXY, 1)));
+
+        [Fact]
+        public void BoxExtrusionPassesABoxAndDropsASphere()
+        {
+            Host.NewDocuments();
+            var box = Host.Solve("BoxExtrusion", Add(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 3, 4))));
+            var b = Host.OutValues<Box>(box, 0).Single();
+            Assert.Equal(24, b.Volume, 6);
+            var sphere = Host.Solve("BoxExtrusion", Add(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1))));
+            Assert.Empty(Host.Out(sphere, 0));
+        }
+
+        [Fact]
+        public void CurveExtrusionExtrudesAPlanarCurveAndCaps()
+        {
+            Host.NewDocuments();
+            var c = Host.Solve("Curve_Extrusion", Circle(), "3", "true");
+            var b = Solid(c);
+            Assert.True(b.IsSolid);
+            Z(0, 3, b);
+            Assert.Equal(3 * Math.PI, b.GetVolume(), 6);
+        }
+
+        [Fact]
+        public void CurveExtrusionDoubleSidedRunsBothWays()
+        {
+            Host.NewDocuments();
+            var c = Host.Solve("Curve_Extrusion", Circle(), "3", "true");
+            Click(c, "Double-sided extrusion");
+            Z(-3, 3, Solid(c));
+        }
+
+        [Fact]
+        public void CylinderFromDefaults()
+        {
+            Host.NewDocuments();
+            var b = Solid(Host.Solve("Cylinder"));
+            Assert.True(b.IsSolid);
+            Z(0, 2, b);
+            Assert.Equal(2 * Math.PI, b.GetVolume(), 6);
+        }
+
+        [Fact]
+        public void CylinderCentredRunsBothWays()
+        {
+            Host.NewDocuments();
+            var c = Host.Solve("Cylinder");
+            Click(c, Text(8888));
+            Z(-2, 2, Solid(c));
+        }
+
+        [Fact]
+        public void TubeFromDefaultsIsTheWallBetweenBothRadii()
+        {
+            Host.NewDocuments();
+            var b = Solid(Host.Solve("Tube"));
+            Assert.True(b.IsSolid);
+            Assert.Equal(12 * Math.PI, b.GetVolume(), 6);
+        }
+
+        [Fact]
+        public void TubeFinalizeCentresIt()
+        {
+            Host.NewDocuments();
+            var c = Host.Solve("Tube");
+            Click(c, "Finalize");
+            Z(-4, 4, Solid(c));
+        }
+
+        /// <summary>Bake (the standard menu item) adds the solids as extrusions; with the component's own
+        /// option switched off it falls back to the default bake of the output.</summary>
+        [Theory]
+        [InlineData("BoxExtrusion", "8942", true)]
+        [InlineData("BoxExtrusion", "8942", false)]
+        [InlineData("Curve_Extrusion", "Bake as extrusion", true)]
+        [InlineData("Curve_Extrusion", "Bake as extrusion", false)]
+        [InlineData("Cylinder", "8942", true)]
+        [InlineData("Cylinder", "8942", false)]
+        [InlineData("Tube", "Draw Polygon as Curve", true)]
+        [InlineData("Tube", "Draw Polygon as Curve", false)]
+        public void BakeAddsExtrusionsOrTheOutput(string component, string option, bool asExtrusion)
+        {
+            var doc = Host.NewDocuments();
+            var inputs = component == "BoxExtrusion" ? new[] { Add(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 3, 4))) }
+                : component == "Curve_Extrusion" ? new[] { Circle(), "3", "true" } : new string[0];
+            int before = doc.Objects.Count();
+            var c = Host.Solve(component, inputs);
+            if (!asExtrusion) Click(c, int.TryParse(option, out int id) ? Text(id) : option);
+            Click(c, "Bake");
+            var added = doc.Objects.Skip(before).ToList();
+            Assert.Single(added);
+            Assert.Equal(asExtrusion ? ObjectType.Extrusion : ObjectType.Brep, added[0].ObjectType);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ExtendCrvOnSrfExtendsToTheSurfaceEdge(bool tasks)
+        {
+            Host.NewDocuments();
+            var srf = Add(new PlaneSurface(Plane.WorldXY, new Interval(-5, 5), new Interval(-5, 5)));
+            var c = Host.Solve("ExtendCrvOnSrf", Add(new LineCurve(new Point3d(-1, 0, 0), new Point3d(1, 0, 0))), srf);
+            if (!tasks) Click(c, "Parallel Computing");
+            Assert.Equal(tasks, c.UseTasks);
+            var crv = Host.OutValues<Curve>(c, 0).Single();
+            Assert.Equal(new Point3d(-5, 0, 0), crv.PointAtStart);
+            Assert.Equal(new Point3d(5, 0, 0), crv.PointAtEnd);
+        }
+
+        [Fact]
+        public void RulePaths()
+        {
+            Host.NewDocuments();
+            // A curve on a cylinder is extended along the surface to both of its edges.
+            var cyl = Add(new Rhino.Geometry.Cylinder(new Circle(Plane.WorldXY, 1), 2).ToNurbsSurface());
+            var up = Host.OutValues<Curve>(Host.Solve("ExtendCrvOnSrf", Add(new LineCurve(new Point3d(1, 0, 0.5), new Point3d(1, 0, 1.5))), cyl), 0).Single();
+            Assert.Equal(0, up.PointAtStart.DistanceTo(new Point3d(1, 0, 0)), 6);
+            Assert.Equal(0, up.PointAtEnd.DistanceTo(new Point3d(1, 0, 2)), 6);
+            // A curve that is not planar has no normal to extrude along: no output.
+            var bent = Add(new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(1, 1, 1) }));
+            Assert.Empty(Host.Out(Host.Solve("Curve_Extrusion", bent, "3", "true"), 0));
+            // A zero radius makes an invalid cylinder: no output, and nothing to bake.
+            var none = Host.Solve("Cylinder", "-", "0");
+            Assert.Empty(Host.Out(none, 0));
+            int count = RhinoDoc.ActiveDoc.Objects.Count();
+            Click(none, "Bake");
+            Assert.Equal(count, RhinoDoc.ActiveDoc.Objects.Count());
+        }
+    }
+}
