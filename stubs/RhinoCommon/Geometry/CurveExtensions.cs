@@ -319,7 +319,6 @@ namespace Rhino.Geometry
                         var dir2 = onSrf - from;
                         if (!dir2.Unitize()) break;
                         added.Add(onSrf);
-                        // A closed direction's domain ends meet at the seam: no edge there.
                         bool edge = (!surface.IsClosed(0) && !surface.Domain(0).IncludesParameter(u, true)) || (!surface.IsClosed(1) && !surface.Domain(1).IncludesParameter(v, true));
                         if (edge) break;
                         dir = dir2; from = onSrf;
