@@ -39,6 +39,13 @@ namespace BriviMex
             "Delete duplicate geometry"
         };
 
+        internal static List<string> LocalizedTexts = DataInteractionClass.DisplayChinese(Texts, AlternateTexts);
+
+        public DeleteDupGeometry() : base(Texts[5], "DeleteDupGeometry", Texts[0], "Lanlalor", "Surface")
+        {
+            UpdateParam(LocalizedTexts);
+        }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGeometryParameter(0.ToString(), "o", Texts[1], GH_ParamAccess.list);

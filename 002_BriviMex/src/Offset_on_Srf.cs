@@ -58,6 +58,10 @@ namespace BriviMex
             "面上オフセット曲線",
         };
 
+        public Offset_on_Srf() : base("Offset_on_Srf", "Offset_on_Srf", ParamNames[0], "Lanlalor", "Surface")
+        {
+        }
+
         #region LanlalorUpdateInterface
         /// <summary>
         /// The list must hold at least five entries: the component description, three input

@@ -16,6 +16,12 @@ namespace BriviMex
     
     public partial class SurfaceType : GH_TaskCapableComponent<SurfaceType.SolveResults>, ILanlalorUpdataInterface
     {
+        static List<string> initDescription = new List<string>();
+        static List<string> nickNames = new List<string>();
+
+        public SurfaceType() : base("SurfaceType", nickNames[0], initDescription[0], "Lanlalor", "Surface")
+        {
+        }
 
         // Override the RegisterInputParams method to modify the component's input parameters.
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)

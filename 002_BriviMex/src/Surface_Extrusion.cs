@@ -76,6 +76,7 @@ namespace BriviMex
             nameText.Add("Trueにすると押統制を厚さとして認識する。Falseならスポークを均等に作る。");
             nameText.Add("押し出したソリッドを出力");
             paramNames = nameText;
+            toolTipTexts = DataInteractionClass.DisplayChinese(paramNames, defaultDescriptions);
         }
 
         /// <summary>
@@ -106,6 +107,7 @@ namespace BriviMex
                 Lanlalor.LanguageControl.ComponentDescriptions[15], //Description
                 "Lanlalor", "Mapping2") //Panel
         {
+            UpdateParam(toolTipTexts);
         }
         /// <summary>
         /// インプットを追加するメソッド

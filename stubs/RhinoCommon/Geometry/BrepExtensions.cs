@@ -69,9 +69,10 @@ namespace Rhino.Geometry
                     area += loop.LoopType == BrepLoopType.Outer ? a : -a;
                 }
                 face.ClosestPoint(plane.Origin, out double u0, out double v0);
+                // A face's NormalAt already points the face's way (reversed faces included).
                 var n = face.NormalAt(u0, v0);
                 n.Unitize();
-                volume = s * area * (new Vector3d(plane.Origin) * n) / 3.0;
+                volume = area * (new Vector3d(plane.Origin) * n) / 3.0;
                 return (area, volume);
             }
             Interval du = face.Domain(0), dv = face.Domain(1);
