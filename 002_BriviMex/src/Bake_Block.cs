@@ -13,7 +13,6 @@ using Rhino.DocObjects.Tables;
 
 using Lanlalor.Data;
 using Lanlalor.Geometry;
-using Lanlalor.Systems;
 using System.Windows;
 
 namespace BriviMex
@@ -47,6 +46,13 @@ namespace BriviMex
             ResolveText(19774),
             ResolveText(19936)
         };
+
+        public static List<string> HelpTexts = DataInteractionClass.DisplayChinese(OutputNames, InputNames);
+
+        public Bake_Block() : base("Bake_Block", "Bake_Block", HelpTexts[0], "Lanlalor", "Block")
+        {
+            UpdateParam(HelpTexts);
+        }
 
         private List<List<string>> results = new List<List<string>>();
         private List<List<Guid>> blockIds = new List<List<Guid>>();
