@@ -37,7 +37,7 @@ namespace BriviMex
 
         private List<string> menuTexts = ParamDescriptions;
 
-        public BoxExtrusion() : base(ComponentTexts[0], ComponentTexts[1], ParamDescriptions[0], ComponentTexts[2], ComponentTexts[3])
+        public BoxExtrusion() : base(ComponentTexts[0], ComponentTexts[1], ParamDescriptions[0], "Lanlalor", ComponentTexts[3])
         {
         }
 
