@@ -194,7 +194,7 @@ namespace Rhino.Geometry
         {
             // Catmull-Rom through the points, written as cubic Bezier spans joined into one NURBS curve; each
             // handle is scaled by its span's share of the neighbouring chords, so unevenly spaced points on a
-            // line stay on the line (with even spacing this is the plain 1/6 of Catmull-Rom).
+            // line stay on the line (with even spacing, between inner points, this is the plain 1/6 of Catmull-Rom).
             var nc = new NurbsCurve(3, 3 * (pts.Count - 1) + 1);
             for (int i = 0; i + 1 < pts.Count; i++)
             {
