@@ -212,6 +212,8 @@ namespace Grasshopper.Kernel
             Menu_AppendItem(menu, "Enabled", (s, e) => { Locked = !Locked; ExpireSolution(true); }, true, !Locked);
             Menu_AppendItem(menu, "Bake", (s, e) =>
             {
+                // What the user bakes is the solved result on the canvas: solve first if this has not run yet.
+                if (Phase == GH_SolutionPhase.Blank) OnPingDocument()?.NewSolution(false);
                 var ids = new List<Guid>();
                 BakeGeometry(RhinoDoc.ActiveDoc, new ObjectAttributes(), ids);
                 RhinoDoc.ActiveDoc.Views.Redraw();

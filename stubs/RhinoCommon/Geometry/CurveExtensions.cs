@@ -192,14 +192,17 @@ namespace Rhino.Geometry
 
         static Curve CreateInterpolated(List<Point3d> pts)
         {
-            // Catmull-Rom through the points, written as cubic Bezier spans joined into one NURBS curve.
+            // Catmull-Rom through the points, written as cubic Bezier spans joined into one NURBS curve; each
+            // handle is scaled by its span's share of the neighbouring chords, so unevenly spaced points on a
+            // line stay on the line (with even spacing, between inner points, this is the plain 1/6 of Catmull-Rom).
             var nc = new NurbsCurve(3, 3 * (pts.Count - 1) + 1);
             for (int i = 0; i + 1 < pts.Count; i++)
             {
                 Point3d p0 = pts[Math.Max(0, i - 1)], p1 = pts[i], p2 = pts[i + 1], p3 = pts[Math.Min(pts.Count - 1, i + 2)];
+                double c = p1.DistanceTo(p2), a = p0.DistanceTo(p1) + c, b = c + p2.DistanceTo(p3);
                 nc.Points.SetPoint(3 * i, p1);
-                nc.Points.SetPoint(3 * i + 1, p1 + (p2 - p0) / 6.0);
-                nc.Points.SetPoint(3 * i + 2, p2 - (p3 - p1) / 6.0);
+                nc.Points.SetPoint(3 * i + 1, a > 0 ? p1 + (p2 - p0) * (c / a / 3.0) : p1);
+                nc.Points.SetPoint(3 * i + 2, b > 0 ? p2 - (p3 - p1) * (c / b / 3.0) : p2);
             }
             nc.Points.SetPoint(3 * (pts.Count - 1), pts[pts.Count - 1]);
             int kc = nc.Knots.Count;
