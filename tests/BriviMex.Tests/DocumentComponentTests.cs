@@ -14,8 +14,11 @@ using Xunit;
 namespace BriviMex.Tests
 {
     /// <summary>Issue 7: components that act on the Rhino document, through their canvas buttons and dialogs.</summary>
-    public class DocumentComponentTests
+    public class DocumentComponentTests : IDisposable
     {
+        /// <summary>The answering timer stops with its test, so it answers no later test's windows.</summary>
+        public void Dispose() => driver?.Stop();
+
         static RhinoDoc doc;
         static Guid A, B;
 
