@@ -34,7 +34,7 @@ namespace Example
         {
             folder = folder ?? AppDomain.CurrentDomain.BaseDirectory;
             var gha = Directory.GetFiles(folder, "*.gha").FirstOrDefault() ?? throw new FileNotFoundException("no .gha in " + folder);
-            var info = Instances.ComponentServer.FindAssembly(Guid.Empty) ?? Instances.ComponentServer.Libraries.FirstOrDefault(l => l.Location == Path.GetFullPath(gha))
+            var info = Instances.ComponentServer.Libraries.FirstOrDefault(l => l.Location == Path.GetFullPath(gha))
                 ?? Instances.ComponentServer.LoadGHA(gha);
             if (Instances.DocumentEditor == null)
             {

@@ -176,8 +176,6 @@ namespace Grasshopper.Kernel
             return goo;
         }
 
-        private GH_Path Target(int index) => ParameterTargetPath(index);
-
         private void Append(int index, GH_Path path, object data)
         {
             var vol = Outputs[index].VolatileData;
@@ -188,7 +186,7 @@ namespace Grasshopper.Kernel
         public bool SetData(int index, object data)
         {
             if (index < 0 || index >= Outputs.Count) return false;
-            Append(index, Target(index), data);
+            Append(index, ParameterTargetPath(index), data);
             return true;
         }
 
@@ -197,7 +195,7 @@ namespace Grasshopper.Kernel
         public bool SetDataList(int index, IEnumerable data)
         {
             if (index < 0 || index >= Outputs.Count) return false;
-            var path = Target(index);
+            var path = ParameterTargetPath(index);
             EnsureBranch(index, path);
             if (data != null)
                 foreach (var item in data) Append(index, path, item);
