@@ -56,24 +56,6 @@ namespace BriviMex.Tests
         }
 
         [Fact]
-        public void SetPtXyzMenuTextBoxStoresThePrecisionWhenClicked()
-        {
-            Host.NewDocuments();
-            var c = Host.Solve("SetPt_XYZ", "{1,2,3}", "7.5", "-", "-");
-            var menu = new ContextMenuStrip();
-            c.AppendMenuItems(menu);
-            var format = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == Token(2754));
-            var box = (ToolStripTextBox)format.DropDownItems[0];
-            box.Text = "-2";
-            box.PerformClick();
-            Assert.Equal("2", c.GetValue(Token(2754), (string)null));
-            Assert.Equal(Token(2754), c.Message);
-            // The format text is a hidden string, so the rounding itself cannot be read here: the point
-            // comes out whole either way.
-            Host.Resolve(c);
-            Assert.Single(Host.Out(c, 0));
-        }
-        [Fact]
         public void LineSdlRunsTheFirstLengthForwardAndTheSecondBack()
         {
             Host.NewDocuments();

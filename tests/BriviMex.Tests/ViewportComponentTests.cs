@@ -166,5 +166,15 @@ namespace BriviMex.Tests
             Assert.Equal(new Point3d(5, 0, 0), Arrows().Single().From);
         }
         #endregion
+
+        [Fact]
+        public void HiddenOutputsAreNotPreviewed()
+        {
+            var open = rhino.Objects.AddCurve(new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0) }));
+            var c = SolveInView("Top", "PolyLineCurve_Angle", open.ToString(), "2");
+            Assert.NotEmpty(Host.Out(c, 2));
+            Assert.False(c.ClippingBox.IsValid);
+            Assert.Empty(rhino.Views.ActiveView.DisplayPipeline.DrawCalls);
+        }
     }
 }

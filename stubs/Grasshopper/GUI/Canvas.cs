@@ -1,6 +1,8 @@
 // Stand-in for Grasshopper: the canvas and the capsules drawn on it. GH_Canvas is a WinForms control: it
 // draws the document's objects through their attributes with System.Drawing and routes the mouse to them
-// (an object that answers Capture gets the following events until it answers Release).
+// (an object that answers Capture gets the following events until it answers Release). It repaints after a
+// mouse event that an object answered and after each solution; a right-click opens the context menu of the
+// object under the pointer, or on the empty canvas the shortcut menu that plug-ins add items to.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -157,7 +159,18 @@ namespace Grasshopper.GUI.Canvas
 
         public GH_Viewport Viewport { get; } = new GH_Viewport();
         private GH_Document m_document;
-        public GH_Document Document { get => m_document; set { m_document = value; Invalidate(); } }
+        public GH_Document Document
+        {
+            get => m_document;
+            set
+            {
+                if (m_document != null) m_document.SolutionEnd -= OnSolutionEnd;
+                m_document = value;
+                if (m_document != null) m_document.SolutionEnd += OnSolutionEnd;
+                Invalidate();
+            }
+        }
+        private void OnSolutionEnd(object sender, EventArgs e) => Invalidate();
         public Graphics Graphics { get; private set; }
 
         /// <summary>Draws the document on a graphics surface, channel by channel.</summary>
@@ -181,31 +194,66 @@ namespace Grasshopper.GUI.Canvas
 
         private GH_CanvasMouseEvent Event(MouseEventArgs e) => new GH_CanvasMouseEvent(e, Viewport);
 
-        private void Route(MouseEventArgs e, Func<IGH_Attributes, GH_CanvasMouseEvent, GH_ObjectResponse> call, bool select)
+        /// <summary>Gives the event to the captured object, else to the objects under the pointer; returns
+        /// whether one answered it.</summary>
+        private bool Route(MouseEventArgs e, Func<IGH_Attributes, GH_CanvasMouseEvent, GH_ObjectResponse> call, bool select)
         {
             var ev = Event(e);
             if (m_captured != null)
             {
                 var r = call(m_captured, ev);
                 if (r == GH_ObjectResponse.Release) m_captured = null;
-                return;
+                return Answered(r);
             }
             foreach (var a in HitObjects(ev.CanvasLocation).ToList())
             {
                 var r = call(a, ev);
-                if (r == GH_ObjectResponse.Capture) { m_captured = a; return; }
-                if (r == GH_ObjectResponse.Handled || r == GH_ObjectResponse.Release) return;
+                if (r == GH_ObjectResponse.Capture) m_captured = a;
+                if (r != GH_ObjectResponse.Ignore) return Answered(r);
                 if (select)
                 {
                     foreach (var o in Document.Objects) o.Attributes.Selected = false;
                     a.Selected = true;
                     Invalidate();
-                    return;
+                    return false;
                 }
             }
+            return false;
         }
 
-        protected override void OnMouseDown(MouseEventArgs e) { base.OnMouseDown(e); Route(e, (a, ev) => a.RespondToMouseDown(this, ev), true); }
+        private bool Answered(GH_ObjectResponse r)
+        {
+            if (r == GH_ObjectResponse.Ignore) return false;
+            Invalidate();
+            return true;
+        }
+
+        /// <summary>The menu a right-click opens: the context menu of the object under the pointer, else the
+        /// canvas's shortcut menu. It becomes the control's ContextMenuStrip, which WinForms shows.</summary>
+        private void SetContextMenu(PointF canvasPoint)
+        {
+            var menu = new ContextMenuStrip();
+            var hit = HitObjects(canvasPoint).FirstOrDefault();
+            if (hit != null) hit.DocObject.AppendMenuItems(menu);
+            else
+            {
+                // An item stands in one menu at a time: the plug-ins' items are lent to this menu and go
+                // back to their own menus when it closes.
+                var items = GH_DocumentEditor.CollectShortcutMenuItems();
+                var homes = items.Select(i => (item: i, owner: i.Owner, index: i.Owner?.Items.IndexOf(i) ?? -1)).ToList();
+                foreach (var h in homes) h.owner?.Items.Remove(h.item);
+                menu.Items.AddRange(items.ToArray());
+                menu.Closed += (s, e) => { foreach (var h in homes.Where(h => h.owner != null)) h.owner.Items.Insert(h.index, h.item); };
+            }
+            ContextMenuStrip = menu;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (!Route(e, (a, ev) => a.RespondToMouseDown(this, ev), true) && e.Button == MouseButtons.Right)
+                SetContextMenu(Viewport.UnprojectPoint(e.Location));
+        }
         protected override void OnMouseUp(MouseEventArgs e) { base.OnMouseUp(e); Route(e, (a, ev) => a.RespondToMouseUp(this, ev), false); }
         protected override void OnMouseMove(MouseEventArgs e) { base.OnMouseMove(e); Route(e, (a, ev) => a.RespondToMouseMove(this, ev), false); }
         protected override void OnMouseDoubleClick(MouseEventArgs e) { base.OnMouseDoubleClick(e); Route(e, (a, ev) => a.RespondToMouseDoubleClick(this, ev), false); }
@@ -217,6 +265,15 @@ namespace Grasshopper.GUI.Canvas
             var args = new MouseEventArgs(button, 1, (int)Math.Round(p.X), (int)Math.Round(p.Y), 0);
             OnMouseDown(args);
             OnMouseUp(args);
+            // The window system shows the ContextMenuStrip on a real right-click.
+            if (button == MouseButtons.Right) ContextMenuStrip?.Show(this, args.Location);
+        }
+
+        /// <summary>What a person's pointer does when it moves to a canvas point with no button down.</summary>
+        public void MoveTo(PointF canvasPoint)
+        {
+            var p = Viewport.ProjectPoint(canvasPoint);
+            OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, (int)Math.Round(p.X), (int)Math.Round(p.Y), 0));
         }
 
         public void DoubleClickAt(PointF canvasPoint)

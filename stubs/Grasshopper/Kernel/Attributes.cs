@@ -69,13 +69,15 @@ namespace Grasshopper.Kernel.Attributes
         public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
 
         public RectangleF ContentBox { get; private set; }
+        private RectangleF m_capsuleBox;
 
-        /// <summary>Body 80 wide in the middle, input and output rows 20 high on either side.</summary>
+        /// <summary>Body 80 wide in the middle, input and output rows 20 high on either side. A message adds a
+        /// strip at the bottom of the body, which grows upwards, so what lies below the body stays put.</summary>
         protected override void Layout()
         {
             int rows = Math.Max(1, Math.Max(Owner.Params.Input.Count, Owner.Params.Output.Count));
             float height = rows * 20f + (string.IsNullOrEmpty(Owner.Message) ? 0 : 18);
-            var body = new RectangleF(Pivot.X - 40, Pivot.Y - height / 2, 80, height);
+            var body = new RectangleF(Pivot.X - 40, Pivot.Y + rows * 10f - height, 80, height);
             ContentBox = body;
             var bounds = RectangleF.FromLTRB(body.Left - 50, body.Top, body.Right + 50, body.Bottom);
             for (int i = 0; i < Owner.Params.Input.Count; i++)
@@ -90,7 +92,7 @@ namespace Grasshopper.Kernel.Attributes
                 a.Bounds = new RectangleF(body.Right, body.Top + i * 20, 50, 20);
                 a.Pivot = new PointF(body.Right + 25, body.Top + i * 20 + 10);
             }
-            Bounds = bounds;
+            Bounds = m_capsuleBox = bounds;
         }
 
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
@@ -99,7 +101,8 @@ namespace Grasshopper.Kernel.Attributes
             var palette = Owner.RuntimeMessageLevel == GH_RuntimeMessageLevel.Error ? GH_Palette.Error
                 : Owner.RuntimeMessageLevel == GH_RuntimeMessageLevel.Warning ? GH_Palette.Warning : GH_Palette.Normal;
             var style = GH_CapsuleRenderEngine.GetImpliedStyle(palette, Selected, Owner.Locked, false);
-            using (var capsule = GH_Capsule.CreateTextCapsule(Bounds, ContentBox, palette, Owner.NickName, GH_FontServer.Standard, 3, 0))
+            // The capsule fills the box this layout made, not Bounds that derived attributes grow.
+            using (var capsule = GH_Capsule.CreateTextCapsule(m_capsuleBox, ContentBox, palette, Owner.NickName, GH_FontServer.Standard, 3, 0))
             {
                 capsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, style);
                 capsule.RenderEngine.RenderText(graphics, style.Text);

@@ -180,14 +180,14 @@ namespace Grasshopper.Kernel
             get
             {
                 var box = BoundingBox.Empty;
-                foreach (var p in Params.Output)
+                foreach (var p in Params.Output.Where(p => !p.Hidden))
                     foreach (var g in p.VolatileData.AllData(true).OfType<IGH_GeometricGoo>()) box.Union(g.Boundingbox);
                 return box;
             }
         }
         public virtual void DrawViewportWires(IGH_PreviewArgs args)
         {
-            foreach (var p in Params.Output)
+            foreach (var p in Params.Output.Where(p => !p.Hidden))
                 foreach (var g in p.VolatileData.AllData(true).OfType<IGH_GeometricGoo>())
                     GH_PreviewUtil.DrawWires(args.Display, g, args.WireColour);
         }

@@ -1,5 +1,6 @@
 // Stand-in for Grasshopper: the document that holds components, parameters and groups, runs solutions
-// (each expired object is computed after its sources) and calls scheduled callbacks after their delay.
+// (each expired object is computed after its sources) and calls scheduled callbacks after their delay: on a
+// timer while a message loop runs (the editor), or when the host calls RunScheduledSolution.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -15,6 +16,7 @@ namespace Grasshopper.Kernel
         private readonly List<IGH_DocumentObject> m_objects = new List<IGH_DocumentObject>();
         private readonly List<GH_ScheduleDelegate> m_scheduled = new List<GH_ScheduleDelegate>();
         private DateTime m_scheduleTime;
+        private System.Windows.Forms.Timer m_timer;
 
         public GH_Document() { DocumentID = Guid.NewGuid(); }
 
@@ -100,6 +102,16 @@ namespace Grasshopper.Kernel
             if (m_scheduled.Count == 0 || when < m_scheduleTime) m_scheduleTime = when;
             if (callback != null) m_scheduled.Add(callback);
             else m_scheduled.Add(d => { });
+            StartTimer();
+        }
+
+        /// <summary>Grasshopper's timer: it ticks once the delay has passed, and waits while a solution runs.</summary>
+        private void StartTimer()
+        {
+            m_timer?.Dispose();
+            var timer = m_timer = new System.Windows.Forms.Timer { Interval = Math.Max(1, (int)Math.Ceiling((m_scheduleTime - DateTime.Now).TotalMilliseconds)) };
+            timer.Tick += (s, e) => { if (!IsSolving) RunScheduledSolution(); };
+            timer.Start();
         }
 
         public bool HasScheduledSolution => m_scheduled.Count > 0;
@@ -108,6 +120,8 @@ namespace Grasshopper.Kernel
         /// calls the callbacks, then solves again.</summary>
         public bool RunScheduledSolution()
         {
+            m_timer?.Dispose();
+            m_timer = null;
             if (m_scheduled.Count == 0) return false;
             var wait = m_scheduleTime - DateTime.Now;
             if (wait > TimeSpan.Zero) System.Threading.Thread.Sleep(wait);

@@ -31,14 +31,17 @@ namespace Rhino.Geometry
                 if (!family.IsStyleAvailable(style)) style = FontStyle.Regular;
                 var format = StringFormat.GenericTypographic;
 
-                double capHeight;
+                // A capital H stands on the baseline: its box gives the cap height and where the layout
+                // puts the baseline, which the font's cell ascent does not tell for every font.
+                double capHeight, baseline;
                 using (var h = new GraphicsPath())
                 {
                     h.AddString("H", family, (int)style, em, PointF.Empty, format);
-                    capHeight = h.GetBounds().Height;
+                    var box = h.GetBounds();
+                    capHeight = box.Height;
+                    baseline = capHeight > 0 ? box.Bottom : family.GetCellAscent(style) * em / family.GetEmHeight(style);
                 }
                 double scale = text.TextHeight * text.DimensionScale / (capHeight > 0 ? capHeight : em);
-                double baseline = family.GetCellAscent(style) * em / family.GetEmHeight(style);
                 double spacing = family.GetLineSpacing(style) * em / family.GetEmHeight(style) * scale;
                 double height = text.TextHeight * text.DimensionScale;
 
