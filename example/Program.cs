@@ -100,8 +100,11 @@ namespace Example
 
             if (showEditor)
             {
-                Application.Run(Instances.DocumentEditor);
-                return 0;
+                // Modal, so closing the window hides it and the editor stays; then go on with what was done
+                // in it: the preview, a solution it scheduled, the printing below.
+                Instances.DocumentEditor.ShowDialog();
+                rhino.Views.Redraw();
+                if (doc.RunScheduledSolution()) rhino.Views.Redraw();
             }
 
             PrintOutputs(component, output);
@@ -119,8 +122,9 @@ namespace Example
         }
 
         /// <summary>
-        /// Connects a panel (a text parameter) to each input that is given a value. Values past the
-        /// inputs there are go to the inputs a menu item adds later (a file mode's path input).
+        /// Connects a panel (a text parameter), or a parameter of the value's type, to each input that is
+        /// given a value. Values past the inputs there are go to the inputs a menu item adds later (a file
+        /// mode's path input).
         /// </summary>
         public static void SetInputs(GH_Component component, IList<string> values)
         {
@@ -135,11 +139,26 @@ namespace Example
             for (int i = from; i < values.Count && i < component.Params.Input.Count; i++)
             {
                 if (values[i] == "-" || component.Params.Input[i].SourceCount > 0) continue;
-                var panel = new Param_String { NickName = "Panel" };
-                panel.SetPersistentData(values[i].Split(';').Cast<object>().ToArray());
-                doc?.AddObject(panel, false);
-                component.Params.Input[i].AddSource(panel);
+                var source = Source(values[i]);
+                doc?.AddObject(source, false);
+                component.Params.Input[i].AddSource(source);
             }
+        }
+
+        /// <summary>
+        /// A panel holding the value's items as text, or for "Type:items" a parameter of that Grasshopper
+        /// type (Param_Number for "Number:") holding them converted, as a person connects a Number or Point
+        /// parameter; a Transform item {x,y,z} is a translation by that vector, as a Move component's.
+        /// </summary>
+        static IGH_Param Source(string value)
+        {
+            var typed = value.Split(new[] { ':' }, 2);
+            var type = typed.Length == 2 ? typeof(Param_String).Assembly.GetTypes().FirstOrDefault(t => t.Name == "Param_" + typed[0]) : null;
+            var param = type == null ? new Param_String { NickName = "Panel" } : (IGH_Param)Activator.CreateInstance(type);
+            var items = (type == null ? value : typed[1]).Split(';')
+                .Select(s => type == typeof(Param_Transform) && GH_Format.TryPoint(s, out var v) ? (object)Transform.Translation(new Vector3d(v)) : s);
+            param.GetType().GetMethod("SetPersistentData").Invoke(param, new object[] { items.ToArray() });
+            return param;
         }
 
         /// <summary>What the canvas "+" does on a variable-parameter component.</summary>
@@ -189,6 +208,8 @@ namespace Example
         static void PrintOutputs(GH_Component c, TextWriter w)
         {
             foreach (var m in c.Messages) w.WriteLine($"[{m.Level}] {m.Text}");
+            foreach (var p in c.Params.Input.OfType<GH_ActiveObject>())
+                foreach (var m in p.Messages) w.WriteLine($"[{m.Level}] {p.Name}: {m.Text}");
             if (!string.IsNullOrEmpty(c.Message)) w.WriteLine("Message: " + c.Message);
             foreach (var p in c.Params.Output)
             {
