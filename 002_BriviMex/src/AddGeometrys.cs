@@ -388,6 +388,7 @@ namespace BriviMex
 
         public AddGeometrys() : base("AddGeometrys", "AddGeometrys", DescriptionTexts[0], "Lanlalor", "Document")
         {
+            ActiveTexts = DataInteractionClass.DisplayChinese(DescriptionTexts, InputNames);
             UpdateParam(ActiveTexts);
         }
         #region 属性Attribute

@@ -51,6 +51,7 @@ namespace BriviMex
 
         public Bake_Block() : base("Bake_Block", "Bake_Block", HelpTexts[0], "Lanlalor", "Block")
         {
+            HelpTexts = DataInteractionClass.DisplayChinese(OutputNames, InputNames);
             UpdateParam(HelpTexts);
         }
 

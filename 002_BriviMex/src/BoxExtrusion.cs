@@ -74,18 +74,18 @@ namespace BriviMex
             BoundingBox boundingBox = geometry.GetBoundingBox(plane);
             Box box = new Box(plane, boundingBox);
 
+            // Checked before the volume test, so an invalid box never reaches the volume, the
+            // output or the extrusion list.
+            if (!box.IsValid)
+            {
+                return;
+            }
+
             var volume_old = geometry.GetVolume();
             var volume_new = box.ToBrep().GetVolume();
             // Written as a negated <= so a NaN volume difference is rejected. The tolerance is a
             // length but is compared against a volume difference.
             if (!(Math.Abs(volume_old - volume_new) <= Jingdu))
-            {
-                return;
-            }
-
-            // Checked only after the volume test, so an invalid box never reaches the output or
-            // the extrusion list.
-            if (!box.IsValid)
             {
                 return;
             }

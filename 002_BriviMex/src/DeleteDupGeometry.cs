@@ -43,6 +43,7 @@ namespace BriviMex
 
         public DeleteDupGeometry() : base(Texts[5], "DeleteDupGeometry", Texts[0], "Lanlalor", "Surface")
         {
+            LocalizedTexts = DataInteractionClass.DisplayChinese(Texts, AlternateTexts);
             UpdateParam(LocalizedTexts);
         }
 

@@ -23,6 +23,7 @@ namespace BriviMex
 
         public ExplodeText() : base("ExplodeText", "ExplodeText", HelpTexts[0], "Lanlalor", "Block")
         {
+            HelpTexts = DataInteractionClass.DisplayChinese(AlternateDescriptions, Descriptions);
             UpdateParam(HelpTexts);
         }
 

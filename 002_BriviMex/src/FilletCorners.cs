@@ -14,10 +14,9 @@ namespace BriviMex
         /// </summary>
         static double modelTolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
         /// <summary>
-        /// Converted from radians to degrees before being handed to the fillet call, e.g. 0.01745
-        /// rad becomes 1.0.
+        /// In radians, as the fillet call takes it.
         /// </summary>
-        static double modelAngleTolerance = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians / Math.PI * (180);
+        static double modelAngleTolerance = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
         static List<string> outputDescriptions = new List<string> { "Description", "Description", "Description", "Description" };
         static List<string> inputDescriptions = new List<string> { "Description", "Description", "Description", "Description" };
 

@@ -37,6 +37,7 @@ namespace BriviMex
 
         public GetLayerObjects() : base("GetLayerObjects", "GetLayerObjects", MenuTexts[0], "Lanlalor", "Layer")
         {
+            MenuTexts = DataInteractionClass.DisplayChinese(DescriptionTexts, ParamNames);
             UpdateParam(MenuTexts);
         }
 

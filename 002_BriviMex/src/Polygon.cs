@@ -17,7 +17,7 @@ namespace BriviMex
     {
         private static List<string> lJc3HugrSZ;
         private static List<string> Ogr35rYxi3;
-        private List<string> rDD3w6kbCw = DataInteractionClass.DisplayChinese(lJc3HugrSZ, Ogr35rYxi3);
+        private List<string> rDD3w6kbCw = DataInteractionClass.DisplayChinese(Ogr35rYxi3, lJc3HugrSZ);
 
         public Polygon() : base("Polygon", "Polygon", lJc3HugrSZ[0], "Lanlalor", "Curve")
         {

@@ -12,7 +12,7 @@ namespace BriviMex
     {
         private static List<string> Instance_names;
         private static List<string> UserDescription;
-        private List<string> Gqm0tFnUlQ = DataInteractionClass.DisplayChinese(Instance_names, UserDescription);
+        private List<string> Gqm0tFnUlQ = DataInteractionClass.DisplayChinese(UserDescription, Instance_names);
 
         public Populate_2C() : base("Populate_2C", "Populate_2C", Instance_names[0], "Lanlalor", "Point")
         {

@@ -9,7 +9,7 @@ namespace BriviMex
 
         public const string DescriptionGH2 = "BriviMex: Grasshopper components for curves, surfaces, lists, texts, documents, layers, blocks and views.";
 
-        public const string Author = "山田太郎";
+        public const string Author = "Lanlalor";
 
         public const string AuthorByC = "山田太郎 (Lanlalor)";
 

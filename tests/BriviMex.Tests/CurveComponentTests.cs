@@ -121,15 +121,19 @@ namespace BriviMex.Tests
             Host.NewDocuments();
             var c = Host.Solve("Polygon", "-", "3", "2");
             Assert.Empty(Host.Out(c, 0));
-            Assert.Contains(c.Messages, m => m.Level == GH_RuntimeMessageLevel.Warning);
+            // In English the warning is the English list's.
+            Assert.Equal(new[] { "plane/Slider" }, c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         }
 
         [Fact]
-        public void FilletCornersRoundsASquare()
+        public void FilletCornersRoundsTheShallowCornersOfAnOctagon()
         {
             Host.NewDocuments();
-            var c = Host.Solve("FilletCorners", Rect(0, 0, 10, 10), "1");
-            Assert.Equal(32 + 2 * Math.PI, One<Curve>(c, 0).GetLength(), 3);
+            double r = 1.5 / Math.Sin(Math.PI / 8);
+            var octagon = Id(new PolylineCurve(Enumerable.Range(0, 9).Select(i => new Point3d(r * Math.Cos(i % 8 * Math.PI / 4), r * Math.Sin(i % 8 * Math.PI / 4), 0))));
+            var c = Host.Solve("FilletCorners", octagon, "0.5");
+            // Each of the eight 45° turns trades 2·0.5·tan 22.5° of straight for an arc of 0.5·π/4.
+            Assert.Equal(24 - 8 * (Math.Tan(Math.PI / 8) - 0.5 * Math.PI / 4), One<Curve>(c, 0).GetLength(), 3);
         }
 
         [Fact]

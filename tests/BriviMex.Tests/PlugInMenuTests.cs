@@ -124,6 +124,19 @@ namespace BriviMex.Tests
             Assert.Equal(!chinese, DataInteractionClass.Display);
         }
 
+        /// <summary>Issue 15: the five components whose active lists are static take the language when they are built.</summary>
+        [Fact]
+        public void LanguageReachesTheComponentsWithStaticLists()
+        {
+            var names = new[] { "AddGeometrys", "Bake_Block", "DeleteDupGeometry", "ExplodeText", "GetLayerObjects" };
+            string[] Descriptions() => names.Select(n => Example.Program.CreateComponent(Host.PlugIn, n).Description).ToArray();
+            var before = Descriptions();
+            var item = Item(Instances.DocumentEditor, 45986);
+            item.PerformClick();
+            try { Assert.All(Descriptions().Zip(before, (now, then) => now != then), Assert.True); }
+            finally { item.PerformClick(); }
+        }
+
         [Fact]
         public void PackageSavesTheDocumentInItsFolderAndCopiesTheLibraries()
         {

@@ -40,14 +40,12 @@ namespace BriviMex.Tests
         }
 
         [Fact]
-        public void BoxExtrusionPassesABoxAndDropsASphere()
+        public void BoxExtrusionDropsASphereAndPassesTheBoxAfterIt()
         {
             Host.NewDocuments();
-            var box = Host.Solve("BoxExtrusion", Box());
-            var b = Host.OutValues<Box>(box, 0).Single();
-            Assert.Equal(24, b.Volume, 6);
-            var sphere = Host.Solve("BoxExtrusion", Add(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1))));
-            Assert.Empty(Host.Out(sphere, 0));
+            var c = Host.Solve("BoxExtrusion", Ids(Add(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1))), Box()));
+            Assert.Equal(24, Host.OutValues<Box>(c, 0).Single().Volume, 6);
+            Assert.Empty(c.Messages);
         }
 
         [Fact]

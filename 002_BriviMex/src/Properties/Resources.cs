@@ -104,7 +104,7 @@ namespace BriviMex.Properties
         internal static string HH_RandomPartition_Input_Ratio_Des => "Ratio of each group's size";
         internal static string HH_RandomPartition_Input_Ratio_ID => "R";
         internal static string HH_RandomPartition_Input_Ratio_Rev => "Ratio";
-        internal static string HH_RandomPartition_Input_Count_Des => "Number of groups";
+        internal static string HH_RandomPartition_Input_Count_Des => "Random seed";
         internal static string HH_RandomPartition_Input_Count_ID => "C";
         internal static string HH_RandomPartition_Input_Count_Rev => "Count";
         internal static string HH_OUTPUT_Data_Des => "Split data, one branch per group";
