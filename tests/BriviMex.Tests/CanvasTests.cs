@@ -25,11 +25,7 @@ namespace BriviMex.Tests
             B = doc.Objects.AddLine(new Line(new Point3d(0, 5, 0), new Point3d(10, 5, 0)));
         }
 
-        public void Dispose()
-        {
-            Canvas.ContextMenuStrip?.Close();
-            Instances.DocumentEditor.Hide();
-        }
+        public void Dispose() => Canvas.ContextMenuStrip?.Close();
 
         static GH_Canvas Canvas => Instances.DocumentEditor.Canvas;
 
@@ -79,17 +75,18 @@ namespace BriviMex.Tests
         public void ClickingGetGuidsTopBandRepaintsAtOnce()
         {
             var c = Place("GetGuid");
-            Instances.DocumentEditor.Show();
-            Pump(() => false);
-            int paints = 0;
-            PaintEventHandler count = (s, e) => paints++;
-            Canvas.Paint += count;
-            try
+            // A window of its own: under Mono a form once shown and hidden no longer closes from a modal loop,
+            // which the example's editor runs in.
+            using (var window = new Grasshopper.GUI.GH_DocumentEditor())
             {
-                Canvas.ClickAt(Middle(c, "topBand"));
+                window.Canvas.Document = Host.Document;
+                window.Show();
+                Pump(() => false);
+                int paints = 0;
+                window.Canvas.Paint += (s, e) => paints++;
+                window.Canvas.ClickAt(Middle(c, "topBand"));
                 Assert.True(Pump(() => paints > 0));
             }
-            finally { Canvas.Paint -= count; }
         }
 
         [Fact]
