@@ -141,5 +141,40 @@ namespace BriviMex.Tests
             Assert.True(doc.Objects.Find(A).IsLocked);
             Assert.True(doc.Objects.Find(B).IsLocked);
         }
+
+        /// <summary>Issue 18: a plug-in item clicked with the mouse in the canvas's shortcut menu does its job and
+        /// the editor stays open; the next right-click shows the item again.</summary>
+        [Fact]
+        public void ShortcutMenuItemClickedWithTheMouseKeepsTheEditorOpen()
+        {
+            string T(int id) => StringTable.Default.p3FUn4AA20(id);
+            var language = Instances.DocumentEditor.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == T(48))
+                .DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == T(45986));
+            bool chinese = DataInteractionClass.Display;
+            // A window of its own, as in the repaint test.
+            using (var window = new Grasshopper.GUI.GH_DocumentEditor())
+                try
+                {
+                    window.Canvas.Document = Host.Document;
+                    window.Show();
+                    Pump(() => false);
+                    void ClickLanguage()
+                    {
+                        window.Canvas.ClickAt(new PointF(600, 100), MouseButtons.Right);
+                        var menu = window.Canvas.ContextMenuStrip;
+                        var r = language.Bounds;
+                        var args = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+                        foreach (var name in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+                            typeof(ToolStripDropDown).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { args });
+                        Pump(() => false);
+                    }
+                    ClickLanguage();
+                    Assert.Equal(!chinese, DataInteractionClass.Display);
+                    Assert.True(window.Visible);
+                    ClickLanguage();
+                    Assert.Equal(chinese, DataInteractionClass.Display);
+                }
+                finally { if (DataInteractionClass.Display != chinese) language.PerformClick(); }
+        }
     }
 }

@@ -238,12 +238,14 @@ namespace Grasshopper.GUI.Canvas
             else
             {
                 // An item stands in one menu at a time: the plug-ins' items are lent to this menu and go
-                // back to their own menus when it closes.
+                // back to their own menus when it closes; after a click, only once the click has been handled,
+                // since the clicked item's mouse-up is still running when the menu closes.
                 var items = GH_DocumentEditor.CollectShortcutMenuItems();
                 var homes = items.Select(i => (item: i, owner: i.Owner, index: i.Owner?.Items.IndexOf(i) ?? -1)).ToList();
                 foreach (var h in homes) h.owner?.Items.Remove(h.item);
                 menu.Items.AddRange(items.ToArray());
-                menu.Closed += (s, e) => { foreach (var h in homes.Where(h => h.owner != null)) h.owner.Items.Insert(h.index, h.item); };
+                Action giveBack = () => { foreach (var h in homes.Where(h => h.owner != null)) h.owner.Items.Insert(h.index, h.item); };
+                menu.Closed += (s, e) => { if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked) BeginInvoke(giveBack); else giveBack(); };
             }
             ContextMenuStrip = menu;
         }
