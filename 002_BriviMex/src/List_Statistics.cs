@@ -180,7 +180,7 @@ namespace BriviMex
         int ix = 0;
         foreach (string s in _mOutputNames)
         {
-          if (p.ElementAtOrDefault(ix) == string.Empty) break;
+          if (!p.Any(v => v == s)) break;
           ix = ix + 1;
         }
 

@@ -172,14 +172,15 @@ namespace BriviMex
 
             // Precision is compared as an absolute value with tolerance double.Epsilon, so only an
             // exact repeat of the stored value returns early; a negative entry such as "-2" counts
-            // the same as "2" and changes nothing. Text that does not parse as a number throws
-            // here.
-            if (RhinoMath.EpsilonEquals(Math.Abs(Convert.ToDouble(e6wag0AYn)), mEXLF8IVv, double.Epsilon))
+            // the same as "2" and changes nothing. Text that does not parse as a number changes
+            // nothing either.
+            double pre;
+            if (!double.TryParse(e6wag0AYn, out pre) || RhinoMath.EpsilonEquals(Math.Abs(pre), mEXLF8IVv, double.Epsilon))
                 return;
 
             // The absolute value is stored and written back before ValuesChanged, which reads the
             // stored value to update the message.
-            mEXLF8IVv = Math.Abs(Convert.ToDouble(e6wag0AYn));
+            mEXLF8IVv = Math.Abs(pre);
             SetValue(GetResourceString(2754), mEXLF8IVv.ToString());
             ValuesChanged();
             ExpireSolution(true);

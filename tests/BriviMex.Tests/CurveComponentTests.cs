@@ -55,6 +55,24 @@ namespace BriviMex.Tests
             Assert.Equal(new Point3d(7.5, 2, 3), One<Point3d>(c, 0));
         }
 
+        /// <summary>Types the text into the precision box of SetPt_XYZ's menu and clicks it, as a user does.</summary>
+        static void TypePrecision(GH_Component c, string text)
+        {
+            var menu = new ContextMenuStrip();
+            c.AppendMenuItems(menu);
+            var box = (ToolStripTextBox)menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == Token(2754)).DropDownItems[0];
+            box.Text = text;
+            box.PerformClick();
+        }
+
+        [Fact]
+        public void SetPtXyzPrecisionIgnoresTextThatIsNoNumber()
+        {
+            var c = Host.Solve("SetPt_XYZ", "{1,2,3}", "7.5", "-", "-");
+            TypePrecision(c, "abc");
+            Assert.Null(c.GetValue(Token(2754), (string)null));
+        }
+
         [Fact]
         public void LineSdlRunsTheFirstLengthForwardAndTheSecondBack()
         {

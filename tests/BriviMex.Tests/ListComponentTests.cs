@@ -128,5 +128,15 @@ namespace BriviMex.Tests
             for (int i = 0; i < 4; i++) Example.Program.AddParameter(c, "output");
             Assert.Throws<ArgumentException>(() => Example.Program.AddParameter(c, "output"));
         }
+
+        [Fact]
+        public void ListStatisticsInsertsAMissingOutputAtATakenSlot()
+        {
+            var c = Host.Solve("List_Statistics", "a;b");
+            Example.Program.AddParameter(c, "output");
+            var v = (IGH_VariableParameterComponent)c;
+            Assert.True(v.CanInsertParameter(GH_ParameterSide.Output, 1));
+            Assert.Equal("Medium", v.CreateParameter(GH_ParameterSide.Output, 1).Name);
+        }
     }
 }
