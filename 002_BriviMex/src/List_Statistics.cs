@@ -82,8 +82,8 @@ namespace BriviMex
       _statistics["Indices"] = indices.ToList();
       _statistics["Medium"] = new List<int> { m };
       _statistics["Min"] = new List<int> { 0 };
-      // Max is the item count itself, not the last index: 5 items give Max 5 but Range 4.
-      _statistics["Max"] = new List<int> { l };
+      // Max is the last index, so Range is Max - Min: 5 items give Max 4 and Range 4.
+      _statistics["Max"] = new List<int> { l - 1 };
 
       // Outputs are matched by name, so only the outputs the user currently has receive data,
       // whatever their order.

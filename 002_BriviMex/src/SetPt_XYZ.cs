@@ -28,9 +28,10 @@ namespace BriviMex
         private static List<String> L3vu4opnO;
         private static List<String> CxniT4aNJ;
         private List<String> UyHbpY1Dm = DataInteractionClass.DisplayChinese(L3vu4opnO, CxniT4aNJ);
-        // Text typed in the menu box, applied when the item is clicked; the precision last applied.
+        // Text typed in the menu box, applied when the item is clicked; the precision last applied
+        // (NaN while none is applied).
         private string e6wag0AYn;
-        private double mEXLF8IVv;
+        private double mEXLF8IVv = double.NaN;
 
         //Static constructor to fill the name and description lists
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,15 +50,16 @@ namespace BriviMex
             };
 
 
-            // Entries 1 to 5 are the parameter nicknames, taken by position in RegisterInputParams
-            // and RegisterOutputParams, so their order must match the order of the parameters.
+            // Entries 1 to 5 are the parameter descriptions, taken by position in
+            // RegisterInputParams and RegisterOutputParams, so their order must match the order of
+            // the parameters.
             CxniT4aNJ = new List<String>() {
                 //[0]
                 "Bu.set pt xyz",
                 //[1]
+                "Point",
                 "X_0",
                 "Y_0",
-                "Z_0",
                 "Z_0",
                 //[5]
                 "Point",
@@ -166,6 +168,7 @@ namespace BriviMex
             if (txt_pre_is_null_or_empty)
             {
                 SetValue(GetResourceString(2754), string.Empty);
+                mEXLF8IVv = double.NaN;
                 ExpireSolution(true);
                 return;
             }

@@ -74,6 +74,27 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void SetPtXyzPrecisionIsStoredAgainAfterItWasCleared()
+        {
+            var c = Host.Solve("SetPt_XYZ", "{1,2,3}", "7.5", "-", "-");
+            foreach (var text in new[] { "2", "", "2" }) TypePrecision(c, text);
+            Assert.Equal("2", c.GetValue(Token(2754), (string)null));
+        }
+
+        [Fact]
+        public void SetPtXyzDescribesEachInputInChinese()
+        {
+            bool chinese = DataInteractionClass.Display;
+            DataInteractionClass.DisChin(true);
+            try
+            {
+                var c = new SetPt_XYZ();
+                Assert.Equal(new[] { "Point", "X_0", "Y_0", "Z_0" }, c.Params.Input.ConvertAll(p => p.Description));
+            }
+            finally { DataInteractionClass.DisChin(chinese); }
+        }
+
+        [Fact]
         public void LineSdlRunsTheFirstLengthForwardAndTheSecondBack()
         {
             Host.NewDocuments();

@@ -115,7 +115,7 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { 0, 1, 2, 3, 4 }, Host.OutValues<int>(c, 1));
             Assert.Equal(new[] { 2 }, Host.OutValues<int>(c, 2));
             Assert.Equal(new[] { 0 }, Host.OutValues<int>(c, 3));
-            Assert.Equal(new[] { 5 }, Host.OutValues<int>(c, 4));
+            Assert.Equal(new[] { 4 }, Host.OutValues<int>(c, 4));
         }
 
         [Fact]
