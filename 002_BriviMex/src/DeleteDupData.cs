@@ -304,9 +304,9 @@ namespace BriviMex
 
       private void OnDeleteDupClick(object sender, EventArgs e)
       {
-         // The undo label is chosen from the current state before it is flipped; the lookup
-         // default here is false, unlike the true used elsewhere.
-         if (GetValue("DeleteDup", false))
+         // The undo label names the mode switched to, read with the same default of true as
+         // elsewhere.
+         if (!GetValue("DeleteDup", true))
             RecordUndoEvent("Delete Duplicates");
          else
             RecordUndoEvent("Group Duplicates");

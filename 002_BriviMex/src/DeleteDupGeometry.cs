@@ -114,7 +114,7 @@ namespace BriviMex
 
         void C_run(object sender, EventArgs e)
         {
-            bool zt = this.GetValue("启用", false);
+            bool zt = this.GetValue("启用", true);
 
             if (zt)
             {

@@ -104,7 +104,7 @@ namespace BriviMex
         /// </summary>
         private void Actualize(Object sender, EventArgs e)
         {
-            if (base.GetValue(GetResourceString(31598), false) == false)
+            if (base.GetValue(GetResourceString(31598), true) == false)
             {
                 RecordUndoEvent(GetResourceString(31734));
                 base.SetValue(GetResourceString(31598), !base.GetValue(GetResourceString(31598), true));

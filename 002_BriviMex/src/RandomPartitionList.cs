@@ -29,19 +29,19 @@ namespace BriviMex
             pManager.AddGenericParameter(
                 BriviMex.Properties.Resources.HH_INPUT_Data_Rev,
                 BriviMex.Properties.Resources.HH_INPUT_Data_ID, 
-                revisedDescriptions[1], 
+                descriptions[1], 
                 GH_ParamAccess.list);
 
             pManager.AddNumberParameter(
                 BriviMex.Properties.Resources.HH_RandomPartition_Input_Ratio_Rev, 
                 BriviMex.Properties.Resources.HH_RandomPartition_Input_Ratio_ID,
-                revisedDescriptions[2], 
+                descriptions[2], 
                 GH_ParamAccess.list);
 
             pManager.AddIntegerParameter(
                 BriviMex.Properties.Resources.HH_RandomPartition_Input_Count_Rev,
                 BriviMex.Properties.Resources.HH_RandomPartition_Input_Count_ID,
-                revisedDescriptions[3], 
+                descriptions[3], 
                 GH_ParamAccess.item,
                 2);
         }
@@ -51,13 +51,13 @@ namespace BriviMex
             pManager.AddGenericParameter(
                 BriviMex.Properties.Resources.HH_OUTPUT_Data_Rev,
                 BriviMex.Properties.Resources.HH_OUTPUT_Data_ID,
-                revisedDescriptions[4], 
+                descriptions[4], 
                 GH_ParamAccess.tree);
 
             pManager.AddIntegerParameter(
                 BriviMex.Properties.Resources.HH_RandomPartition_Output_Indices_Rev,
                 BriviMex.Properties.Resources.HH_RandomPartition_Output_Indices_ID,
-                revisedDescriptions[5], 
+                descriptions[5], 
                 GH_ParamAccess.tree);
         }
 
@@ -171,8 +171,8 @@ namespace BriviMex
 
         /// <summary>
         /// Runs before any instance exists, so both lists are filled before RegisterInputParams and
-        /// RegisterOutputParams index into revisedDescriptions; the indices 1 to 5 there depend on
-        /// the order of the Add calls here.
+        /// RegisterOutputParams index into descriptions; the indices 1 to 5 there depend on the
+        /// order of the Add calls here.
         /// </summary>
         static RandomPartitionList()
         {
@@ -195,8 +195,8 @@ namespace BriviMex
             revised.Add(BriviMex.Properties.Resources.HH_RandomPartition_Input_Count_Rev);
             revised.Add(BriviMex.Properties.Resources.HH_OUTPUT_Data_Rev);
             revised.Add(BriviMex.Properties.Resources.HH_RandomPartition_Output_Indices_Rev);
-            // Index 6 of the revised list is not read by the parameter registration, which uses
-            // only indices 1 to 5.
+            // The revised list is not read by the parameter registration, which uses only indices 1
+            // to 5 of descriptions.
             revised.Add(BriviMex.Properties.Resources.Comb_Num_input_01_Rev);
             revisedDescriptions = revised;
         }

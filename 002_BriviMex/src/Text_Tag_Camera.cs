@@ -50,6 +50,7 @@ namespace BriviMex {
 
             TextInputs.Add(d_text);
             Points.Add(d_pt);
+            Bounds.Union(d_pt);
             Heights.Add(d_h);
             Colours.Add(d_clr);
         }
@@ -116,8 +117,8 @@ namespace BriviMex {
                 t.PlainText = TextInputs[i];
                 t.Plane = text_plane;
                 t.TextHeight = ht;
-                // Bounds only grows while drawing, so the clipping box reports labels drawn in
-                // earlier redraws, not this solution's input.
+                // Bounds holds this solution's label points and grows while drawing to take in
+                // the text around them.
                 Bounds.Union(t.GetBoundingBox(false));
 
                 // Selection overrides every label's own colour with the viewport's selected-wire
@@ -154,7 +155,7 @@ namespace BriviMex {
         }
 
         private void Menu_WorldCoordinate(object sender, EventArgs e) {
-            if (GetValue("World Coordinate", false))
+            if (GetValue("World Coordinate", true))
                 RecordUndoEvent("World Coordinate");
             else
                 RecordUndoEvent("Text_Tag_Camera World Coordinate X");

@@ -97,8 +97,7 @@ namespace ComponentButtonUi
             {
                 hideCapsule.RenderEngine.RenderHighlight(graphics);
             }
-            // The hide button's outline uses showStyle, the style worked out for the show button.
-            hideCapsule.RenderEngine.RenderOutlines(graphics, canvas.Viewport.Zoom, showStyle);
+            hideCapsule.RenderEngine.RenderOutlines(graphics, canvas.Viewport.Zoom, hideStyle);
             hideCapsule.Dispose();
         }
 
