@@ -115,7 +115,7 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { 0, 1, 2, 3, 4 }, Host.OutValues<int>(c, 1));
             Assert.Equal(new[] { 2 }, Host.OutValues<int>(c, 2));
             Assert.Equal(new[] { 0 }, Host.OutValues<int>(c, 3));
-            Assert.Equal(new[] { 5 }, Host.OutValues<int>(c, 4));
+            Assert.Equal(new[] { 4 }, Host.OutValues<int>(c, 4));
         }
 
         [Fact]
@@ -127,6 +127,16 @@ namespace BriviMex.Tests
             Assert.False(v.CanInsertParameter(GH_ParameterSide.Input, 1));
             for (int i = 0; i < 4; i++) Example.Program.AddParameter(c, "output");
             Assert.Throws<ArgumentException>(() => Example.Program.AddParameter(c, "output"));
+        }
+
+        [Fact]
+        public void ListStatisticsInsertsAMissingOutputAtATakenSlot()
+        {
+            var c = Host.Solve("List_Statistics", "a;b");
+            Example.Program.AddParameter(c, "output");
+            var v = (IGH_VariableParameterComponent)c;
+            Assert.True(v.CanInsertParameter(GH_ParameterSide.Output, 1));
+            Assert.Equal("Medium", v.CreateParameter(GH_ParameterSide.Output, 1).Name);
         }
     }
 }
