@@ -24,10 +24,10 @@ namespace BriviMex
         private static List<string> ComponentTexts = new List<string>();
 
         /// <summary>
-        /// Static, so every instance of this component shares one extrusion list; a solve in one
-        /// instance adds to what the others bake.
+        /// Each instance keeps its own extrusion list, so a solve or bake in one instance leaves
+        /// the others' extrusions alone.
         /// </summary>
-        private static List<Extrusion> Mesgh;
+        private List<Extrusion> Mesgh = new List<Extrusion>();
 
         /// <summary>
         /// Read once from the active document when the type is first used; a later tolerance change
@@ -217,7 +217,6 @@ namespace BriviMex
             ParamDescriptions.Add(LookupString(17570));
             ParamDescriptions.Add(LookupString(17612));
             ParamDescriptions.Add(LookupString(9466));
-            Mesgh = new List<Extrusion>();
             ComponentTexts.Add(LookupString(17378));
             ComponentTexts.Add(LookupString(17410));
             ComponentTexts.Add(LookupString(17428));

@@ -13,10 +13,9 @@ namespace BriviMex
     public partial class Curve_Extrusion : GH_Component, ILanlalorUpdataInterface
     {
         /// <summary>
-        /// This is static, so every Curve_Extrusion instance in the document adds to and clears
-        /// this same list.
+        /// Each Curve_Extrusion instance adds to and clears only its own list.
         /// </summary>
-        static List<Extrusion> extrusion = new List<Extrusion>();
+        List<Extrusion> extrusion = new List<Extrusion>();
         static double tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
         static List<string> alternateTexts = new List<string>()
         {
@@ -103,9 +102,9 @@ namespace BriviMex
             // the same distance on the other side.
             extrusion = Extrusion.Create(crv, extAmount, cap);
 
-            // This adds to the shared static list that BakeGeometry reads. BeforeSolveInstance
+            // This adds to the instance's list that BakeGeometry reads. BeforeSolveInstance
             // clears the list, so it holds only the results of the latest solution.
-            Curve_Extrusion.extrusion.Add(extrusion);
+            this.extrusion.Add(extrusion);
 
             DA.SetData(0, extrusion);
         }

@@ -146,7 +146,7 @@ namespace BriviMex
     {
       try
       {
-        double getD;
+        double getD, getD2;
         Point3d pt0;
         Vector3d cvTVector;
         Vector3d CurrentVector;
@@ -183,7 +183,10 @@ namespace BriviMex
         Curve secondCurve = Curve.JoinCurves(Overcurve).FirstOrDefault();
         curve.ClosestPoint(TryPt, out getD);
         var Tangent = curve.TangentAt(getD);
-        var OffsetVector = secondCurve.PointAt(getD) - curve.PointAt(getD);
+        // The offset curve has its own parameters, so the point beside curve.PointAt(getD) is found
+        // on it by closest point rather than at the same parameter.
+        secondCurve.ClosestPoint(curve.PointAt(getD), out getD2);
+        var OffsetVector = secondCurve.PointAt(getD2) - curve.PointAt(getD);
         // The cross product of the actual offset direction and the tangent orients the new plane's
         // normal so later side vectors follow the real offset side.
         var Ang2 = Vector3d.CrossProduct(OffsetVector, Tangent);

@@ -19,7 +19,7 @@ namespace BriviMex
 {
     public partial class Cylinder : GH_Component, ILanlalorUpdataInterface
     {
-        private static List<Extrusion> ExtrusionCache;
+        private List<Extrusion> ExtrusionCache = new List<Extrusion>();
         private static List<string> OutputDescriptions;
         private static List<string> InputDescriptions;
         private List<string> MenuTooltips = DataInteractionClass.DisplayChinese(InputDescriptions, OutputDescriptions);
@@ -182,12 +182,11 @@ namespace BriviMex
         public override Guid ComponentGuid => new Guid(LookupText(18092));
 
         /// <summary>
-        /// The cache and description lists are static, so every instance of this component shares
-        /// one cache; the clear at the start of any instance's solution empties it for all of them.
+        /// The description lists are static and shared by every instance; the cache is each
+        /// instance's own, so one instance's solution leaves the others' cache alone.
         /// </summary>
         static Cylinder()
         {
-            ExtrusionCache = new List<Extrusion>();
             List<string> ics0rek = new List<string>();
             ics0rek.Add(LookupText(18168));
             ics0rek.Add(LookupText(18184));

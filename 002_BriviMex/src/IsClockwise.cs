@@ -143,10 +143,11 @@ namespace BriviMex
             // stored value behaves as if the switch were on.
             run = this.GetValue(k_run, true);
 
-            // Reverse flips the curve it is called on and hands back that same object, so the
-            // output is the input curve flipped, not a separate copy.
+            // Reverse flips the curve it is called on, so it works on a copy and hands that back;
+            // the input curve, which upstream components still hold, is left as it was.
             System.Func<Curve, Curve> curveOpe = c =>
             {
+                c = c.DuplicateCurve();
                 c.Reverse();
                 return c;
             };

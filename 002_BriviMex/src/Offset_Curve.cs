@@ -171,8 +171,10 @@ namespace BriviMex
 
             if (bothOffset)
             {
-                Curve[] curveArray = curve.Offset(plane, distance, tolerance, cornerStyle);
-                Curve[] curveArray1 = curve.Offset(plane, -distance, tolerance, cornerStyle);
+                // A side whose offset fails (null, as for an inward offset past the curve's size)
+                // counts as no curves, so the other side still comes out.
+                Curve[] curveArray = curve.Offset(plane, distance, tolerance, cornerStyle) ?? new Curve[0];
+                Curve[] curveArray1 = curve.Offset(plane, -distance, tolerance, cornerStyle) ?? new Curve[0];
                 Curve[] joined = Curve.JoinCurves(curveArray, tolerance);
                 Curve[] joined1 = Curve.JoinCurves(curveArray1, tolerance);
                 // Simplification runs only when the source is a polyline, so that offset segments
@@ -199,12 +201,12 @@ namespace BriviMex
                     alist.AddRange(joined);
                 }
 
-                if (cap == 1 && !curve.IsClosed)
+                if (cap == 1 && !curve.IsClosed && joined.Length > 0 && joined1.Length > 0)
                 {
                     // The caps connect the first joined curve of each side, start to start and end
                     // to end, so both sides are expected to share the source direction. The caps
                     // are added only for open source curves, because a closed curve has no ends to
-                    // bridge.
+                    // bridge, and only when both sides have a curve.
                     Line startLine = new Line(joined[0].PointAtStart, joined1[0].PointAtStart);
                     Line endLine = new Line(joined[0].PointAtEnd, joined1[0].PointAtEnd);
                     alist.Add(startLine.ToNurbsCurve());
@@ -220,13 +222,14 @@ namespace BriviMex
 
             if (shortOffset)
             {
-                Curve[] curveArray = curve.Offset(plane, distance, tolerance, cornerStyle);
+                Curve[] curveArray = curve.Offset(plane, distance, tolerance, cornerStyle) ?? new Curve[0];
                 // Curve.Offset gives no guarantee of which side a positive distance lands on, so
                 // the side is picked by comparing lengths. For a closed square of side 10 offset
                 // by 1, the sides come out at 32 and 48 against 40, so the shorter result is
-                // taken.
+                // taken. A failed offset counts as no curves, so a shorter side that cannot be
+                // made gives an empty output.
                 if (TotalLength(curveArray) > curve.GetLength())
-                    curveArray = curve.Offset(plane, -distance, tolerance, cornerStyle);
+                    curveArray = curve.Offset(plane, -distance, tolerance, cornerStyle) ?? new Curve[0];
                 Curve[] joined = Curve.JoinCurves(curveArray, tolerance);
                 if (curve.IsPolyline())
                     SimplifyEach(joined, tolerance);

@@ -13,10 +13,10 @@ namespace BriviMex
     public partial class Tube : GH_Component , ILanlalorUpdataInterface
     {
         /// <summary>
-        /// This list is static, so every Tube instance shares it. Solid baking adds every extrusion
-        /// collected since the last clear, whichever instance produced it.
+        /// Each Tube instance has its own list. Solid baking adds every extrusion this instance
+        /// collected since the last clear.
         /// </summary>
-        public static List<Extrusion> pipeExtrusions = new List<Extrusion>();
+        public List<Extrusion> pipeExtrusions = new List<Extrusion>();
 
         public static List<string> descriptionNames = new List<string>
         {

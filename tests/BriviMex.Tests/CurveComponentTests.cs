@@ -140,6 +140,16 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void IsClockwiseLeavesTheInputCurveAsItWas()
+        {
+            Host.NewDocuments();
+            // A curve parameter hands on its own curve: solving again sees it still counterclockwise.
+            var c = Host.Resolve(Host.Solve("IsClockwise", "Curve:" + Circle(Vector3d.ZAxis)));
+            Assert.False(One<bool>(c, 0));
+            Assert.Equal(CurveOrientation.Clockwise, One<Curve>(c, 1).ClosedCurveOrientation(Plane.WorldXY));
+        }
+
+        [Fact]
         public void OffsetCurveGivesTheShortSideTheLongSideOrBoth()
         {
             Host.NewDocuments();
@@ -149,6 +159,22 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { 48.0 }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
             Click(c, Token(2856));
             Assert.Equal(new[] { 32.0, 48.0 }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
+        }
+
+        /// <summary>An inward offset of 6 fails on a circle of radius 5: the shorter side gives nothing, both
+        /// sides give the outer one (without caps on an open arc), and the component does not fail.</summary>
+        [Fact]
+        public void OffsetCurveGivesWhatItCanWhenTheInwardOffsetFails()
+        {
+            Host.NewDocuments();
+            var c = Host.Solve("Offset_Curve", Circle(Vector3d.ZAxis), "6");
+            Assert.Empty(Host.Out(c, 0));
+            Assert.Empty(c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Click(c, Token(2856));
+            Assert.Equal(new[] { Math.Round(22 * Math.PI, 6) }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
+            var arc = Id(new ArcCurve(new Arc(new Point3d(5, 0, 0), new Point3d(0, 5, 0), new Point3d(-5, 0, 0))));
+            c = Click(Host.Solve("Offset_Curve", arc, "6", "-", "-", "1"), Token(2856));
+            Assert.Equal(new[] { Math.Round(11 * Math.PI, 6) }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
         }
 
         [Fact]

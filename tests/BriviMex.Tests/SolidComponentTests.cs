@@ -211,6 +211,28 @@ namespace BriviMex.Tests
             Assert.Equal(asExtrusion ? ObjectType.Extrusion : ObjectType.Brep, added[0].ObjectType);
         }
 
+        /// <summary>Each instance bakes its own solids: a second instance solved after the first (3 high, the
+        /// other 5) neither adds to nor clears what the first bakes.</summary>
+        [Theory]
+        [InlineData("BoxExtrusion")]
+        [InlineData("Curve_Extrusion")]
+        [InlineData("Cylinder")]
+        [InlineData("Tube")]
+        public void BakeAddsOnlyThisInstancesExtrusions(string component)
+        {
+            var doc = Host.NewDocuments();
+            string[] Inputs(double h) => component == "BoxExtrusion" ? new[] { Add(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 3, h))) }
+                : component == "Curve_Extrusion" ? new[] { Circle(), h.ToString(), "true" }
+                : component == "Cylinder" ? new[] { "-", "1", h.ToString() } : new[] { "-", "2", "1", h.ToString() };
+            var first = Host.Solve(component, Inputs(3));
+            Host.Solve(component, Inputs(5));
+            int before = doc.Objects.Count();
+            Click(first, "Bake");
+            var added = doc.Objects.Skip(before).ToList();
+            Assert.Single(added);
+            Assert.Equal(3, added[0].Geometry.GetBoundingBox(true).Max.Z, 6);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

@@ -35,7 +35,8 @@ namespace Rhino.Geometry
                     // Same centre, radius grown or shrunk by the distance towards the offset side.
                     double t0 = curve.Domain.T0;
                     double r = arc.Radius + distance * Math.Sign(Side(t0) * (curve.PointAt(t0) - arc.Center));
-                    if (r <= 0) return new Curve[0];
+                    // An inward offset past the centre fails, and Rhino gives null for a failed offset.
+                    if (r <= 0) return null;
                     var copy = curve.DuplicateCurve();
                     copy.Transform(Transform.Scale(arc.Center, r / arc.Radius));
                     return new[] { copy };
