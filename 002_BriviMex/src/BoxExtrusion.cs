@@ -84,8 +84,8 @@ namespace BriviMex
             var volume_old = geometry.GetVolume();
             var volume_new = box.ToBrep().GetVolume();
             // Written as a negated <= so a NaN volume difference is rejected. The tolerance is a
-            // length but is compared against a volume difference.
-            if (!(Math.Abs(volume_old - volume_new) <= Jingdu))
+            // length, so the volume allowed is a skin of that thickness over the box's surface.
+            if (!(Math.Abs(volume_old - volume_new) <= Jingdu * box.Area))
             {
                 return;
             }

@@ -90,8 +90,9 @@ namespace BriviMex
                 // -3 and extrudes 6, giving a solid from -3 to +3 about the original curve.
                 planarization_vector = (-1 * p.ZAxis) * extAmount;
                 extAmount = 2 * extAmount;
-                // This moves the curve object returned by GetData, so every later use of crv in
-                // this solve sees the shifted position.
+                // This moves a copy of the curve returned by GetData, so the input's curve stays
+                // in place and every later use of crv in this solve sees the shifted position.
+                crv = crv.DuplicateCurve();
                 crv.Translate(planarization_vector);
             }
 

@@ -237,11 +237,12 @@ namespace BriviMex
                 return solveResults1;
             }
 
-            Curve[] longArray = curve.Offset(plane, distance, tolerance, cornerStyle);
+            Curve[] longArray = curve.Offset(plane, distance, tolerance, cornerStyle) ?? new Curve[0];
             // This mirrors the short branch with the comparison reversed. An open straight line
-            // offsets to the same length on both sides, so the positive side is kept.
+            // offsets to the same length on both sides, so the positive side is kept. A failed
+            // offset counts as no curves, so the other side is tried.
             if (TotalLength(longArray) < curve.GetLength())
-                longArray = curve.Offset(plane, -distance, tolerance, cornerStyle);
+                longArray = curve.Offset(plane, -distance, tolerance, cornerStyle) ?? new Curve[0];
             Curve[] longJoined = Curve.JoinCurves(longArray, tolerance);
             if (curve.IsPolyline())
                 SimplifyEach(longJoined, tolerance);

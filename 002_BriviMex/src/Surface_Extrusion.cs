@@ -44,7 +44,6 @@ namespace BriviMex
         private static List<string> paramNames;
         private static List<string> defaultDescriptions;
         private static List<string> toolTipTexts;
-        private static List<Extrusion> extrusions;
 
         //代入するもの。ドキュメントのトレランスなので、キャッシュする必要なし。
         private static double modelTolerance;
@@ -53,8 +52,6 @@ namespace BriviMex
 
         //2.(static関数)
         static Surface_Extrusion() {
-            extrusions = new List<Extrusion>();//ダイナミックリンクキャッシュ
-
             // This runs once, when the type is first used, and reads the tolerance of the document
             // that is active at that moment.
             modelTolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
@@ -94,7 +91,7 @@ namespace BriviMex
 
 
         //3.(クラス変数)
-        //なし
+        private List<Extrusion> extrusions = new List<Extrusion>();//ダイナミックリンクキャッシュ
 
 
         //5.(クラス関数) 
@@ -185,8 +182,8 @@ namespace BriviMex
             // The normal is taken again from brepf. In State mode this is the moved copy, which
             // points the same way.
             Extrusion extr = LanlalorExtrusion.CreateExtrusion(outerC, crvs, spoZyou, brepf.NormalAt(0.5, 0.5));
-            // This list is static, so it is shared by every instance of this component. It is
-            // emptied before each solve and read when baking.
+            // Each instance of this component has its own list. It is emptied before each solve
+            // and read when baking.
             extrusions.Add(extr);
 
             DA.SetData(0, extr);
@@ -203,11 +200,11 @@ namespace BriviMex
 
             if (isSolidMode) {
                 //ソリッドをベイク
-                if (Surface_Extrusion.extrusions != null && Surface_Extrusion.extrusions.Count != 0)
+                if (extrusions != null && extrusions.Count != 0)
                 {
                     // ToList forces the Select to run, so every stored extrusion is added to the
                     // document with the given attributes.
-                    var m = Surface_Extrusion.extrusions.Select(o => objs.AddExtrusion(o, att)).ToList();
+                    var m = extrusions.Select(o => objs.AddExtrusion(o, att)).ToList();
                 }
             }
             else {
@@ -221,7 +218,7 @@ namespace BriviMex
         protected override void BeforeSolveInstance()
         {
             // Clearing the list here stops extrusions from earlier solves from being baked again.
-            Surface_Extrusion.extrusions.Clear();
+            extrusions.Clear();
         }
 
         protected override void ValuesChanged()

@@ -162,7 +162,8 @@ namespace BriviMex.Tests
         }
 
         /// <summary>An inward offset of 6 fails on a circle of radius 5: the shorter side gives nothing, both
-        /// sides give the outer one (without caps on an open arc), and the component does not fail.</summary>
+        /// sides and the longer side give the outer one (without caps on an open arc), and the component does
+        /// not fail.</summary>
         [Fact]
         public void OffsetCurveGivesWhatItCanWhenTheInwardOffsetFails()
         {
@@ -175,6 +176,9 @@ namespace BriviMex.Tests
             var arc = Id(new ArcCurve(new Arc(new Point3d(5, 0, 0), new Point3d(0, 5, 0), new Point3d(-5, 0, 0))));
             c = Click(Host.Solve("Offset_Curve", arc, "6", "-", "-", "1"), Token(2856));
             Assert.Equal(new[] { Math.Round(11 * Math.PI, 6) }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
+            // Clockwise, the circle's first offset is the inward one: the longer side is the other.
+            c = Click(Host.Solve("Offset_Curve", Circle(-Vector3d.ZAxis), "6"), Token(2830));
+            Assert.Equal(new[] { Math.Round(22 * Math.PI, 6) }, Host.OutValues<Curve>(c, 0).Select(x => Math.Round(x.GetLength(), 6)));
         }
 
         [Fact]

@@ -49,6 +49,15 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void BoxExtrusionDropsASmallPrismThatIsNoBox()
+        {
+            Host.NewDocuments();
+            // Its volume is far from its box's, yet the two differ by less than the length tolerance 0.001.
+            var triangle = new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(0.05, 0, 0), new Point3d(0, 0.05, 0), new Point3d(0, 0, 0) });
+            Assert.Empty(Host.Out(Host.Solve("BoxExtrusion", Add(Extrusion.Create(triangle, 0.05, true).ToBrep())), 0));
+        }
+
+        [Fact]
         public void CurveExtrusionExtrudesAPlanarCurveAndCaps()
         {
             Host.NewDocuments();
@@ -66,6 +75,16 @@ namespace BriviMex.Tests
             var c = Host.Solve("Curve_Extrusion", Circle(), "3", "true");
             Click(c, "Double-sided extrusion");
             Z(-3, 3, Solid(c));
+        }
+
+        [Fact]
+        public void CurveExtrusionDoubleSidedLeavesTheInputCurveInPlace()
+        {
+            Host.NewDocuments();
+            // A curve parameter hands on its own curve: solving again still runs from -3 to 3.
+            var c = Host.Solve("Curve_Extrusion", "Curve:" + Circle(), "3", "true");
+            Click(c, "Double-sided extrusion");
+            Z(-3, 3, Solid(Host.Resolve(c)));
         }
 
         [Fact]
@@ -218,12 +237,14 @@ namespace BriviMex.Tests
         [InlineData("Curve_Extrusion")]
         [InlineData("Cylinder")]
         [InlineData("Tube")]
+        [InlineData("Surface_Extrusion")]
         public void BakeAddsOnlyThisInstancesExtrusions(string component)
         {
             var doc = Host.NewDocuments();
             string[] Inputs(double h) => component == "BoxExtrusion" ? new[] { Add(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 3, h))) }
                 : component == "Curve_Extrusion" ? new[] { Circle(), h.ToString(), "true" }
-                : component == "Cylinder" ? new[] { "-", "1", h.ToString() } : new[] { "-", "2", "1", h.ToString() };
+                : component == "Cylinder" ? new[] { "-", "1", h.ToString() } : component == "Tube" ? new[] { "-", "2", "1", h.ToString() }
+                : new[] { Holed(), h.ToString() };
             var first = Host.Solve(component, Inputs(3));
             Host.Solve(component, Inputs(5));
             int before = doc.Objects.Count();
