@@ -104,9 +104,9 @@ namespace BriviMex
                 // rather than falling back to the default bake.
                 if (ExtrusionCache == null || ExtrusionCache.Count == 0)
                     return;
-                // The new object ids go into a fresh list bound to the parameter, so the list the
-                // caller passed in is left unchanged.
-                obj_ids = ExtrusionCache.Select(o => objs.AddExtrusion(o, att)).ToList();
+                // The new object ids are added to the list the caller passed in, when it passes one.
+                var ids = ExtrusionCache.Select(o => objs.AddExtrusion(o, att)).ToList();
+                obj_ids?.AddRange(ids);
             }
             else
                 base.BakeGeometry(doc,att,obj_ids);
