@@ -116,6 +116,18 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void SurfaceExtrusionOfADownFacingFaceStaysUnderIt()
+        {
+            Host.NewDocuments();
+            var face = Brep.CreateTrimmedPlane(Plane.WorldXY, new PolylineCurve(new[] { new Point3d(-4, 0, 0), new Point3d(0, 0, 0), new Point3d(0, 2, 0), new Point3d(-4, 2, 0), new Point3d(-4, 0, 0) }));
+            face.Flip();
+            var b = Solid(Host.Solve("Surface_Extrusion", Add(face), "3"));
+            Z(-3, 0, b);
+            Assert.Equal(-4, b.GetBoundingBox(true).Min.X, 6);
+            Assert.Equal(0, b.GetBoundingBox(true).Max.X, 6);
+        }
+
+        [Fact]
         public void SurfaceExtrusionStateStraddlesTheFace()
         {
             Host.NewDocuments();

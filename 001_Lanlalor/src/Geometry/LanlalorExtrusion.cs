@@ -102,6 +102,8 @@ namespace Lanlalor.Geometry
         {
             var bb = extrusion.GetBoundingBox(plane);
             var pnt = bb.PointAt(0.5, 0.5, 0);
+            // The box is in plane coordinates, so its centre is taken back to world coordinates.
+            pnt = plane.PointAt(pnt.X, pnt.Y, pnt.Z);
             // Checks the centre of the bounding box in the profile plane; if it lies outside the
             // profile, the extrusion is mirrored across the plane spanned by the Y and Z axes.
             var containment = profile.Contains(pnt, plane, tolerance);
