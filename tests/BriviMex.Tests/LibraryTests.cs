@@ -135,8 +135,29 @@ namespace BriviMex.Tests
             // Open: only the inner corner; legs shorter than twice the offset cap the fillet.
             var open = new Point3dList(new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0)).FilletPolylineCorners(2);
             Assert.Equal(16 + Math.PI, open.GetLength(), 6);
+            // Open with no corner to round: the straight piece alone.
+            var straight = new Point3dList(new Point3d(0, 0, 0), new Point3d(10, 0, 0)).FilletPolylineCorners(2);
+            Assert.True(straight.IsValid);
+            Assert.Equal(10, straight.GetLength(), 6);
             // The stand-in's own corner fillet gives the same closed shape.
             Assert.Equal(24 + 4 * Math.PI, Curve.CreateFilletCornersCurve(Square10, 2, 0.001, 0.01).GetLength(), 6);
+        }
+
+        [Fact]
+        public void CreateFilletRoundsAKinkShallowerThanOneRadian()
+        {
+            Host.NewDocuments();
+            var kink = Poly(0, 0, 10, 0, 20, 5);
+            double turn = Math.Atan(0.5);
+            Assert.Equal(kink.GetLength() - 4 * Math.Tan(turn / 2) + 2 * turn, kink.CreateFillet(2).GetLength(), 6);
+        }
+
+        [Fact]
+        public void CreateFilletByDistanceJoinsALegThatStartsAtTheCorner()
+        {
+            Host.NewDocuments();
+            var fillet = Assert.Single(Poly(0, 0, 10, 0).CreateFilletByDistance(Poly(10, 0, 10, 10), 2));
+            Assert.Equal(16 + Math.PI, fillet.GetLength(), 6);
         }
 
         [Fact]

@@ -310,9 +310,9 @@ namespace Lanlalor.Geometry
             curve2 = Reparameterize(curve2, ref isCurve2);
 
             var t = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            var angle = LanlalorMath.Degrees(RhinoDoc.ActiveDoc.ModelAngleToleranceRadians);
+            var angle = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
 
-            var x = Intersection.CurveCurve(curve1, curve2, t, angle);
+            var x = Intersection.CurveCurve(curve1, curve2, t, t);
             Point3d corner;
 
             if (x.Count == 0)
@@ -326,10 +326,10 @@ namespace Lanlalor.Geometry
                 else if (curves.Count() != 2)
                     throw new Exception("fillet distance may be too high");
 
-                var filletPt = Intersection.CurveCurve(curves[0], curves[1], t, angle)[0].PointA;
+                var filletPt = Intersection.CurveCurve(curves[0], curves[1], t, t)[0].PointA;
 
                 // Each curve is oriented so that its end faces the corner; later steps extend and
-                // trim from the End side and keep the portion from 0 to the circle hit.
+                // trim from the End side and keep the portion from the start to the circle hit.
                 if (filletPt.DistanceTo(curve1.PointAtStart) < filletPt.DistanceTo(curve1.PointAtEnd))
                     curve1.Reverse();
                 if (filletPt.DistanceTo(curve2.PointAtStart) < filletPt.DistanceTo(curve2.PointAtEnd))
@@ -361,13 +361,13 @@ namespace Lanlalor.Geometry
             // The circle around the corner marks where each leg is cut, distance away from the
             // corner; the first hit on each curve is used.
             var circle = new Circle(corner, distance);
-            var x1 = Intersection.CurveCurve(curve1, circle.ToNurbsCurve(), t, angle);
+            var x1 = Intersection.CurveCurve(curve1, circle.ToNurbsCurve(), t, t);
 
             if (x1.Count == 0)
                 throw new Exception("fillet distance may be too high");
 
             var pt1 = x1[0].PointA;
-            var pt2 = Intersection.CurveCurve(curve2, circle.ToNurbsCurve(), t, angle)[0].PointA;
+            var pt2 = Intersection.CurveCurve(curve2, circle.ToNurbsCurve(), t, t)[0].PointA;
 
             if (!pt1.IsValid || !pt2.IsValid)
                 throw new Exception("fillet distance may be too high");
@@ -383,9 +383,9 @@ namespace Lanlalor.Geometry
 
             Arc arc = new Arc(pt1, tangent, pt2);
 
-            // Each curve keeps its part from its start (0, after the reparameterisation) up to the
-            // circle hit, and this part is joined with the arc.
-            return Curve.JoinCurves(new Curve[] { curve1.Trim(0.0, t1), arc.ToNurbsCurve(), curve2.Trim(0.0, t2) });
+            // Each curve keeps its part from its start (its domain start, -1 once reversed) up to the
+            // circle hit, and this part is joined with the arc within model tolerance.
+            return Curve.JoinCurves(new Curve[] { curve1.Trim(curve1.Domain.T0, t1), arc.ToNurbsCurve(), curve2.Trim(curve2.Domain.T0, t2) }, t);
         }
 
 
@@ -401,7 +401,7 @@ namespace Lanlalor.Geometry
                 return curve;
 
             var t = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            var angle = LanlalorMath.Degrees(RhinoDoc.ActiveDoc.ModelAngleToleranceRadians);
+            var angle = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
             var reCurve = Curve.CreateFilletCornersCurve(curve, radius, t, angle);
 
             if (reCurve == null || !reCurve.IsValid)
@@ -870,7 +870,7 @@ namespace Lanlalor.Geometry
             }
 
             // On a closed polyline the final line runs back to the start of the closing arc. On an
-            // open one it runs to the last input point.
+            // open one it runs to the last input point, from p[0] when no arc was made.
             if (isClosed)
             {
                 // 首尾合併
@@ -879,8 +879,10 @@ namespace Lanlalor.Geometry
             }
             else
             {
-                if (pCurve.PointAtEnd.DistanceTo(p.Last) > Sx)
-                    pCurve.Append(new Line(pCurve.PointAtEnd, p.Last));
+                Point3d endPt = pCurve.SegmentCount == 0 ? p[0] : pCurve.PointAtEnd;
+
+                if (endPt.DistanceTo(p.Last) > Sx)
+                    pCurve.Append(new Line(endPt, p.Last));
             }
 
             return pCurve;
