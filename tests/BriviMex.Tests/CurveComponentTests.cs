@@ -220,6 +220,10 @@ namespace BriviMex.Tests
             Assert.Equal(8, rect.Area, 6);
             Assert.Equal(new[] { 2.0, 4 }, new[] { rect.Width, rect.Height }.OrderBy(x => x).Select(x => Math.Round(x, 6)));
             Assert.True(One<Plane>(c, 1).IsValid);
+            // A curve that is no polyline is sampled with the angle tolerance in radians.
+            var ellipse = new Ellipse(Plane.WorldXY, 2, 1).ToNurbsCurve();
+            ellipse.Rotate(Math.PI / 6, Vector3d.ZAxis, Point3d.Origin);
+            Assert.Equal(8, One<Rectangle3d>(Host.Solve("PolylineCurve_MinBoundingBox", Id(ellipse)), 0).Area, 2);
             var bent = Curve.CreateControlPointCurve(new[] { new Point3d(0, 0, 0), new Point3d(5, 0, 3), new Point3d(5, 5, 0), new Point3d(0, 5, 4) }, 3);
             c = Host.Solve("PolylineCurve_MinBoundingBox", Id(bent));
             Assert.Equal(new string[] { null }, Host.Out(c, 0));

@@ -215,6 +215,16 @@ namespace BriviMex.Tests
             Assert.Equal(new Point3d(9, 0, 0), corners[0]);
         }
 
+        [Fact]
+        public void IsRectangleAcceptsARotatedRectangle()
+        {
+            Host.NewDocuments();
+            var rect = Poly(0, 0, 4, 0, 4, 2, 0, 2, 0, 0);
+            rect.Rotate(Math.PI / 6, Vector3d.ZAxis, new Point3d(1, 2, 0));
+            Assert.True(rect.ToPolyline().IsRectangle());
+            Assert.False(Poly(0, 0, 4, 0, 5, 2, 0, 2, 0, 0).ToPolyline().IsRectangle());
+        }
+
         // ---- solids and the document ----
 
         [Fact]

@@ -26,7 +26,7 @@ namespace Lanlalor.Geometry
         {
             // Tolerances come from the active document, so one must be open.
             double unit = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            double angle = RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees;
+            double angle = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
 
             //checks to see if the curve is valid
             if (poly.IsValid == false) { plane = Plane.Unset; return Rectangle3d.Unset; }
@@ -46,10 +46,10 @@ namespace Lanlalor.Geometry
             }
             else
             {
-                // Loosened tolerances (10 times the model tolerance, 5 and 20 times the angle
-                // tolerance) keep the sampled polyline coarse so fewer candidate segments are
-                // tested.
-                PolylineCurve polycrv = (PolylineCurve)poly.ToPolyline(unit * 10, angle * 5, angle * 5, angle * 20);
+                // Loosened tolerances (10 times the model tolerance, 5 times the angle tolerance,
+                // no segment length limits) keep the sampled polyline coarse so fewer candidate
+                // segments are tested.
+                PolylineCurve polycrv = (PolylineCurve)poly.ToPolyline(unit * 10, angle * 5, 0, 0);
                 // Curves needing more than 50 segments are resampled so the per-segment search
                 // below stays bounded.
                 if (polycrv.DuplicateSegments().Length > 50)
@@ -263,9 +263,8 @@ namespace Lanlalor.Geometry
             if (numOfLines == 4 && isPlanar && isClosed)
             {
                 var angCount = localAngles;
-                // Only corners of exactly 90 degrees pass; no tolerance is applied to the computed
-                // angles.
-                if (angCount.All(x => x == 90))
+                // Corners pass when they are within the model angle tolerance of 90 degrees.
+                if (angCount.All(x => Math.Abs(x - 90) <= RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees))
                 {
                     return true;
                 }
