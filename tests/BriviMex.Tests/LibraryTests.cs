@@ -225,6 +225,18 @@ namespace BriviMex.Tests
             Assert.False(Poly(0, 0, 4, 0, 5, 2, 0, 2, 0, 0).ToPolyline().IsRectangle());
         }
 
+        [Fact]
+        public void MyVector3dAngleAndAlignPlaneTurnTowardsTheVector()
+        {
+            Host.NewDocuments();
+            Assert.Equal(Math.PI / 4, Vector3d.XAxis.MyVector3dAngle(new Vector3d(1, 1, 0)), 9);
+            var plane = Plane.WorldXY;
+            double angle = 0;
+            Assert.True(LanlalorPlane.AlignPlane(ref plane, new Vector3d(0, 1, 0), ref angle));
+            Assert.Equal(Math.PI / 2, angle, 9);
+            Assert.True(plane.XAxis.EpsilonEquals(Vector3d.YAxis, 1e-9));
+        }
+
         // ---- solids and the document ----
 
         [Fact]

@@ -107,7 +107,7 @@ namespace Lanlalor.Geometry
         /// <param name="angle"></param>
         /// <returns></returns>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public static bool AlignPlane(Plane plane, Vector3d vec, ref double angle)
+        public static bool AlignPlane(ref Plane plane, Vector3d vec, ref double angle)
         {
             // An invalid plane or a zero-length vector returns false, and angle is left unchanged.
             if (plane.IsValid && vec.Length != 0)

@@ -22,11 +22,11 @@ namespace Lanlalor.Geometry
             // VectorAngle is always zero or positive. The sign comes from the test below.
             double value = Vector3d.VectorAngle(vec1, vec2);
             Vector3d axis = Vector3d.CrossProduct(vec1, vec2);
-            // Turning vec1 about the cross product by the found angle should land on vec2. If it
-            // does not, the angle is made negative. Since the test is an exact comparison with
-            // 0.0, rounding can flip the sign. Parallel vectors give a zero axis.
+            // Turning vec1 about the cross product by the found angle should land on vec2, within
+            // the model angle tolerance. If it does not, the angle is made negative. Parallel
+            // vectors give a zero axis.
             vec1.Rotate(value, axis);
-            if (Vector3d.VectorAngle(vec1, vec2) != 0.0)
+            if (Vector3d.VectorAngle(vec1, vec2) > RhinoDoc.ActiveDoc.ModelAngleToleranceRadians)
             {
                 value = 0 - value;
             }
