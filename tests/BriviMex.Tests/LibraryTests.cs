@@ -135,8 +135,29 @@ namespace BriviMex.Tests
             // Open: only the inner corner; legs shorter than twice the offset cap the fillet.
             var open = new Point3dList(new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0)).FilletPolylineCorners(2);
             Assert.Equal(16 + Math.PI, open.GetLength(), 6);
+            // Open with no corner to round: the straight piece alone.
+            var straight = new Point3dList(new Point3d(0, 0, 0), new Point3d(10, 0, 0)).FilletPolylineCorners(2);
+            Assert.True(straight.IsValid);
+            Assert.Equal(10, straight.GetLength(), 6);
             // The stand-in's own corner fillet gives the same closed shape.
             Assert.Equal(24 + 4 * Math.PI, Curve.CreateFilletCornersCurve(Square10, 2, 0.001, 0.01).GetLength(), 6);
+        }
+
+        [Fact]
+        public void CreateFilletRoundsAKinkShallowerThanOneRadian()
+        {
+            Host.NewDocuments();
+            var kink = Poly(0, 0, 10, 0, 20, 5);
+            double turn = Math.Atan(0.5);
+            Assert.Equal(kink.GetLength() - 4 * Math.Tan(turn / 2) + 2 * turn, kink.CreateFillet(2).GetLength(), 6);
+        }
+
+        [Fact]
+        public void CreateFilletByDistanceJoinsALegThatStartsAtTheCorner()
+        {
+            Host.NewDocuments();
+            var fillet = Assert.Single(Poly(0, 0, 10, 0).CreateFilletByDistance(Poly(10, 0, 10, 10), 2));
+            Assert.Equal(16 + Math.PI, fillet.GetLength(), 6);
         }
 
         [Fact]
@@ -192,6 +213,28 @@ namespace BriviMex.Tests
             Assert.Equal(45, Assert.Single(open.TryGetPolyLineCurveAngle(1, ref corners, ref planes)), 9);
             Assert.Equal(2, corners.Count);
             Assert.Equal(new Point3d(9, 0, 0), corners[0]);
+        }
+
+        [Fact]
+        public void IsRectangleAcceptsARotatedRectangle()
+        {
+            Host.NewDocuments();
+            var rect = Poly(0, 0, 4, 0, 4, 2, 0, 2, 0, 0);
+            rect.Rotate(Math.PI / 6, Vector3d.ZAxis, new Point3d(1, 2, 0));
+            Assert.True(rect.ToPolyline().IsRectangle());
+            Assert.False(Poly(0, 0, 4, 0, 5, 2, 0, 2, 0, 0).ToPolyline().IsRectangle());
+        }
+
+        [Fact]
+        public void MyVector3dAngleAndAlignPlaneTurnTowardsTheVector()
+        {
+            Host.NewDocuments();
+            Assert.Equal(Math.PI / 4, Vector3d.XAxis.MyVector3dAngle(new Vector3d(1, 1, 0)), 9);
+            var plane = Plane.WorldXY;
+            double angle = 0;
+            Assert.True(LanlalorPlane.AlignPlane(ref plane, new Vector3d(0, 1, 0), ref angle));
+            Assert.Equal(Math.PI / 2, angle, 9);
+            Assert.True(plane.XAxis.EpsilonEquals(Vector3d.YAxis, 1e-9));
         }
 
         // ---- solids and the document ----
