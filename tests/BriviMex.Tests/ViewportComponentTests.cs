@@ -5,6 +5,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Display;
+using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
 
@@ -107,6 +108,28 @@ namespace BriviMex.Tests
             SolveInView("Top", "GeometryFaceToCamera", "true", id.ToString());
             Assert.True(((Curve)rhino.Objects.FindId(id).Geometry).TryGetPlane(out var plane));
             Assert.NotEqual(0, plane.ZAxis.IsParallelTo(Vector3d.XAxis));
+        }
+
+        /// <summary>Issue 24: an object of a kind with no normal, after one with a normal, stays as it is.</summary>
+        [Fact]
+        public void GeometryFaceToCameraLeavesAnExtrusionAfterARectangle()
+        {
+            var rectangle = rhino.Objects.AddPolyline(RectangleYZ);
+            var profile = new Rectangle3d(new Plane(new Point3d(20, 0, 0), Vector3d.ZAxis), 4, 1).ToNurbsCurve();
+            var extrusion = rhino.Objects.AddExtrusion(Extrusion.Create(profile, 5, true));
+            SolveInView("Front", "GeometryFaceToCamera", "true", rectangle + ";" + extrusion);
+            var box = rhino.Objects.FindId(extrusion).Geometry.GetBoundingBox(true);
+            Assert.Equal(new Point3d(24, 1, 5), box.Max);
+        }
+
+        /// <summary>Issue 24: an annotation other than a text, a leader here, turns by its own plane.</summary>
+        [Fact]
+        public void GeometryFaceToCameraTurnsALeader()
+        {
+            var plane = new Plane(Point3d.Origin, Vector3d.YAxis, Vector3d.ZAxis);
+            var id = rhino.Objects.Add(Leader.Create("A", plane, new DimensionStyle(), new[] { new Point3d(0, 0, 0), new Point3d(0, 2, 2) }));
+            SolveInView("Front", "GeometryFaceToCamera", "true", id.ToString());
+            Assert.NotEqual(0, ((Leader)rhino.Objects.FindId(id).Geometry).Plane.ZAxis.IsParallelTo(Vector3d.YAxis));
         }
         #endregion
 

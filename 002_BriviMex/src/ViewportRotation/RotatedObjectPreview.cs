@@ -119,14 +119,19 @@ namespace ViewportRotation {
             else if (objectType == Rhino.DocObjects.ObjectType.Annotation)
             {
 
-              Rhino.DocObjects.TextObject textObject = rhinoObject as Rhino.DocObjects.TextObject;
+              Rhino.Geometry.AnnotationBase annotation = geometry as Rhino.Geometry.AnnotationBase;
 
-              normal = GetTextNormal(textObject);
+              normal = GetTextNormal(annotation);
+            }
+
+            else
+            {
+              normal = GetZeroVector();
             }
 
             // A zero vector means the object gave no usable plane, such as a non-planar surface,
-            // open curve or closed mesh. Rotating from a zero vector has no defined result, so the
-            // object stays as it is.
+            // open curve or closed mesh, or is of a kind not handled above. Rotating from a zero
+            // vector has no defined result, so the object stays as it is.
             if (AreVectorsEqual(normal, GetZeroVector()))
             {
               continue;
@@ -236,11 +241,12 @@ namespace ViewportRotation {
 
       [MethodImpl(MethodImplOptions.NoInlining)]
 
-      private Rhino.Geometry.Vector3d GetTextNormal(Rhino.DocObjects.TextObject textObject)
+      private Rhino.Geometry.Vector3d GetTextNormal(Rhino.Geometry.AnnotationBase annotation)
       {
 
-        // The text's own plane Z axis is its facing direction.
-        Rhino.Geometry.Plane plane = GetAnnotationPlane(GetTextGeometry(textObject));
+        // The annotation's own plane Z axis is its facing direction: a text's, a dimension's or a
+        // leader's.
+        Rhino.Geometry.Plane plane = GetAnnotationPlane(annotation);
 
         return plane.ZAxis;
       }
@@ -303,11 +309,9 @@ namespace ViewportRotation {
 
         else if (objectType == Rhino.DocObjects.ObjectType.Annotation)
         {
-          // Annotations are read from the exploded object, not from the geometry, because the text
-          // normal helper needs the TextObject.
-          Rhino.DocObjects.TextObject textObject = pieces[0] as Rhino.DocObjects.TextObject;
+          Rhino.Geometry.AnnotationBase annotation = geometry as Rhino.Geometry.AnnotationBase;
 
-          result = GetTextNormal(textObject);
+          result = GetTextNormal(annotation);
         }
 
         return result;
