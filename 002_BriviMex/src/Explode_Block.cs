@@ -93,10 +93,10 @@ namespace BriviMex
 
             //Position glabal
             Point3d one = Point3d.Origin;
-            // The first transform gives the insertion point: the origin is mapped through t[0], so
-            // an identity transform yields (0,0,0) and a translation by (5,2,0) yields (5,2,0).
-            // This indexes t without a length check.
-            one.Transform(t[0]);
+            // The instance's own transform gives the insertion point: the origin is mapped through
+            // it, so an identity transform yields (0,0,0) and a translation by (5,2,0) yields
+            // (5,2,0). The parts' transforms in t also hold those of nested blocks.
+            one.Transform(BlockRhc.InstanceXform);
             Point.Add(one);
 
             for (int i = 0; i < obj.Length; i++)

@@ -58,9 +58,9 @@ namespace BriviMex
                         // larger, axis-aligned box.
                         var bbox = geo.GetBoundingBox(Plane.WorldXY);
                         // output it
-                        var p = bbox.PointAt(0.5, 0.5, 0);
-                        // Parameters (0.5, 0.5, 0) give the box centre in world X and Y but the
-                        // box's lowest Z. For a box from (0,0,2) to (4,6,10) this is (2,3,2).
+                        var p = bbox.PointAt(0.5, 0.5, 0.5);
+                        // Parameters (0.5, 0.5, 0.5) give the box centre. For a box from (0,0,2)
+                        // to (4,6,10) this is (2,3,6).
                         DA.SetData(0, new GH_Point(p));
                         break;
                     }

@@ -123,12 +123,12 @@ namespace BriviMex.Tests
         }
 
         [Fact]
-        public void GeometryLocationGivesTheBottomCentreOfTheBox()
+        public void GeometryLocationGivesTheCentreOfTheBox()
         {
             Host.NewDocuments();
             var id = AddBox(0, 0, 2, 4, 6, 10);
             var c = Host.Solve("Geometry_Location", id.ToString());
-            Assert.Equal(new Point3d(2, 3, 2), Host.OutValues<Point3d>(c, 0).Single());
+            Assert.Equal(new Point3d(2, 3, 6), Host.OutValues<Point3d>(c, 0).Single());
         }
 
         [Fact]

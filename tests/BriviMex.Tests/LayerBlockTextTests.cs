@@ -156,6 +156,19 @@ namespace BriviMex.Tests
             Assert.Equal(2, Host.Out(c, 3).Count);
         }
 
+        /// <summary>Issue 23: a block whose first part is a nested block is placed at its own insertion point.</summary>
+        [Fact]
+        public void ExplodeBlockOfANestedBlockGivesTheInstancesPosition()
+        {
+            var doc = Host.NewDocuments();
+            Door(doc, Vector3d.Zero);
+            var door = new InstanceReferenceGeometry(doc.InstanceDefinitions.Find("Door").Id, Transform.Translation(3, 0, 0));
+            int wall = doc.InstanceDefinitions.Add("Wall", "", Point3d.Origin, new GeometryBase[] { door });
+            var c = Host.Solve("Explode_Block", doc.Objects.AddInstanceObject(wall, Transform.Translation(5, 2, 0)).ToString(), "false");
+            Assert.Equal(new Point3d(8, 2, 0), ((Curve)Host.OutValues<object>(c, 0)[0]).PointAtStart);
+            Assert.Equal(new[] { new Point3d(5, 2, 0) }, Host.OutValues<Point3d>(c, 2));
+        }
+
         [Fact]
         public void ExplodeTextGivesPlaneTextOutlinesAndRectangle()
         {
