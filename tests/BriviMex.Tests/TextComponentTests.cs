@@ -40,6 +40,15 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { 12.0, 3.5 }, Host.OutValues<double>(c, 1));
         }
 
+        /// <summary>Issue 23: the half-width flag turns full-width digits into numbers.</summary>
+        [Fact]
+        public void IsNumberWithTheFlagConvertsFullWidthDigits()
+        {
+            var c = Host.Solve("IsNumber", "１２;３．５", "true");
+            Assert.Equal(new[] { "True", "True" }, Host.Out(c, 0));
+            Assert.Equal(new[] { 12.0, 3.5 }, Host.OutValues<double>(c, 1));
+        }
+
         [Fact]
         public void AMissingInputLeavesTheOutputEmptyWithAWarning()
         {
