@@ -360,11 +360,12 @@ namespace BriviMex
                 }
 
                 // The save runs as a task and is awaited, so the library scan starts only after
-                // the file is written.
+                // the file is written. The task runs on this (the editor's) thread, since the save
+                // drives the document editor.
                 await Task.Factory.StartNew(() =>
                 {
                     Instances.DocumentEditor.ScriptAccess_SaveDocumentAs(Path.Combine(ghPath, Path.GetFileName(savePath)));
-                });
+                }, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
                 // Names are taken once, before the loop, and only assemblies already loaded by
                 // then can be matched.
