@@ -110,6 +110,20 @@ namespace BriviMex.Tests
             Assert.NotEqual(0, plane.ZAxis.IsParallelTo(Vector3d.XAxis));
         }
 
+        /// <summary>Issue 23: an object deleted after the solution is left out of the next frames.</summary>
+        [Fact]
+        public void GeometryFaceToCameraSkipsAnObjectDeletedSinceTheSolution()
+        {
+            var deleted = rhino.Objects.AddPolyline(RectangleYZ);
+            var kept = rhino.Objects.AddPolyline(RectangleYZ);
+            SolveInView("Top", "GeometryFaceToCamera", "true", deleted + ";" + kept);
+            rhino.Objects.Delete(deleted, true);
+            rhino.Views.ActiveView = rhino.Views.Find("Front", false);
+            Redraw();
+            Assert.True(((Curve)rhino.Objects.FindId(kept).Geometry).TryGetPlane(out var plane));
+            Assert.NotEqual(0, plane.ZAxis.IsParallelTo(Vector3d.YAxis));
+        }
+
         /// <summary>Issue 24: an object of a kind with no normal, after one with a normal, stays as it is.</summary>
         [Fact]
         public void GeometryFaceToCameraLeavesAnExtrusionAfterARectangle()

@@ -49,6 +49,13 @@ namespace ViewportRotation {
 
             Rhino.DocObjects.RhinoObject rhinoObject = objectTable.FindId(id);
 
+            // An object deleted since the solution that made this list is no longer found, and is
+            // skipped. A turned object keeps its id, so it is found again in the next frame.
+            if (rhinoObject == null)
+            {
+              continue;
+            }
+
             Rhino.Geometry.GeometryBase geometry = (Rhino.Geometry.GeometryBase)GetGeometry(rhinoObject);
 
             // True asks for an accurate box. An invalid box, as from empty geometry, skips the
@@ -143,7 +150,7 @@ namespace ViewportRotation {
             Rhino.Geometry.Transform rotation = CreateRotation(normal, cameraDirection, center);
 
             // True replaces the original. The document object is changed for good, not only drawn
-            // turned, and the id may be replaced.
+            // turned, and keeps its id.
             TransformObject(GetObjectTable(document), id, rotation, true);
 
             PushModelTransform2(GetDisplayPipeline(b), rotation);
