@@ -49,6 +49,13 @@ namespace ViewportRotation {
 
             Rhino.DocObjects.RhinoObject rhinoObject = objectTable.FindId(id);
 
+            // An object deleted since the solution that made this list is no longer found, and is
+            // skipped. A turned object keeps its id, so it is found again in the next frame.
+            if (rhinoObject == null)
+            {
+              continue;
+            }
+
             Rhino.Geometry.GeometryBase geometry = (Rhino.Geometry.GeometryBase)GetGeometry(rhinoObject);
 
             // True asks for an accurate box. An invalid box, as from empty geometry, skips the
@@ -119,14 +126,19 @@ namespace ViewportRotation {
             else if (objectType == Rhino.DocObjects.ObjectType.Annotation)
             {
 
-              Rhino.DocObjects.TextObject textObject = rhinoObject as Rhino.DocObjects.TextObject;
+              Rhino.Geometry.AnnotationBase annotation = geometry as Rhino.Geometry.AnnotationBase;
 
-              normal = GetTextNormal(textObject);
+              normal = GetTextNormal(annotation);
+            }
+
+            else
+            {
+              normal = GetZeroVector();
             }
 
             // A zero vector means the object gave no usable plane, such as a non-planar surface,
-            // open curve or closed mesh. Rotating from a zero vector has no defined result, so the
-            // object stays as it is.
+            // open curve or closed mesh, or is of a kind not handled above. Rotating from a zero
+            // vector has no defined result, so the object stays as it is.
             if (AreVectorsEqual(normal, GetZeroVector()))
             {
               continue;
@@ -138,7 +150,7 @@ namespace ViewportRotation {
             Rhino.Geometry.Transform rotation = CreateRotation(normal, cameraDirection, center);
 
             // True replaces the original. The document object is changed for good, not only drawn
-            // turned, and the id may be replaced.
+            // turned, and keeps its id.
             TransformObject(GetObjectTable(document), id, rotation, true);
 
             PushModelTransform2(GetDisplayPipeline(b), rotation);
@@ -236,11 +248,12 @@ namespace ViewportRotation {
 
       [MethodImpl(MethodImplOptions.NoInlining)]
 
-      private Rhino.Geometry.Vector3d GetTextNormal(Rhino.DocObjects.TextObject textObject)
+      private Rhino.Geometry.Vector3d GetTextNormal(Rhino.Geometry.AnnotationBase annotation)
       {
 
-        // The text's own plane Z axis is its facing direction.
-        Rhino.Geometry.Plane plane = GetAnnotationPlane(GetTextGeometry(textObject));
+        // The annotation's own plane Z axis is its facing direction: a text's, a dimension's or a
+        // leader's.
+        Rhino.Geometry.Plane plane = GetAnnotationPlane(annotation);
 
         return plane.ZAxis;
       }
@@ -303,11 +316,9 @@ namespace ViewportRotation {
 
         else if (objectType == Rhino.DocObjects.ObjectType.Annotation)
         {
-          // Annotations are read from the exploded object, not from the geometry, because the text
-          // normal helper needs the TextObject.
-          Rhino.DocObjects.TextObject textObject = pieces[0] as Rhino.DocObjects.TextObject;
+          Rhino.Geometry.AnnotationBase annotation = geometry as Rhino.Geometry.AnnotationBase;
 
-          result = GetTextNormal(textObject);
+          result = GetTextNormal(annotation);
         }
 
         return result;
