@@ -66,8 +66,8 @@ namespace Lanlalor.Data
 
 
         /// <summary>
-        /// DataTree version of the GH_Structure matching. Padding with the last item, trimming, and
-        /// changing data2's own branch lists in place all work the same way.
+        /// DataTree version of the GH_Structure matching. Padding with the last item and trimming
+        /// work the same way, and data2's own branch lists are left as they are.
         /// </summary>
         public static DataTree<T2> MatchDataTree<T1,T2>(this DataTree<T1> data1, DataTree<T2> data2)
         {
@@ -110,7 +110,7 @@ namespace Lanlalor.Data
                     //Branchの最後のデータを取得
                     var copyData = item2Items.LastOrDefault().CopyDataByCount(countGap);
 
-                    item2Items.AddRange(copyData);
+                    item2Items = item2Items.Concat(copyData).ToList();
 
                     returnList.AddRange(item2Items, paths2[i]);
                     continue;

@@ -161,9 +161,8 @@ namespace Lanlalor.Data
                     //Branchの最後のデータを取得
                     var copyData = item2Items.LastOrDefault().CopyDataByCount(countGap);
 
-                    // AddRange extends the branch list held by data2 itself, so the tree passed in
-                    // is changed as well.
-                    item2Items.AddRange(copyData);
+                    // The padded branch is a new list, so the tree passed in keeps its branch.
+                    item2Items = item2Items.Concat(copyData).ToList();
 
                     returnList.AppendRange(item2Items, paths2[i]);
                     continue;
@@ -233,7 +232,7 @@ namespace Lanlalor.Data
                     //Branchの最後のデータを取得
                     var copyData = item2Items.LastOrDefault().CopyDataByCount(countGap);
 
-                    item2Items.AddRange(copyData);
+                    item2Items = item2Items.Concat(copyData).ToList();
 
                     returnList.AppendRange(item2Items, paths2[i]);
                     continue;
