@@ -233,7 +233,7 @@ namespace Lanlalor.Geometry
             }
 
             p = initPlane;
-            p = RotateToMinPlane(geo, p);
+            p = RotateToMinPlane(geo, p, iter);
             // The final box is measured again in the chosen plane, so it matches the returned
             // plane.
             geo.GetBoundingBox(p, out box);
@@ -258,7 +258,8 @@ namespace Lanlalor.Geometry
         /// <returns></returns>
         private static Plane RotateToMinPlane(object b, Plane plane, int iter = 2)
         {
-            if (iter > 1) return RotateToMinPlane(b, plane, iter - 1);
+            // Each earlier pass turns the plane first, and this pass refines the plane it returns.
+            if (iter > 1) plane = RotateToMinPlane(b, plane, iter - 1);
             // Rotations run X, then Y, then Z. Each axis is searched on the plane already turned
             // by the previous step, so the order changes the result.
             var min_angle_x = GetMinAngle(b, plane, plane.XAxis);
