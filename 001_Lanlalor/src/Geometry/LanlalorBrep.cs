@@ -43,9 +43,16 @@ namespace Lanlalor.Geometry
 			current.Add(0);
 			int order = 0;
 			// Breadth-first walk over face adjacency; each pass takes one ring of neighbours, and
-			// faces.Count passes are enough to reach every connected face.
+			// faces.Count passes are enough to reach every face. When a ring runs out while faces
+			// are still at -1 (a brep of separate pieces), the first of them seeds the next piece.
 			for (int j = 0; j < faces.Count; j++)
 			{
+				if (current.Count == 0 && dictionary.ContainsValue(-1))
+				{
+					int seed = dictionary.First((KeyValuePair<int, int> pair) => pair.Value == -1).Key;
+					dictionary[seed] = ++order;
+					current.Add(seed);
+				}
 				List<int> next = new List<int>();
 				foreach (int index in current)
 				{
@@ -69,16 +76,14 @@ namespace Lanlalor.Geometry
 				}
 				current = next;
 			}
-			// Inverts face-to-order into order-to-face. A face never reached keeps -1, so several
-			// faces share that key and only the last one kept survives.
+			// Inverts face-to-order into order-to-face; every face has its own order number by now.
 			Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
 			foreach (int key in dictionary.Keys)
 			{
 				dictionary2[dictionary[key]] = key;
 			}
 			List<Brep> list2 = new List<Brep>();
-			// Keys 0..Count-1 are read as order numbers here; an order that was never given makes
-			// the lookup throw.
+			// Keys 0..Count-1 are read as order numbers here.
 			foreach (int key in dictionary.Keys)
 			{
 				list2.Add(list[dictionary2[key]]);
@@ -100,10 +105,9 @@ namespace Lanlalor.Geometry
 			}
 			double num = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
 			List<Brep> list = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
-			// Samples each surface at half of each domain midpoint, not at the midpoint itself: a
-			// domain 0..10 gives parameter 2.5. Surfaces are read from brep.Surfaces, so the face
-			// list and the point list line up only while faces and surfaces share indices.
-			List<Point3d> list2 = brep.Surfaces.Select((Surface srf) => srf.PointAt(srf.Domain(0).Mid / 2.0, srf.Domain(1).Mid / 2.0)).ToList<Point3d>();
+			// Samples each face at the midpoint of its domain; the points are read from the faces,
+			// so they line up with the face list.
+			List<Point3d> list2 = brep.Faces.Select((BrepFace srf) => srf.PointAt(srf.Domain(0).Mid, srf.Domain(1).Mid)).ToList<Point3d>();
 			List<int> indexs = new List<int>();
 			// The indexes that come back order the faces by where their sample points fall along
 			// the curve.
