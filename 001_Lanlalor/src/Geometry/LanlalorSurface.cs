@@ -259,11 +259,12 @@ namespace Lanlalor.Geometry
             // materialized collection rather than a one-shot query.
             int breps_count = breps.Count();
             var v = new SurfaceType[breps_count];
-            // Each task writes only its own slot of v; this relies on SurfaceTypes being safe to
-            // call on separate faces at the same time.
+            // Each task writes only its own slot of v. SurfaceTypes shrinks and reparameterizes the
+            // face inside its parent brep, so faces of one brep take turns on that brep.
             System.Threading.Tasks.Parallel.For(0, breps_count, index =>
             {
-                v[index] = SurfaceTypes(breps.ElementAt(index), tolerance);
+                var face = breps.ElementAt(index);
+                lock (face.Brep) { v[index] = SurfaceTypes(face, tolerance); }
             });
 
 
