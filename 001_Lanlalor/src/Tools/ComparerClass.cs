@@ -20,11 +20,12 @@ namespace Lanlalor.Tools
 
         /// <summary>
         /// Hash-based collections call Equals only when hash codes match, so objects the function
-        /// deems equal must also share their own hash codes.
+        /// deems equal must share a hash code: every object gets the same one, and the function
+        /// decides.
         /// </summary>
         public int GetHashCode(T obj)
         {
-            return obj == null ? 0 : obj.GetHashCode();
+            return 0;
         }
     }
 }
