@@ -117,6 +117,8 @@ namespace Lanlalor.Tools
             //循环根据提供的数据量进行分组
             foreach (var num in range)
             {
+                //起点已超出数据量的范畴弃用
+                if (lastEndindex >= listDataCount) { break; }
                 // Groups are cut back to back from a running offset using half-open ranges, so no
                 // item is taken twice. A size of zero gives equal start and end, and that throws
                 // in TryGetIntervalData.
@@ -232,18 +234,18 @@ namespace Lanlalor.Tools
             return Enumerable.Range(0, count).ToList();
         }
 
-        //将哈希表中的非零值转为列表
+        //将哈希表中的值转为列表
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<int> HashtableToList(object table)
         {
-            // Keys and values are the same number, so only values are read. Zeros are skipped.
+            // Keys and values are the same number, so only values are read.
             var hashtable = (Hashtable)table;
             List<int> back_List = new List<int>(hashtable.Count);
 
             foreach (var value in hashtable.Values)
             {
                 int value_i = (int)value;
-                if (value_i != 0) { back_List.Add(value_i); }
+                back_List.Add(value_i);
             }
 
             return back_List;
@@ -280,8 +282,8 @@ namespace Lanlalor.Tools
                 //获取索引值必然是originData的下标，当随机出来的值已存在时，则为重复属性，应当去除并跳过
                 int index_i = originData.ToList()[random_i];
 
-                //去除重复属性，及若当前索引值等于起初设定概括住的长度的值时（则等于该值的下标不存在，马上跳过）
-                if (!result.ContainsValue(index_i) && index_i != 0)
+                //去除重复属性
+                if (!result.ContainsValue(index_i))
                 {
                     //原数据抽出,该抽出包含若值不存在会跳过
                     result.Add(index_i, index_i);
@@ -339,7 +341,7 @@ namespace Lanlalor.Tools
                     int temCount = ratioIndex > ratioCount - 1 ? dataCount - offsetCount : (int)((i / ratioSum) * dataCount);
 
                     //生成列表:原索引
-                    List<int> tempIndexList = randomList.TryGetIntervalData(offsetCount, offsetCount + temCount).ToList();
+                    List<int> tempIndexList = temCount == 0 ? new List<int>() : randomList.TryGetIntervalData(offsetCount, offsetCount + temCount).ToList();
                     reslutIndexList.Add(tempIndexList);
 
                     //生成列表
@@ -352,7 +354,7 @@ namespace Lanlalor.Tools
                 else
                 {
                     //最后一个列表是给定的最后一个余值
-                    List<int> tempIndexList = randomList.TryGetIntervalData(offsetCount, randomList.Count() + 1).ToList();
+                    List<int> tempIndexList = offsetCount == dataCount ? new List<int>() : randomList.TryGetIntervalData(offsetCount, randomList.Count() + 1).ToList();
                     reslutIndexList.Add(tempIndexList);
 
                     List<T> tempList = tempIndexList.Select(index => listData[index]).ToList();
