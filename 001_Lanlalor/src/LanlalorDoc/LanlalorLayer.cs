@@ -22,7 +22,7 @@ namespace Lanlalor.LanlalorDoc
             {
                 // File3dm.Read returns null rather than throwing for some unreadable files. That
                 // case falls through and gives an empty list, not the exception.
-                var _3dmfile = Rhino.FileIO.File3dm.Read(modelPath);
+                using (var _3dmfile = Rhino.FileIO.File3dm.Read(modelPath))
                 if (_3dmfile != null)
                 {
                     var layers = _3dmfile.AllLayers;
