@@ -57,6 +57,28 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { 3, 3, 4 }, groups.Select(g => g.Count));
             Assert.Equal(a, idx.SelectMany(i => i));
             Assert.Equal(idx.SelectMany(i => i).Select(i => "x" + i), groups.SelectMany(g => g));
+
+            // The old method can draw item 0 into an early group too.
+            var oldIdx = new Grasshopper.DataTree<int>();
+            items.RandomSplitListold(new List<double> { 9, 1 }, 7, ref oldIdx);
+            Assert.Equal(ZeroToNine, oldIdx.AllData().OrderBy(i => i));
+            Assert.NotEqual(new[] { 0 }, oldIdx.Branch(1));
+        }
+
+        [Fact]
+        public void SplitListDropsTheSizesPastTheItems()
+        {
+            var tree = ZeroToNine.SplitList(new[] { 6, 6, 6 });
+            Assert.Equal(new[] { 6, 4 }, tree.TreeToList().Select(l => l.Count));
+            Assert.Equal(ZeroToNine, tree.AllData());
+        }
+
+        [Fact]
+        public void ComparerClassMatchesEqualGeometryInHashSets()
+        {
+            var comparer = new ComparerClass<Rhino.Geometry.Point>((a, b) => a.Location == b.Location);
+            var points = new[] { new Rhino.Geometry.Point(new Point3d(1, 2, 3)), new Rhino.Geometry.Point(new Point3d(1, 2, 3)), new Rhino.Geometry.Point(Point3d.Origin) };
+            Assert.Equal(2, points.Distinct(comparer).Count());
         }
 
         [Fact]
@@ -104,6 +126,18 @@ namespace BriviMex.Tests
             Assert.Equal(new[] { "{0}", "{1}", "{2}" }, tree.Paths.Select(p => p.ToString()));
             Assert.Equal(new[] { 1, 2, 3 }, tree.AllData());
             Assert.Equal(new[] { 2, 0, 1 }, tree.TreeToList().Select(l => l.Count));
+
+            // Padding a branch leaves the second tree's own branch as it was.
+            var one = new GH_Structure<GH_String>();
+            one.Append(new GH_String("p"), new GH_Path(0));
+            var three = new GH_Structure<GH_Integer>();
+            three.AppendRange(new[] { 1, 2, 3 }.Select(i => new GH_Integer(i)), new GH_Path(0));
+            Assert.Equal(3, three.MatchDataTree(one).DataCount);
+            Assert.Equal(3, three.MatchDataTree2(one).DataCount);
+            Assert.Equal(1, one.DataCount);
+            var plain = new Grasshopper.DataTree<string>(new[] { "p" }, new GH_Path(0));
+            Assert.Equal(3, new Grasshopper.DataTree<int>(new[] { 1, 2, 3 }, new GH_Path(0)).MatchDataTree(plain).DataCount);
+            Assert.Single(plain.AllData());
         }
 
         [Fact]
@@ -180,6 +214,17 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void GetMinBoundingBoxRefinesWithMoreIterations()
+        {
+            var points = new PolylineCurve(new[] { new Point3d(8, 2, 5), new Point3d(0, 9, 8), new Point3d(2, 8, 2), new Point3d(8, 10, 1), new Point3d(0, 8, 3), new Point3d(1, 4, 10) });
+            Plane plane = Plane.Unset;
+            double once = points.GetMinBoundingBox(Plane.WorldXY, ref plane).Volume;
+            var box = points.GetMinBoundingBox(Plane.WorldXY, ref plane, 5);
+            Assert.True(box.Volume < once - 1, box.Volume + " after 5 passes, " + once + " after 2");
+            Assert.Equal(box.Volume, points.GetBoundingBox(plane).Volume, 6);
+        }
+
+        [Fact]
         public void TryGetPolyLineCurveAngleGivesInnerAnglesAtTheCorners()
         {
             var corners = new List<Point3d>();
@@ -209,6 +254,26 @@ namespace BriviMex.Tests
             var box = ext.GetBoundingBox(true);
             Assert.Equal(new BoundingBox(0, 0, 0, 4, 2, 3).ToString(), new BoundingBox(Math.Round(box.Min.X, 9), Math.Round(box.Min.Y, 9), Math.Round(box.Min.Z, 9), Math.Round(box.Max.X, 9), Math.Round(box.Max.Y, 9), Math.Round(box.Max.Z, 9)).ToString());
             Assert.Null(LanlalorExtrusion.CreateExtrusion(Poly(0, 0, 4, 0, 4, 2, 0, 2, 0, 0), new Curve[0], 0, Vector3d.ZAxis));
+        }
+
+        [Fact]
+        public void SortBrepFacesTakesEveryFaceOfSeparatePiecesAndSharedSurfaces()
+        {
+            Host.NewDocuments();
+            var two = Brep.CreateFromBox(new BoundingBox(5, 0, 0, 6, 1, 1));
+            two.Append(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 1, 1, 1)));
+            Assert.Equal(new[] { true, true }, two.SortBrepFaces().Select(b => b.IsSolid));
+
+            // Along the curve by each face's own midpoint: a domain away from zero, and two faces on one surface.
+            var line = new LineCurve(new Point3d(0, 0.5, 0), new Point3d(50, 0.5, 0));
+            var strips = Brep.CreateFromSurface(new PlaneSurface(Plane.WorldXY, new Interval(30, 40), new Interval(0, 1)));
+            strips.Append(Brep.CreateFromSurface(new PlaneSurface(new Plane(new Point3d(20, 0, 0), Vector3d.ZAxis), new Interval(0, 9), new Interval(0, 1))));
+            Assert.Equal(new[] { 20.0, 30 }, strips.SortBrepFaces(line).Select(b => Math.Round(b.GetBoundingBox(true).Min.X, 6)));
+            var shared = new Brep();
+            int srf = shared.AddSurface(new PlaneSurface(Plane.WorldXY, new Interval(0, 20), new Interval(0, 1)));
+            foreach (var x in new[] { 0.0, 11 })
+                shared.Loops.AddPlanarFaceLoop(shared.Faces.Add(srf).FaceIndex, BrepLoopType.Outer, new[] { Poly(x, 0, x + 9, 0, x + 9, 1, x, 1, x, 0) });
+            Assert.Equal(2, shared.SortBrepFaces(line).Length);
         }
 
         [Fact]

@@ -72,6 +72,9 @@ namespace BriviMex.Tests
             var c = Host.Solve("RandomPartitionList", "x0;x1;x2;x3;x4;x5;x6;x7;x8;x9", "1;1;1", "2");
             Assert.Equal(new[] { "x7,x4,x1", "x9,x3,x8", "x2,x0,x5,x6" }, Branches(c, 0));
             Assert.Equal(new[] { "7,4,1", "9,3,8", "2,0,5,6" }, Branches(c, 1));
+            // Groups whose share floors to zero come out empty.
+            Assert.Equal(new[] { "", "", "b,a" }, Branches(Host.Solve("RandomPartitionList", "a;b", "1;1;1", "2"), 0));
+            Assert.Equal(new[] { "c,b,a", "" }, Branches(Host.Solve("RandomPartitionList", "a;b;c", "1;0", "2"), 0));
         }
 
         [Fact]
