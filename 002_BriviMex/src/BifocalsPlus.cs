@@ -103,11 +103,14 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             }, 1);
             // FindObjects is asked for at most one match, and the solve only continues when that
             // match's Name equals the looked-up string exactly. Otherwise the user is told and the
-            // match is removed from the document.
+            // match, if there is one, is removed from the document.
             if (list.Count != 1 || list[0].Name != (string)GetStringResource(26974))
             {
                 MessageBox.Show(Messages[3]);
-                document.RemoveObject(list[0], true);
+                if (list.Count != 0)
+                {
+                    document.RemoveObject(list[0], true);
+                }
                 return;
             }
             GH_ActiveObject activeObject = list[0] as GH_ActiveObject;

@@ -103,9 +103,6 @@ namespace BriviMex
                 {
                     foreach (var o in this._guidsAndObjs)
                     {
-                        // One type name is added per stored key before any branch is built, so
-                        // type names and branches follow the same key order.
-                        this._getTypeGuid.Add(new List<string>() { o.Key });
                         if (o.Key == ObjectType.InstanceReference.ToString())
                         {
                             // Only block instances that still exist, are valid and are not deleted
@@ -222,6 +219,10 @@ namespace BriviMex
                             this._getOutGeom.Add(geometryBases);
                             this._getOutGeoAttri.Add(objectAttributes);
                         }
+                        // One type name is added per branch the key has built, so type names and
+                        // branches follow the same order even where a key gives a branch per
+                        // block instance or point cloud.
+                        while (this._getTypeGuid.Count < this._getOutGuid.Count) this._getTypeGuid.Add(new List<string>() { o.Key });
                     }
 
                     DA.SetDataTree(0, LanlalorDataTree.ListToTree<Guid>(this._getOutGuid));

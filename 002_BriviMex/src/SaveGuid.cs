@@ -649,9 +649,8 @@ namespace BriviMex
                 gripPositions.AppendRange(positionList);
                 gripIndices.AppendRange(indexList);
 
-                // When the new set holds no grips, the grip stores are left as they were, so an
-                // earlier entry under the same name can remain and later be paired with this set's
-                // guid list.
+                // When the new set holds no grips, the grip stores are left as they were; the name
+                // is new to GuidStore, and removing or replacing a set clears its grip entries.
                 if (!gripPositions.IsEmpty)
                 {
                     if (owner.GripPositionStore.ContainsKey(owner.EntryName))
@@ -788,8 +787,8 @@ namespace BriviMex
                     // Items are removed while looping over SelectedItems; removing an item also
                     // removes it from that collection, so some selected items may be left behind.
                     listView1.Items.Remove(item);
-                    // Only GuidStore and SavedGuids are cleared for the key; the grip stores keep
-                    // their entries under that name.
+                    // The grip stores are cleared for the key too, so a set saved later under the
+                    // same name is not paired with this set's control points.
                     if (owner.GuidStore.ContainsKey(key))
                     {
                         owner.GuidStore.Remove(key);
@@ -799,6 +798,9 @@ namespace BriviMex
                     {
                         owner.SavedGuids.Remove(key);
                     }
+
+                    owner.GripIndexStore.Remove(key);
+                    owner.GripPositionStore.Remove(key);
                 }
 
                 Holder.Window.Close();
@@ -864,6 +866,12 @@ namespace BriviMex
                         owner.GripPositionStore.Add(owner.EntryName, gripPositions);
                     }
                 }
+                else
+                {
+                    // A replacing set with no control points drops the grips of the set it
+                    // replaces.
+                    owner.GripPositionStore.Remove(owner.EntryName);
+                }
 
                 if (!gripIndices.IsEmpty)
                 {
@@ -875,6 +883,10 @@ namespace BriviMex
                     {
                         owner.GripIndexStore.Add(owner.EntryName, gripIndices);
                     }
+                }
+                else
+                {
+                    owner.GripIndexStore.Remove(owner.EntryName);
                 }
 
                 PickerForm.Close();

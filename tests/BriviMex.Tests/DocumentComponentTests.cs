@@ -280,6 +280,22 @@ namespace BriviMex.Tests
         }
 
         [Fact]
+        public void GetGuidNamesTheTypeOfEachCloudsBranch()
+        {
+            doc = Host.NewDocuments();
+            var cloud = new PointCloud(new[] { new Point3d(1, 1, 0), new Point3d(2, 2, 0) });
+            var first = doc.Objects.AddPointCloud(cloud);
+            var second = doc.Objects.AddPointCloud(cloud);
+            var line = doc.Objects.AddLine(new Line(Point3d.Origin, new Point3d(5, 0, 0)));
+            doc.Objects.Select(new[] { first, second, line }, true);
+            var c = Host.Solve("GetGuid");
+            Click(c, "bottomBand");
+            Assert.True(Host.Document.RunScheduledSolution());
+            Assert.Equal(new[] { first, second, line }, Host.OutValues<Guid>(c, 0));
+            Assert.Equal(new[] { "PointSet", "PointSet", "Curve" }, Host.Out(c, 3));
+        }
+
+        [Fact]
         public void GetGuidTopButtonKeepsThePickOrder()
         {
             doc = Host.NewDocuments();
@@ -368,6 +384,41 @@ namespace BriviMex.Tests
             ChooseSets(c, "grip");
             Assert.Equal(new[] { again.Id.ToString() }, Host.Out(c, 0));
             Assert.Empty(unexpected);
+        }
+
+        static void Input(GH_Component c, string value)
+        {
+            c.Params.Input[0].RemoveAllSources();
+            Example.Program.SetInputs(c, new[] { value });
+            Host.Resolve(c);
+        }
+
+        [Fact]
+        public void SaveGuidForgetsTheGripsOfAReplacedOrRemovedSet()
+        {
+            TwoCurves();
+            doc.Objects.Find(A).GripsOn = true;
+            var grip = doc.Objects.Find(A).GetGrips()[1].Id.ToString();
+            var c = Host.Solve("SaveGuid", grip);
+            Example.Program.ClickMenu(c, Token(42862));
+            StoreSet(c, "set", false);
+            Input(c, A + ";" + B);
+            StoreSet(c, "set", true);
+            ChooseSets(c, "set");
+            Assert.Equal(new[] { A.ToString(), B.ToString() }, Host.Out(c, 0));
+
+            Input(c, grip);
+            StoreSet(c, "set", true);
+            WhenShown(form =>
+            {
+                All<ListView>(form).Single().Items[0].Selected = true;
+                PressButton(form, Token(9816));
+            });
+            Click(c, "part2");
+            Input(c, A + ";" + B);
+            StoreSet(c, "set", false);
+            ChooseSets(c, "set");
+            Assert.Equal(new[] { A.ToString(), B.ToString() }, Host.Out(c, 0));
         }
     }
 }
