@@ -116,17 +116,18 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             GH_ActiveObject activeObject = list[0] as GH_ActiveObject;
             if (activeObject != null)
             {
-                // Up to two objects are searched for here. The code reads both list2[0] and
-                // list2[1], so it expects two matches.
+                // Up to two objects are searched for here, and the handler is attached when
+                // either match carries the nickname; none may be found once it is renamed.
                 List<IGH_DocumentObject> list2 = document.FindObjects(new List<string>
                 {
                     (string)GetStringResource(26930)
                 }, 2);
-                if (list2[0].NickName == (string)GetStringResource(26930) || list2[1].NickName == (string)GetStringResource(26930))
+                if (list2.Any((IGH_DocumentObject o) => o.NickName == (string)GetStringResource(26930)))
                 {
                     // The handler unsubscribes itself on the first expiry. A later solve
-                    // re-subscribes it, so the watched object triggers at most one refresh per
-                    // solve.
+                    // re-subscribes it, removing it first so that it is attached only once, and
+                    // the watched object triggers at most one refresh per solve.
+                    activeObject.SolutionExpired -= OnWatchedObjectSolutionExpired;
                     activeObject.SolutionExpired += OnWatchedObjectSolutionExpired;
                 }
             }

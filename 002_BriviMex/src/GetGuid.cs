@@ -154,9 +154,9 @@ namespace BriviMex
                         }
                         else if (o.Key == ObjectType.PointSet.ToString())
                         {
-                            // Point clouds are not checked for deletion, so a missing cloud makes
-                            // the cast yield null and the catch below empties every output.
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => (PointCloudObject)doc.Objects.Find(g3));
+                            // Find returns null for an object deleted since it was picked; it is
+                            // left out, as are deleted objects of the other kinds below.
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => (PointCloudObject)doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             foreach (var pcO in g)
                             {
                                 guid = new List<Guid>();
@@ -182,7 +182,7 @@ namespace BriviMex
                             geometryBases = new List<GeometryBase>();
                             guid = new List<Guid>();
                             objectAttributes = new List<ObjectAttributes>();
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3));
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             foreach (RhinoObject geo in g)
                             {
                                 geometryBases.Add(null);
@@ -200,7 +200,7 @@ namespace BriviMex
                             geometryBases = new List<GeometryBase>();
                             guid = new List<Guid>();
                             objectAttributes = new List<ObjectAttributes>();
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3));
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             // With no Guids the key still gets empty branches, keeping branch
                             // positions aligned with the type names in _getTypeGuid.
                             if (g.Count() == 0)

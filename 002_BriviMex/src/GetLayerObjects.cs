@@ -251,7 +251,8 @@ namespace BriviMex
             Params.Input[1].Description = pa[2];
             Params.Output[0].Description = pa[4];
             Params.Output[1].Description = pa[5];
-            Params.Output[2].Description = pa[6];
+            // Output 2 is missing while the alternate mode is on.
+            if (Params.Output.Count > 2) Params.Output[2].Description = pa[6];
 
             // The type check keeps the icon override from being attempted on parameters that are
             // not GH_ActiveObject.

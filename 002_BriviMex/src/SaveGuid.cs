@@ -619,6 +619,7 @@ namespace BriviMex
                 GH_Structure<GH_Integer> gripPositions = new GH_Structure<GH_Integer>();
                 List<GH_Integer> indexList = new List<GH_Integer>();
                 List<GH_Integer> positionList = new List<GH_Integer>();
+                List<GH_Guid> inGuides = new List<GH_Guid>(owner.InGuides);
                 int count = owner.InGuides.Count;
                 for (int i = 0; i < count; i++)
                 {
@@ -631,9 +632,9 @@ namespace BriviMex
                         // 制御点の場合は親オブジェクトのGuidと制御点番号を保存
                         Rhino.DocObjects.GripObject grip = obj as Rhino.DocObjects.GripObject;
                         Guid ownerId = grip.OwnerId;
-                        // This overwrites the input list in place, so the owner ID also replaces
-                        // the grip ID in InGuides until the next solve clears it.
-                        owner.InGuides[i] = new GH_Guid(ownerId);
+                        // The owner ID replaces the grip ID in a copy of the input list, so
+                        // InGuides keeps the grip for a further save before the next solve.
+                        inGuides[i] = new GH_Guid(ownerId);
                         // positionList and indexList grow together, one entry per grip, and
                         // OnSaveClick pairs them by the same index i. For inputs [curve, grip 3 of
                         // curve] the result is guids [curve, curve], positions [1], indices [3].
@@ -642,7 +643,7 @@ namespace BriviMex
                     }
                 }
 
-                guids.AppendRange(owner.InGuides);
+                guids.AppendRange(inGuides);
                 // Add is safe here only because the ContainsKey branch above returns for an
                 // existing name; OnApplyClick uses the indexer to overwrite instead.
                 owner.GuidStore.Add(owner.EntryName, guids);
@@ -734,8 +735,8 @@ namespace BriviMex
                                 Rhino.DocObjects.RhinoObject obj = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(ownerGuid.Value);
                                 // FindId returns null when the owner object was deleted from the
                                 // document, and GetGrips returns null when grips are not turned
-                                // on; only the second case is skipped here.
-                                Rhino.DocObjects.GripObject[] grips = obj.GetGrips();
+                                // on; both cases are skipped here and keep the stored owner ID.
+                                Rhino.DocObjects.GripObject[] grips = obj?.GetGrips();
                                 if (grips == null)
                                 {
                                     continue;
@@ -834,6 +835,7 @@ namespace BriviMex
                 GH_Structure<GH_Integer> gripPositions = new GH_Structure<GH_Integer>();
                 List<GH_Integer> indexList = new List<GH_Integer>();
                 List<GH_Integer> positionList = new List<GH_Integer>();
+                List<GH_Guid> inGuides = new List<GH_Guid>(owner.InGuides);
                 int count = owner.InGuides.Count;
                 for (int i = 0; i < count; i++)
                 {
@@ -842,7 +844,7 @@ namespace BriviMex
                     {
                         Rhino.DocObjects.GripObject grip = rhinoObject as Rhino.DocObjects.GripObject;
                         Guid ownerId = grip.OwnerId;
-                        owner.InGuides[i] = new GH_Guid(ownerId);
+                        inGuides[i] = new GH_Guid(ownerId);
                         positionList.Add(new GH_Integer(i));
                         indexList.Add(new GH_Integer(grip.Index));
                     }
@@ -850,7 +852,7 @@ namespace BriviMex
 
                 gripPositions.AppendRange(positionList);
                 gripIndices.AppendRange(indexList);
-                guids.AppendRange(owner.InGuides);
+                guids.AppendRange(inGuides);
                 // The indexer overwrites the existing set; this handler runs only after the user
                 // confirms replacing a name that already exists.
                 owner.GuidStore[owner.EntryName] = guids;

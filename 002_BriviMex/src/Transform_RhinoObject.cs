@@ -169,16 +169,16 @@ namespace BriviMex
 					}
 					;
 
-					if (originalObj_Active)
+					if (originalObj_Active && list_Name.Count != 0)
 					{
 						// Only runs when the menu switch is on, so with it off the copies are
-						// still made and named but not grouped, and the output tree is not
-						// refilled. list_Name[0] throws if the branch is empty.
+						// still made, named and output but not grouped. An empty branch makes no
+						// copy and no group.
 						int index_Group = Vp2swGmPiu.Groups.Add(list_Name[0] + ResolveString(18940) + DateTime.Now.ToString());
 						Vp2swGmPiu.Groups.AddToGroup(index_Group, list_NewId);
-						eAqs3mtTlD.AppendRange(list_NewId.Select(id => new GH_Guid(id)), tree_RhinoObjID.Paths[i]);
 					}
 					;
+					eAqs3mtTlD.AppendRange(list_NewId.Select(id => new GH_Guid(id)), tree_RhinoObjID.Paths[i]);
 				}
 			}
 			;

@@ -242,14 +242,33 @@ namespace BriviMex.Tests
         }
 
         [Fact]
-        public void TransformRhinoObjectMenuOffMakesTheCopyWithoutGroupOrOutput()
+        public void TransformRhinoObjectMenuOffOutputsTheCopyWithoutGroup()
         {
             Host.NewDocuments();
             var box = AddBox(0, 0, 0, 4, 2, 3);
             var c = TransformBox(box, false);
-            Assert.Empty(Host.Out(c, 0));
+            var id = Host.OutValues<Guid>(c, 0).Single();
+            Near(new Point3d(10, 0, 0), BoxOf(id).Min);
             Assert.Equal(2, RhinoDoc.ActiveDoc.Objects.Count);
             Assert.Equal(0, RhinoDoc.ActiveDoc.Groups.Count);
+        }
+
+        [Fact]
+        public void TransformRhinoObjectPassesAnEmptyBranchOfIds()
+        {
+            Host.NewDocuments();
+            var box = AddBox(0, 0, 0, 4, 2, 3);
+            var c = TransformBox(box, true);
+            var ids = new Grasshopper.Kernel.Parameters.Param_Guid();
+            ids.PersistentData.Append(new Grasshopper.Kernel.Types.GH_Guid(box), new Grasshopper.Kernel.Data.GH_Path(0));
+            ids.PersistentData.EnsurePath(1);
+            Host.Document.AddObject(ids, false);
+            c.Params.Input[1].RemoveAllSources();
+            c.Params.Input[1].AddSource(ids);
+            Host.Resolve(c);
+            Assert.Equal(GH_RuntimeMessageLevel.Blank, c.RuntimeMessageLevel);
+            Assert.Single(Host.Out(c, 0));
+            Assert.Equal(2, c.Params.Output[0].VolatileData.PathCount);
         }
 
         [Fact]
@@ -293,6 +312,11 @@ namespace BriviMex.Tests
             Assert.True(Host.Document.RunScheduledSolution());
             Assert.Equal(new[] { first, second, line }, Host.OutValues<Guid>(c, 0));
             Assert.Equal(new[] { "PointSet", "PointSet", "Curve" }, Host.Out(c, 3));
+
+            // An object deleted since it was picked is left out; the others stay on the outputs.
+            doc.Objects.Delete(second, true);
+            Assert.Equal(new[] { first, line }, Host.OutValues<Guid>(Host.Resolve(c), 0));
+            Assert.Equal(new[] { "PointSet", "Curve" }, Host.Out(c, 3));
         }
 
         [Fact]
@@ -418,6 +442,27 @@ namespace BriviMex.Tests
             Input(c, A + ";" + B);
             StoreSet(c, "set", false);
             ChooseSets(c, "set");
+            Assert.Equal(new[] { A.ToString(), B.ToString() }, Host.Out(c, 0));
+        }
+
+        [Fact]
+        public void SaveGuidKeepsTheGripForASecondSaveAndRestoresPastADeletedOwner()
+        {
+            TwoCurves();
+            doc.Objects.Find(A).GripsOn = true;
+            var grip = doc.Objects.Find(A).GetGrips()[1].Id.ToString();
+            var c = Host.Solve("SaveGuid", grip);
+            Example.Program.ClickMenu(c, Token(42862));
+            StoreSet(c, "one", false);
+            StoreSet(c, "two", false);
+            ChooseSets(c, "two");
+            Assert.Equal(new[] { grip }, Host.Out(c, 0));
+
+            // A set whose owner was deleted keeps the owner's id; the other chosen sets are output too.
+            Input(c, B.ToString());
+            StoreSet(c, "pair", false);
+            doc.Objects.Delete(A, true);
+            ChooseSets(c, "one", "pair");
             Assert.Equal(new[] { A.ToString(), B.ToString() }, Host.Out(c, 0));
         }
     }

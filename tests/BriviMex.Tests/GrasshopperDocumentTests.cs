@@ -86,5 +86,24 @@ namespace BriviMex.Tests
             Host.Document.RemoveObject(bifocals, false);
             Assert.Equal("PickNumber", single.NickName);
         }
+
+        [Fact]
+        public void BifocalsPlusWatchesItselfOnceAndSolvesWhenRenamed()
+        {
+            Host.NewDocuments();
+            var bifocals = Host.Solve("BifocalsPlus", "false");
+            Host.Document.NewSolution(true);
+            Host.Document.NewSolution(true);
+            var watchers = (System.Delegate)typeof(GH_DocumentObject).GetField("SolutionExpired", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bifocals);
+            Assert.Single(watchers.GetInvocationList());
+
+            var pick = Host.Solve("PickNumber", "a1");
+            GH_Group single = Group(pick);
+            bifocals.NickName = "Labels";
+            Host.Resolve(bifocals);
+            Assert.Equal(GH_RuntimeMessageLevel.Blank, bifocals.RuntimeMessageLevel);
+            Assert.EndsWith("PickNumber", single.NickName);
+            Assert.NotEqual("PickNumber", single.NickName);
+        }
     }
 }

@@ -101,6 +101,8 @@ namespace BriviMex.Tests
             Assert.Equal(2, c.Params.Output.Count);
             Assert.Equal(new[] { "LineCurve", "Brep" }, Host.OutValues<object>(c, 0).Take(2).Select(g => g.GetType().Name));
             Assert.Equal(new[] { new Point3d(3, 3, 0).ToString() }, Branch(c, 0, "{0;0;1}"));
+            ((ILanlalorUpdataInterface)c).UpdateParam(GetLayerObjects.MenuTexts);
+            Assert.Equal(GetLayerObjects.MenuTexts[5], c.Params.Output[1].Description);
             File.Delete(path);
         }
 

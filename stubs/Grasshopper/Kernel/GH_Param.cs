@@ -124,16 +124,23 @@ namespace Grasshopper.Kernel
             m_data.Clear();
             if (m_sources.Count > 0)
             {
+                // Empty branches are kept, as Grasshopper keeps them along a wire.
                 foreach (var source in m_sources)
                     foreach (var path in source.VolatileData.Paths)
+                    {
+                        m_data.EnsurePath(path);
                         foreach (var item in source.VolatileData.get_Branch(path))
                             m_data.Append(Cast(item as IGH_Goo), path);
+                    }
             }
             else if (LocalData != null)
             {
                 foreach (var path in LocalData.Paths)
+                {
+                    m_data.EnsurePath(path);
                     foreach (var item in LocalData.get_Branch(path))
                         m_data.Append(Cast(item as IGH_Goo), path);
+                }
             }
             PostProcess();
         }
