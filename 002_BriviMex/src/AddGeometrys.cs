@@ -150,9 +150,9 @@ namespace BriviMex
                         // normal.
                         var moveTransform = ((GH_Goo<Transform>)LanlalorTransform.TransformCompound(new ITransform[] { orientation, scaling, rotation })).Value;
                         // This renames the source object on each iteration, not the copy. The name
-                        // is taken on by the duplicate that follows, so the name returned by the
-                        // last copy becomes the group name.
-                        groupName = SetObjectName(indexList[i], j);
+                        // is taken on by the duplicate that follows; the group keeps the branch's
+                        // name.
+                        SetObjectName(indexList[i], j);
                         var tmpGuid = DuplicateAndTransform(indexList[i], moveTransform);
                         if (tmpGuid != Guid.Empty) indexList2i.Add(tmpGuid);
                     }
