@@ -103,27 +103,31 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             }, 1);
             // FindObjects is asked for at most one match, and the solve only continues when that
             // match's Name equals the looked-up string exactly. Otherwise the user is told and the
-            // match is removed from the document.
+            // match, if there is one, is removed from the document.
             if (list.Count != 1 || list[0].Name != (string)GetStringResource(26974))
             {
                 MessageBox.Show(Messages[3]);
-                document.RemoveObject(list[0], true);
+                if (list.Count != 0)
+                {
+                    document.RemoveObject(list[0], true);
+                }
                 return;
             }
             GH_ActiveObject activeObject = list[0] as GH_ActiveObject;
             if (activeObject != null)
             {
-                // Up to two objects are searched for here. The code reads both list2[0] and
-                // list2[1], so it expects two matches.
+                // Up to two objects are searched for here, and the handler is attached when
+                // either match carries the nickname; none may be found once it is renamed.
                 List<IGH_DocumentObject> list2 = document.FindObjects(new List<string>
                 {
                     (string)GetStringResource(26930)
                 }, 2);
-                if (list2[0].NickName == (string)GetStringResource(26930) || list2[1].NickName == (string)GetStringResource(26930))
+                if (list2.Any((IGH_DocumentObject o) => o.NickName == (string)GetStringResource(26930)))
                 {
                     // The handler unsubscribes itself on the first expiry. A later solve
-                    // re-subscribes it, so the watched object triggers at most one refresh per
-                    // solve.
+                    // re-subscribes it, removing it first so that it is attached only once, and
+                    // the watched object triggers at most one refresh per solve.
+                    activeObject.SolutionExpired -= OnWatchedObjectSolutionExpired;
                     activeObject.SolutionExpired += OnWatchedObjectSolutionExpired;
                 }
             }

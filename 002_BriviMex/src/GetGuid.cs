@@ -103,9 +103,6 @@ namespace BriviMex
                 {
                     foreach (var o in this._guidsAndObjs)
                     {
-                        // One type name is added per stored key before any branch is built, so
-                        // type names and branches follow the same key order.
-                        this._getTypeGuid.Add(new List<string>() { o.Key });
                         if (o.Key == ObjectType.InstanceReference.ToString())
                         {
                             // Only block instances that still exist, are valid and are not deleted
@@ -157,9 +154,9 @@ namespace BriviMex
                         }
                         else if (o.Key == ObjectType.PointSet.ToString())
                         {
-                            // Point clouds are not checked for deletion, so a missing cloud makes
-                            // the cast yield null and the catch below empties every output.
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => (PointCloudObject)doc.Objects.Find(g3));
+                            // Find returns null for an object deleted since it was picked; it is
+                            // left out, as are deleted objects of the other kinds below.
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => (PointCloudObject)doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             foreach (var pcO in g)
                             {
                                 guid = new List<Guid>();
@@ -185,7 +182,7 @@ namespace BriviMex
                             geometryBases = new List<GeometryBase>();
                             guid = new List<Guid>();
                             objectAttributes = new List<ObjectAttributes>();
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3));
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             foreach (RhinoObject geo in g)
                             {
                                 geometryBases.Add(null);
@@ -203,7 +200,7 @@ namespace BriviMex
                             geometryBases = new List<GeometryBase>();
                             guid = new List<Guid>();
                             objectAttributes = new List<ObjectAttributes>();
-                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3));
+                            var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             // With no Guids the key still gets empty branches, keeping branch
                             // positions aligned with the type names in _getTypeGuid.
                             if (g.Count() == 0)
@@ -222,6 +219,10 @@ namespace BriviMex
                             this._getOutGeom.Add(geometryBases);
                             this._getOutGeoAttri.Add(objectAttributes);
                         }
+                        // One type name is added per branch the key has built, so type names and
+                        // branches follow the same order even where a key gives a branch per
+                        // block instance or point cloud.
+                        while (this._getTypeGuid.Count < this._getOutGuid.Count) this._getTypeGuid.Add(new List<string>() { o.Key });
                     }
 
                     DA.SetDataTree(0, LanlalorDataTree.ListToTree<Guid>(this._getOutGuid));
