@@ -57,7 +57,8 @@ namespace Lanlalor.Data
                 itemPathItem.AddRange(apList, ghPath.Increment(length - 1, j + 1));
             }
 
-            // MergeTree places data2's branches after the padding branches.
+            // MergeTree adds data2's branches; the tree keeps its branches sorted by path, so the
+            // padding paths, raised past data2's last path, come after them.
             itemPathItem.MergeTree(data2);
 
 
