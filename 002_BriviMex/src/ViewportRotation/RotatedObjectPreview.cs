@@ -437,10 +437,6 @@ namespace ViewportRotation {
 
       [MethodImpl(MethodImplOptions.NoInlining)]
 
-      internal static object GetTextGeometry(object b) => ((Rhino.DocObjects.TextObject)b).TextGeometry;
-
-      [MethodImpl(MethodImplOptions.NoInlining)]
-
       internal static Rhino.Geometry.Plane GetAnnotationPlane(object b) => ((Rhino.Geometry.AnnotationBase)b).Plane;
 
       [MethodImpl(MethodImplOptions.NoInlining)]
