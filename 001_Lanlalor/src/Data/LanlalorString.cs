@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Grasshopper.Kernel.Types;
 using Microsoft.CSharp.RuntimeBinder;
 using Rhino.DocObjects.Tables;
@@ -37,7 +36,6 @@ namespace Lanlalor.Data
         /// </summary>
         public static readonly Regex PickChineseRegex;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static LanlalorString()
         {
             // All four patterns are built once here. The two-argument Pick methods reuse only
@@ -55,7 +53,6 @@ namespace Lanlalor.Data
         /// </summary>
         /// <param name="str"> 对应字符串。 </param>
         /// <returns> 返回被删除过空格的字符串。</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string DeleteNullChar(this string str)
         {
             // A null str throws ArgumentNullException from Regex.Replace rather than returning
@@ -71,7 +68,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回一个字符串中所有汉字的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickChinese(this string str, bool deleteNull)
         {
             string temp;
@@ -94,7 +90,6 @@ namespace Lanlalor.Data
         /// </summary>
         /// <param name="str"> 对应字符串。</param>
         /// <returns> 返回一个字符串中所有汉字的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickChinese(this string str)
         {
             // Unlike the overload above, this never strips spaces and uses the compiled instance
@@ -110,7 +105,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsChinese(this string str, bool deleteNull)
         {
             var temp1 = "";
@@ -142,7 +136,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。</param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回一个字符串中所有英文字符的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickEnglish(this string str, bool deleteNull)
         {
             string temp;
@@ -164,7 +157,6 @@ namespace Lanlalor.Data
         /// </summary>
         /// <param name="str"> 对应字符串。</param>
         /// <returns> 返回一个字符串中所有英文字符的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickEnglish(this string str)
         {
             return PickEnglishRegex.Matches(str);
@@ -178,7 +170,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEnglish(this string str, bool deleteNull)
         {
             var temp1 = "";
@@ -207,7 +198,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。</param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回一个字符串中所有数字的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickNumber(this string str, bool deleteNull)
         {
             // Declared as object only to feed the casts below. It always holds a string.
@@ -226,7 +216,6 @@ namespace Lanlalor.Data
         /// </summary>
         /// <param name="str"> 对应字符串。</param>
         /// <returns> 返回一个字符串中所有数字的集成类对象。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static MatchCollection PickNumber(this string str)
         {
             return PickNumberRegex.Matches(str);
@@ -240,7 +229,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。</param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回一个布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsNumber(this string str, bool deleteNull)
         {
             object temp;
@@ -264,7 +252,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsNumberAndEnglish(this string str, bool deleteNull)
         {
             var temp1 = "";
@@ -296,7 +283,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsNumberAndChinese(this string str, bool deleteNull)
         {
             var temp1 = "";
@@ -325,7 +311,6 @@ namespace Lanlalor.Data
         /// <param name="str"> 对应字符串。 </param>
         /// <param name="deleteNull"> 判断是否需要剔除空格再进行处理，true为剔除。</param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEnglishAndChinese(this string str, bool deleteNull)
         {
             var temp1 = "";
@@ -356,7 +341,6 @@ namespace Lanlalor.Data
         /// </summary>
         /// <param name="layerName"> 图层名。 </param>
         /// <returns> 返回布尔类型的值。 </returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsLayer(this string layerName)
         {
             // FindByFullPath returns the given not-found value (-2147483647) when no layer has

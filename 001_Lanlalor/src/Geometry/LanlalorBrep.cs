@@ -4,7 +4,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Grasshopper.Kernel.Data;
 using Rhino.Geometry.Collections;
@@ -19,7 +18,6 @@ namespace Lanlalor.Geometry
 	public static class LanlalorBrep
 	{
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Brep[] SortBrepFaces(this Brep brep)
 		{
 			if ((object)brep == null)
@@ -92,7 +90,6 @@ namespace Lanlalor.Geometry
 		}
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Brep[] SortBrepFaces(this Brep brep, Curve curve)
 		{
 			if ((object)brep == null)
@@ -121,7 +118,6 @@ namespace Lanlalor.Geometry
 		}
 
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool BrepMatchBrep(this Brep brep1, Brep brep2, double tolerance)
 		{
 			if ((object)brep1 == null)
@@ -215,7 +211,6 @@ namespace Lanlalor.Geometry
 		/// <summary>
 		/// Determine if they are coincidence
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsDuplicate(this GeometryBase brep1, GeometryBase brep2, double tolerance, bool subBrep = false)
 		{
 			if ((object)brep1 == null)
@@ -265,7 +260,6 @@ namespace Lanlalor.Geometry
 			}
 			return flag2 & flag;
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static List<GeometryBase> DeleteDup(this IEnumerable<GeometryBase> geos, ref List<int> indexs)
 		{
 			List<GeometryBase> list = new List<GeometryBase>();
@@ -284,7 +278,6 @@ namespace Lanlalor.Geometry
 			indexs = list2;
 			return list;
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static List<List<GeometryBase>> DupGroup(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
 		{
 			if (geos == null)
@@ -316,7 +309,6 @@ namespace Lanlalor.Geometry
 			indexs = list3;
 			return list2;
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static List<List<GeometryBase>> DupGroupTask(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
 		{
 			if (geos == null)
@@ -367,7 +359,6 @@ namespace Lanlalor.Geometry
 			return outDictGeos.Values.Select((ConcurrentBag<GeometryBase> o) => o.ToList<GeometryBase>()).ToList<List<GeometryBase>>();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static List<GeometryBase> DeleteDup(this List<GeometryBase> geos, double tolerance, ref List<int> indexs, bool subBrep = false)
 		{
 			List<GeometryBase> list = new List<GeometryBase>();
@@ -401,7 +392,6 @@ namespace Lanlalor.Geometry
 			indexs = list2;
 			return list;
 		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Grasshopper.DataTree<GeometryBase> DupGroup(this List<GeometryBase> geos, ref Grasshopper.DataTree<int> indexs, double tolerance, bool subBrep = false)
 		{
 			if (geos == null)
@@ -442,7 +432,6 @@ namespace Lanlalor.Geometry
 			return value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static List<Brep> Split(this Brep brep, List<Curve> curves)
 		{
 			if (curves == null || 0 == curves.Count)

@@ -10,7 +10,6 @@ using Rhino.Geometry.Intersect;
 using System;
 using System.CodeDom;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 using RMA = Rhino.Geometry;
 
@@ -22,7 +21,6 @@ namespace Lanlalor.Geometry
     /// </summary>
     public static class LanlalorGeometryBase
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Brep TryToBrep(this GeometryBase geo)
         {
             // Stays null when the input is null or invalid, so callers must check for null.
@@ -73,7 +71,6 @@ namespace Lanlalor.Geometry
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Mesh TryToMesh(this GeometryBase geo, MeshingParameters param)
         {
             // Null or invalid input returns this empty mesh, not null. Only an unsupported type or

@@ -7,20 +7,17 @@ using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 
 namespace Lanlalor.Geometry
 {
     public static class LanlalorLine
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Vector3d TryToVector3d(this Line line)
         {
             return line.Direction;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Line CreateLine(this Point3d start, Vector3d vec, double distance, bool both = false)
         {
             // With both false, the line runs the full distance from start along vec.
@@ -44,7 +41,6 @@ namespace Lanlalor.Geometry
         /// The line runs distance2 back and distance1 forward along the unit direction. Example:
         /// vec (1,0,0), 3 and 1 give x from -1 to 3.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Line CreateLine(this Point3d start, Vector3d vec, double distance1, double distance2)
         {
             Point3d orig = new Point3d(start);
@@ -59,7 +55,6 @@ namespace Lanlalor.Geometry
             return new Line(orig + realVec2, move1);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Line CreateLine(this Point3d ptStart, Point3d ptEnd, bool both = false)
         {
             if (!both)

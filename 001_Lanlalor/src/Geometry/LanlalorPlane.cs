@@ -4,7 +4,6 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Geometry
 {
@@ -20,7 +19,6 @@ namespace Lanlalor.Geometry
         /// <param name="plane"></param>
         /// <param name="type"></param>
         /// <returns></returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static Plane Flip(this Plane plane, PlaneFlipType type)
         {
             Plane newPlane = new Plane();
@@ -69,7 +67,6 @@ namespace Lanlalor.Geometry
         /// <param name="plane1"></param>
         /// <param name="plane2"></param>
         /// <returns></returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static double PlaneAngle(this Plane plane1, Plane plane2)
         {
             double angle = new double();
@@ -106,7 +103,6 @@ namespace Lanlalor.Geometry
         /// <param name="vec"></param>
         /// <param name="angle"></param>
         /// <returns></returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static bool AlignPlane(ref Plane plane, Vector3d vec, ref double angle)
         {
             // An invalid plane or a zero-length vector returns false, and angle is left unchanged.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Geometry
 {
@@ -16,7 +15,6 @@ namespace Lanlalor.Geometry
         /// <param name="curve"></param>
         /// <param name="indexs"></param>
         /// <returns></returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static List<Point3d> SortAlongCurve(this IEnumerable<Point3d> pts, Curve curve, out List<int> indexs)
         {
             List<Point3d> Paraorderedpts = new List<Point3d>();
@@ -85,7 +83,6 @@ namespace Lanlalor.Geometry
         ///返回的个数，默认为1，超出数量则取全部 </param>
         /// <returns></returns>
 
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static List<Point3d> FindClosestGeometrys(this Point3d pt, List<object> geos, ref List<int> indexs, ref List<double> dis, int count = 1)
         {
             //错误排除或提示
@@ -200,7 +197,6 @@ namespace Lanlalor.Geometry
         /// <param name="y"></param>
         /// <param name="z"></param>
         /// <returns></returns>
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static Point3d NewPoint3d(this Point3d pt, double x, double y, double z)
         {
             // pt is a copy of the caller's point, so the caller only sees the new coordinates

@@ -7,7 +7,6 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using System.Runtime.CompilerServices;
 using Lanlalor.Tools;
 
 namespace Lanlalor.Geometry
@@ -21,7 +20,6 @@ namespace Lanlalor.Geometry
         /// <param name="plane"> Plane = plane of the resulting rectangle.</param>
         /// <returns></returns>
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Rectangle3d GetMinBoundingBox(this Curve poly, out Plane plane)
         {
             // Tolerances come from the active document, so one must be open.
@@ -120,7 +118,6 @@ namespace Lanlalor.Geometry
         /// </summary>
         /// <param name="poly"> Polyline curve.</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         //Method Start
         public static List<double> TryGetPolyLineCurveAngle(this Polyline poly, ref List<Point3d> anglePoints)
         {
@@ -185,7 +182,6 @@ namespace Lanlalor.Geometry
         ///</summary>
         ///<param name="poly">Polyline Curve.</param>
         ///<returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         //Method Start
         public static List<double> TryGetPolyLineCurveAngle(this Polyline poly, double distance, ref List<Point3d> anglePoints, ref List<Plane> planes)
         {
@@ -251,7 +247,6 @@ namespace Lanlalor.Geometry
         /// </summary>
         /// <param name="poly"> Polyline curve input.</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsRectangle(this Polyline poly)
         {
             int numOfLines = poly.SegmentCount;

@@ -9,7 +9,6 @@ using Rhino.UI;
 using System;
 using System.Collections.Generic;
 using GH_IO.Types;
-using System.Runtime.CompilerServices;
 using Rhino.DocObjects;
 
 namespace Lanlalor.Geometry
@@ -20,7 +19,6 @@ namespace Lanlalor.Geometry
     /// </summary>
     public static class LanlalorRhinoObject
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<GeometryBase> TryGetGeometry(this InstanceObject block, out List<ObjectAttributes> attrs)
         {
             List<GeometryBase> geos = new List<GeometryBase>();
@@ -60,7 +58,6 @@ namespace Lanlalor.Geometry
         /// The transforms are also handed back, so callers can map the geometry back to block
         /// space.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<GeometryBase> TryGetGeometry(this InstanceObject block, out List<ObjectAttributes> attrs, out List<Guid> guids, out Transform[] trans)
         {
             List<GeometryBase> geos = new List<GeometryBase>();

@@ -3,13 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Geometry
 {
     public static class LanlalorSurface
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Surface Reparameterize(this Surface surface, ref bool success)
         {
             var ri = new Rhino.Geometry.Interval(0, 1);
@@ -31,7 +29,6 @@ namespace Lanlalor.Geometry
             return surface;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static BrepFace Reparameterize(this BrepFace surface, ref bool success)
         {
             var ri = new Rhino.Geometry.Interval(0, 1);
@@ -53,7 +50,6 @@ namespace Lanlalor.Geometry
             return surface;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SurfaceType SurfaceTypes(this BrepFace srf, double tolerance)
         {
             // Shrinking before the planar test and the sampling keeps unused parts of the
@@ -126,7 +122,6 @@ namespace Lanlalor.Geometry
         /// Same classification as SurfaceTypes, but the curvature samples are evaluated in
         /// parallel; each task writes only its own array slot, so no locking is needed.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SurfaceType SurfaceTypesAsync(this BrepFace srf, double tolerance)
         {
             srf.ShrinkFace(BrepFace.ShrinkDisableSide.ShrinkAllSides);
@@ -189,7 +184,6 @@ namespace Lanlalor.Geometry
         /// singly curved faces and branch 2 doubly curved faces. The matching branches of indexs
         /// hold each face's position in the input sequence.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Grasshopper.DataTree<Rhino.Geometry.Brep> SurfaceTypeGroup(this IEnumerable<Rhino.Geometry.BrepFace> breps, double tolerance, out Grasshopper.DataTree<int> indexs)
         {
             var tPlanarBreps = new List<Rhino.Geometry.Brep>();
@@ -251,7 +245,6 @@ namespace Lanlalor.Geometry
         /// Classification runs in parallel, but grouping runs sequentially afterwards, so each
         /// branch keeps faces in their input order.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static SurfaceTypeSolveResults SurfaceTypeGroupAsync(this IEnumerable<Rhino.Geometry.BrepFace> breps, double tolerance)
         {
             SurfaceTypeSolveResults rr = new SurfaceTypeSolveResults();
@@ -325,7 +318,6 @@ namespace Lanlalor.Geometry
         /// Each piece of the split becomes its own brep, and the surface of that brep's first face
         /// is returned.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<Surface> Split(this Surface srf, List<Curve> curves)
         {
             List<Brep> breps = LanlalorBrep.Split(srf.ToBrep(), curves);
@@ -336,7 +328,6 @@ namespace Lanlalor.Geometry
         /// <summary>
         /// 면에서 면 각도를 구한다.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double PlaneSrfAngle(this Surface srf1, Surface srf2)
         {
             Plane plane1, plane2;

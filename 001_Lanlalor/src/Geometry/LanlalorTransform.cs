@@ -9,7 +9,6 @@ using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Geometry
 {
@@ -18,7 +17,6 @@ namespace Lanlalor.Geometry
         /// <summary>
         /// Joins the transforms in the order given into one compound transform.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static GH_Transform TransformCompound(params ITransform[] trans)
         {
             var gf = new GH_Transform();

@@ -7,7 +7,6 @@ using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Geometry
 {
@@ -16,7 +15,6 @@ namespace Lanlalor.Geometry
     /// </summary>
     public static class LanlalorVector3d
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static double MyVector3dAngle(this Vector3d vec1, Vector3d vec2)
         {
             // VectorAngle is always zero or positive. The sign comes from the test below.
@@ -33,7 +31,6 @@ namespace Lanlalor.Geometry
             return value;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Line TryToLine(this Vector3d vec, Point3d startPt)
         {
             // The line has the same length as the vector, so its end is startPt plus vec.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Lanlalor.Geometry;
 using Rhino.DocObjects;
 
@@ -14,7 +13,6 @@ namespace Lanlalor.LanlalorDoc
     /// </summary>
     public static class LanlalorLayer
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<string> TryGetRhino3dModelLayers(string modelPath)
         {
             var name = new List<string>();
@@ -36,14 +34,12 @@ namespace Lanlalor.LanlalorDoc
             return name;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<string> tryGetRhino3dModelLayers()
         {
             var layers = Rhino.RhinoDoc.ActiveDoc.Layers.Where(layer => !layer.IsDeleted);
             return new List<string>(from layer in layers select layer.FullPath);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<Rhino.Geometry.GeometryBase> FindObjectsByLayer(string layerName, bool select,
             List<Rhino.DocObjects.ObjectType> filters)
         {
@@ -103,7 +99,6 @@ namespace Lanlalor.LanlalorDoc
             return new List<Rhino.Geometry.GeometryBase>(from obj in thisobjs select obj.Geometry);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Rhino.Geometry.GeometryBase>> FindObjectsByLayer(List<string> layerNames,
             List<Rhino.DocObjects.ObjectType> filters, ref List<List<Rhino.DocObjects.ObjectAttributes>> attrs, ref List<List<System.Guid>> guids)
         {
@@ -170,7 +165,6 @@ namespace Lanlalor.LanlalorDoc
             return geometrys;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Rhino.Geometry.GeometryBase>> FindObjectsByLayerExplode(List<string> layerNames,
             List<Rhino.DocObjects.ObjectType> filters, ref List<List<Rhino.DocObjects.ObjectAttributes>> attrs, ref List<List<System.Guid>> guids)
         {
@@ -332,7 +326,6 @@ namespace Lanlalor.LanlalorDoc
             return geometrys;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Rhino.Geometry.GeometryBase>> TryGetRhino3dModelObjects(string modelPath,
             List<Rhino.DocObjects.ObjectType> filters)
         {
@@ -382,7 +375,6 @@ namespace Lanlalor.LanlalorDoc
             return geometrys;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Rhino.Geometry.GeometryBase>> TryGetRhino3dModelObjectsByLayer(string modelPath,
             List<Rhino.DocObjects.ObjectType> filters, List<string> layersName, ref List<List<Rhino.DocObjects.ObjectAttributes>> attrs, ref List<List<System.Guid>> guids)
         {
@@ -497,7 +489,6 @@ namespace Lanlalor.LanlalorDoc
             return geometrys;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Rhino.Geometry.GeometryBase>> TryGetRhino3dModelObjectsByLayerExplode(string modelPath,
             List<Rhino.DocObjects.ObjectType> filters, List<string> layersName, ref List<List<Rhino.DocObjects.ObjectAttributes>> attrs, ref List<List<System.Guid>> guids)
         {

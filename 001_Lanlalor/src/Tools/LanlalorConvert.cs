@@ -13,7 +13,6 @@ namespace Lanlalor.Tools
 {
     public static class LanlalorConvert
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IEnumerable<double> Lanlalor_ToNumber(this IEnumerable<IGH_Goo> data, bool useTask, int round = 6)
         {
             if (useTask)
@@ -59,7 +58,6 @@ namespace Lanlalor.Tools
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IEnumerable<Point3d> Lanlalor_ToPoint3d(this IEnumerable<IGH_Goo> data, bool useTask, int round = 6)
         {
             if (useTask)
@@ -101,7 +99,6 @@ namespace Lanlalor.Tools
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IEnumerable<Vector3d> Lanlalor_ToVector3d(this IEnumerable<IGH_Goo> data, bool useTask, int round = 6)
         {
             if (useTask)
@@ -141,7 +138,6 @@ namespace Lanlalor.Tools
             }
         }
       
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IEnumerable<string> Lanlalor_ToString(this IEnumerable<IGH_Goo> data, bool useTask)
         {
             if (useTask)
@@ -175,7 +171,6 @@ namespace Lanlalor.Tools
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static IEnumerable<Plane> Lanlalor_ToPlane(this IEnumerable<IGH_Goo> data, bool useTask)
         {
             if (useTask)

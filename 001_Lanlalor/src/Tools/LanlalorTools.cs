@@ -7,7 +7,6 @@ using Grasshopper;
 using Lanlalor.Data;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using System.Runtime.CompilerServices;
 
 namespace Lanlalor.Tools
 {
@@ -20,7 +19,6 @@ namespace Lanlalor.Tools
         #region 获取随机数
 
         //创建随机数列表  
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<T> CreateRandomCount<T>(Interval domain, int count, int seed) where T : struct
         {
             //  结果
@@ -92,7 +90,6 @@ namespace Lanlalor.Tools
         /// <param name="list"></param>
         /// <param name="size"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Grasshopper.DataTree<T> SplitList<T>(this IEnumerable<T> list, IEnumerable<int> size)
         {
             //致命问题解决：使用Grasshopper默认的数据结构类型DataTree会默认过滤空白列表
@@ -131,7 +128,6 @@ namespace Lanlalor.Tools
 
         //扩充除数列表/当除数列表没有足够数据时
         //目的：达到足够的数预设值，在某些主要参数为二、三个数据时考虑
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static IEnumerable<int> ConvertSize(IEnumerable<int> b, int c)
         {
             // When the sizes cover the data, they are used as given. Otherwise the sizes are
@@ -173,7 +169,6 @@ namespace Lanlalor.Tools
         }
 
         //数组随机分组
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Grasshopper.DataTree<T> RandomSplitListold<T>(this IEnumerable<T> list, List<double> ratio, int seed, ref Grasshopper.DataTree<int> outIndexs)
         {
             //获取随机数
@@ -228,14 +223,12 @@ namespace Lanlalor.Tools
         }
 
         //根据列表返回随机列表
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<int> CreateList(int count)
         {
             return Enumerable.Range(0, count).ToList();
         }
 
         //将哈希表中的值转为列表
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<int> HashtableToList(object table)
         {
             // Keys and values are the same number, so only values are read.
@@ -252,7 +245,6 @@ namespace Lanlalor.Tools
         }
 
         //将列表转为哈希表，重复值只保留一个
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static Hashtable ListToHashtable(IEnumerable<int> list)
         {
             var table = new Hashtable(list.Count());
@@ -267,7 +259,6 @@ namespace Lanlalor.Tools
         }
 
         //根据列表返回随机列表
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<int> CreateRandomList(object rnd, int count, ref List<int> originData)
         {
             var result = new Hashtable();
@@ -309,7 +300,6 @@ namespace Lanlalor.Tools
         /// <param name="seed"></param>
         /// <param name="outIndexs"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<T>> RandomSplitList<T>(this IEnumerable<T> list, List<double> ratio, int seed, out List<List<int>> outIndexs)
         {
             //新建一个局部变量好要进行整个扩展的操作，减少GC
@@ -374,14 +364,12 @@ namespace Lanlalor.Tools
         #region 字典方法
 
         //反转字典
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Dictionary<T2, List<T1>> ReverseKeyValues<T1, T2>(this Dictionary<T1, T2> dict)
         => dict.GroupBy(p => p.Value).ToDictionary(g => g.Key, g => g.Select(p => p.Key).ToList());
         #endregion
 
         #region 数据处理
         ///根据起之范围获取数据
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> TryGetIntervalData<T>(this IEnumerable<T> list, int startIndex, int endIndex, int step = 1)
         {
             //函数内部用的数据
@@ -550,7 +538,6 @@ namespace Lanlalor.Tools
         }
 
         ///根据起之范围获取数据
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> TryGetIntervalData2<T>(this IEnumerable<T> list, int startIndex, int endIndex, int step = 1)
         {
             //函数内部用的数据
@@ -723,7 +710,6 @@ namespace Lanlalor.Tools
         }
 
         ///获取数据重复数据清单,返回无重复的数据结果列表自定义数字列表索引
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> DeleteDup<T>(this IEnumerable<T> nums, ref List<int> indexs)
         {
             // Items are compared by their ToString text, so distinct objects with the same text
@@ -759,7 +745,6 @@ namespace Lanlalor.Tools
         }
 
         ///获取数据重复数据清单,返回无重复的数据结果列表自定义数字列表索引
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> DeleteDup_Async<T>(this IEnumerable<T> nums, ref List<int> indexs)
         {
             var nums_Count = nums.Count();
@@ -798,7 +783,6 @@ namespace Lanlalor.Tools
 
 
         ///根据数据提取同种数据的组，及其对应的索引号码
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<T>> DupGroup<T>(this IEnumerable<T> nums, ref List<List<int>> indexs)
         {
             // Items are grouped by ToString text. Each group keeps all of its positions in input
@@ -836,7 +820,6 @@ namespace Lanlalor.Tools
         }
 
         //与上一功能类似，但是用异步的方法进行计算
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<T>> DupGroup_Async<T>(this IEnumerable<T> nums, ref List<List<int>> indexs)
         {
             //数据量
@@ -887,7 +870,6 @@ namespace Lanlalor.Tools
         }
 
         ///找出最小值以及其位置
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static T GetMin<T>(this IEnumerable<T> nums, ref int index)
             where T : IComparable<T>
         {
@@ -900,7 +882,6 @@ namespace Lanlalor.Tools
         }
 
         ///找出最大值以及其位置
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static T GetMax<T>(this IEnumerable<T> nums, ref int index)
             where T : IComparable<T>
         {
@@ -912,7 +893,6 @@ namespace Lanlalor.Tools
         }
 
         ///数组排序,返回原始数据信息是排序前根据再列表中的位置关系
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> SortArray<T>(this IEnumerable<T> nums, ref List<int> indexs)
         where T : IComparable<T>
         {
@@ -948,7 +928,6 @@ namespace Lanlalor.Tools
 
 
         ///根据数据获取某个数据所在的位置
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int FindIndex<T>(this IEnumerable<T> nums, T num)
         {
             // The result stays -1 when no item equals num.
@@ -971,7 +950,6 @@ namespace Lanlalor.Tools
         }
 
         ///查询，查询出所有重复数据的位置
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<int> FindAllIndex<T>(this IEnumerable<T> nums, T num)
         {
             // object.Equals also handles null items and a null num. Non-matches are marked -1 and
@@ -982,7 +960,6 @@ namespace Lanlalor.Tools
         #endregion
 
         #region 随机数重构
-        [MethodImpl(MethodImplOptions.NoInlining)]
         //自定义拓展方法,扩展数据,提供指定数目数据
         public static List<T> CopyDataByCount<T>(this T num, int count)
         {
@@ -1000,7 +977,6 @@ namespace Lanlalor.Tools
         #endregion
 
         #region 列表操作
-        [MethodImpl(MethodImplOptions.NoInlining)]
         /// <summary>
         /// Method resolve the problem of inconsistent number of items when merging two lists element.
         /// This makes the volume of the two lists the same.
@@ -1049,7 +1025,6 @@ namespace Lanlalor.Tools
         /// <param name="func"></param>
         /// <param name="matchCount"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<IEnumerable<object>> MultiZip(this IEnumerable<IEnumerable<object>> nums, Func<IEnumerable<object>, IEnumerable<object>> func, bool matchCount = true)
         {
             IEnumerable<IEnumerable<object>> nested;
@@ -1084,7 +1059,6 @@ namespace Lanlalor.Tools
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool AllEnumeratorsHaveMoreValues(params System.Collections.IEnumerator[] enumerators)
         {
             // All stops at the first enumerator that is done, so later ones are not advanced on
@@ -1099,7 +1073,6 @@ namespace Lanlalor.Tools
         /// length is that of the shortest input. Enumerators are disposed even if enumeration stops
         /// early.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<TResult> MultiZip<T1, T2, T3, TResult>(this IEnumerable<T1> collectionOne,
              IEnumerable<T2> collectionTwo, IEnumerable<T3> collectionThree, Func<T1, T2, T3, TResult> func)
         {
@@ -1123,7 +1096,6 @@ namespace Lanlalor.Tools
         /// <summary>
         /// Same shortest-input rule as the three-list version, with four inputs.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<TResult> MultiZip<T1, T2, T3, T4, TResult>(this IEnumerable<T1> collectionOne,
             IEnumerable<T2> collectionTwo, IEnumerable<T3> collectionThree, IEnumerable<T4> collectionFour, Func<T1, T2, T3, T4, TResult> func)
         {
@@ -1148,7 +1120,6 @@ namespace Lanlalor.Tools
         /// <summary>
         /// Same shortest-input rule, with five inputs.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<TResult> MultiZip<T1, T2, T3, T4, T5, TResult>(this IEnumerable<T1> collectionOne,
             IEnumerable<T2> collectionTwo, IEnumerable<T3> collectionThree, IEnumerable<T4> collectionFour, IEnumerable<T5> collectionFive, Func<T1, T2, T3, T4, T5, TResult> func)
         {
@@ -1176,7 +1147,6 @@ namespace Lanlalor.Tools
         /// <summary>
         /// Same shortest-input rule, with six inputs.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<TResult> MultiZip<T1, T2, T3, T4, T5, T6, TResult>(this IEnumerable<T1> collectionOne,
             IEnumerable<T2> collectionTwo, IEnumerable<T3> collectionThree, IEnumerable<T4> collectionFour, IEnumerable<T5> collectionFive, IEnumerable<T6> collectionSix, Func<T1, T2, T3, T4, T5, T6, TResult> func)
         {
@@ -1207,7 +1177,6 @@ namespace Lanlalor.Tools
         /// <summary>
         /// Same shortest-input rule, with seven inputs.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<TResult> MultiZip<T1, T2, T3, T4, T5, T6, T7, TResult>(this IEnumerable<T1> collectionOne,
             IEnumerable<T2> collectionTwo, IEnumerable<T3> collectionThree, IEnumerable<T4> collectionFour, IEnumerable<T5> collectionFive, IEnumerable<T6> collectionSix, IEnumerable<T7> collectionSeven, Func<T1, T2, T3, T4, T5, T6, T7, TResult> func)
         {
