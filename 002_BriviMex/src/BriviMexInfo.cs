@@ -2,7 +2,6 @@ using BriviMex.Properties;
 using Grasshopper.Kernel;
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 
 namespace BriviMex
 {
@@ -13,7 +12,6 @@ namespace BriviMex
 		/// </summary>
 		public override string Name
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return ProjectInfo.FullNameZh;
@@ -22,7 +20,6 @@ namespace BriviMex
 
 		public override Bitmap Icon
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return Resources._P;
@@ -36,7 +33,6 @@ namespace BriviMex
 		/// </summary>
 		public override Bitmap AssemblyIcon
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return Resources._P;
@@ -45,7 +41,6 @@ namespace BriviMex
 
 		public override string Description
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return ProjectInfo.DescriptionGH2;
@@ -58,7 +53,6 @@ namespace BriviMex
 		/// </summary>
 		public override Guid Id
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return new Guid(ProjectKey.BriviMex);
@@ -67,7 +61,6 @@ namespace BriviMex
 
 		public override string AuthorName
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return ProjectInfo.Author;
@@ -76,7 +69,6 @@ namespace BriviMex
 
 		public override string AuthorContact
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return ProjectInfo.AuthorByC;
@@ -85,7 +77,6 @@ namespace BriviMex
 
 		public override string AssemblyVersion
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return ProjectInfo.VersionGH2;

@@ -6,7 +6,6 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using System.Runtime.CompilerServices;
 
 namespace BriviMex
 {
@@ -25,7 +24,6 @@ namespace BriviMex
 		/// Fills the description lists read when the parameters are registered and the menu is
 		/// built.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static CreateLine()
 		{
 			List<string> list2 = new List<string>();
@@ -45,20 +43,17 @@ namespace BriviMex
 			bEosnc1aFI = list;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void RegisterInputParams(GH_InputParamManager pManager)
 		{
 			pManager.AddPointParameter((string)LookupString(28756), (string)LookupString(4128), bEosnc1aFI[1], GH_ParamAccess.item);
 			pManager.AddPointParameter((string)LookupString(28782), (string)LookupString(7292), bEosnc1aFI[2], GH_ParamAccess.item);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void RegisterOutputParams(GH_OutputParamManager pManager)
 		{
 			pManager.AddLineParameter((string)LookupString(20668), (string)LookupString(114), bEosnc1aFI[3], GH_ParamAccess.item);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
 		{
 			base.AppendAdditionalComponentMenuItems(menu);
@@ -68,7 +63,6 @@ namespace BriviMex
 			toolStripMenuItem.ToolTipText = RrHslYgdEq[4];
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Menu_OptionClicked(object sender, EventArgs e)
 		{
 			bool value = GetValue((string)LookupString(8888), false);
@@ -88,7 +82,6 @@ namespace BriviMex
 			ExpireSolution(true);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void ValuesChanged()
 		{
 			// Runs when stored values change, including after undo, so the label stays in step
@@ -104,7 +97,6 @@ namespace BriviMex
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void UpdateParam(List<string> pa)
 		{
 			// Expects at least four entries: the node description, then the two inputs and the
@@ -115,7 +107,6 @@ namespace BriviMex
 			((IGH_InstanceDescription)base.Params.Output[0]).Description = pa[3];
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void SolveInstance(IGH_DataAccess DA)
 		{
 			Point3d a = Point3d.Unset;
@@ -145,7 +136,6 @@ namespace BriviMex
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object LookupString(int id)
 		{
 			return StringTable.Default.p3FUn4AA20(id);
@@ -153,7 +143,6 @@ namespace BriviMex
 
 		public override GH_Exposure Exposure
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return GH_Exposure.primary;
@@ -162,7 +151,6 @@ namespace BriviMex
 
 		protected override Bitmap Icon
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return (Bitmap)BriviMex.Properties.Resources.AGfHTAffKT();
@@ -171,7 +159,6 @@ namespace BriviMex
 
 		public override Guid ComponentGuid
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return new Guid((string)LookupString(28856));

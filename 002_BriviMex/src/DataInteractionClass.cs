@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using Lanlalor.Tools;
 using Grasshopper;
 using Grasshopper.Kernel;
@@ -55,12 +54,10 @@ namespace BriviMex
 
 		public static bool Display
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return m1KwUEEGxc;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			private set
 			{
 				m1KwUEEGxc = value;

@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Data;
 using Grasshopper.GUI;
-using System.Runtime.CompilerServices;
 
 namespace BriviMex
 {
@@ -41,7 +40,6 @@ namespace BriviMex
             UpdateParam(MenuTexts);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
@@ -53,7 +51,6 @@ namespace BriviMex
             pManager[1].Optional = true;
 
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
 
@@ -62,7 +59,6 @@ namespace BriviMex
             pManager.AddParameter(new Param_Guid(), "Objects -SI-", "O-SI", ParamNames[6], GH_ParamAccess.tree);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void SolveInstance(IGH_DataAccess DA)
         {
 
@@ -162,7 +158,6 @@ namespace BriviMex
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
 
@@ -171,7 +166,6 @@ namespace BriviMex
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
         {
 
@@ -179,7 +173,6 @@ namespace BriviMex
             return can;
 
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
             Param_FilePath par = new Param_FilePath();
@@ -189,7 +182,6 @@ namespace BriviMex
             par.Access = GH_ParamAccess.item;
             return par;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IGH_Param CreateParameter_1(GH_ParameterSide side, int index)
         {
             Param_Guid par = new Param_Guid();
@@ -199,14 +191,12 @@ namespace BriviMex
             par.Access = GH_ParamAccess.tree;
             return par;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
             bool destroy = true;
             return destroy;
 
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void VariableParameterMaintenance()
         {
             bool opBool  = this.GetValue("UpperBBBool", false);
@@ -241,7 +231,6 @@ namespace BriviMex
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateParam(List<string> pa)
         {
 
@@ -264,7 +253,6 @@ namespace BriviMex
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalComponentMenuItems(menu);
@@ -277,7 +265,6 @@ namespace BriviMex
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnMultiSearchToggled(object sender, System.EventArgs e)
         {
 
@@ -294,7 +281,6 @@ namespace BriviMex
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ValuesChanged()
         {
             // The component message shows the text only while the explode flag is on, with the
@@ -314,7 +300,6 @@ namespace BriviMex
 
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnExplodeToggled(object sender, System.EventArgs e)
         {
 
@@ -346,7 +331,6 @@ namespace BriviMex
         /// </summary>
         public override Guid ComponentGuid => new Guid("aa043bc3-f43c-411d-9351-3b814e2b17a5");
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static GetLayerObjects() 
         {
             DescriptionTexts = new List<string>

@@ -6,7 +6,6 @@ using Rhino.UI;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 
 namespace BriviMex
 {
@@ -17,33 +16,28 @@ namespace BriviMex
         /// </summary>
         public List<string> GetParam
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 List<string> result;
                 result = PE26OlDlEW;
                 return result;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 PE26OlDlEW = value;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             // The one list input at index 0, read by SolveInstance and refreshed by UpdateParam.
             HideGuid.AddInputParam(pManager, new Param_Guid(), HideGuid.LookupString(20654), HideGuid.LookupString(20654), HideGuid.inputTexts[1], GH_ParamAccess.list);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void CreateAttributes()
         {
             // The toggle button attributes supply the on-canvas control; this component has no
@@ -51,7 +45,6 @@ namespace BriviMex
             m_attributes = new ComponentButtonUi.ToggleButtonAttributes(this);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // The collected ids are kept in the field for HideGuids and ShowGuids; nothing is
@@ -62,7 +55,6 @@ namespace BriviMex
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void BeforeSolveInstance()
         {
             // Empties the stored ids before each solve so a failed or empty input does not leave
@@ -72,7 +64,6 @@ namespace BriviMex
 
         protected override string HelpDescription
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // Appends the third entry of the parameter text list to the base description, so
@@ -94,7 +85,6 @@ namespace BriviMex
             UpdateParam(PE26OlDlEW);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static HideGuid()
         {
             // Runs before the text tables are filled, since every LookupString call below depends
@@ -119,7 +109,6 @@ namespace BriviMex
             HideGuid.inputTexts = list;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void HideGuids()
         {
             // The list is created elsewhere, so a null list means nothing to act on and no redraw
@@ -167,7 +156,6 @@ namespace BriviMex
             HideGuid.RedrawViews(HideGuid.GetViewTable(activeDoc));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShowGuids()
         {
             if (bNO6J44sro == null)
@@ -204,7 +192,6 @@ namespace BriviMex
             HideGuid.RedrawViews(HideGuid.GetViewTable(activeDoc));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateParam(List<string> pa)
         {
             base.Description = pa[0];
@@ -213,7 +200,6 @@ namespace BriviMex
 
         public override GH_Exposure Exposure
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return GH_Exposure.primary;
@@ -222,7 +208,6 @@ namespace BriviMex
 
         protected override Bitmap Icon
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 Bitmap hideGuid;
@@ -233,7 +218,6 @@ namespace BriviMex
 
         public override Guid ComponentGuid
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // The component id must stay constant across builds, or saved definitions lose
@@ -242,109 +226,91 @@ namespace BriviMex
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStartup()
         {
             global::RuntimeBootstrap.Instance.ztpYUp5zhj1Lk();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object LookupString(int b)
         {
             return global::StringTable.Default.p3FUn4AA20(b);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int AddInputParam(object b, object c, object e, object f, object g, GH_ParamAccess i)
         {
             return ((GH_Component.GH_InputParamManager)b).AddParameter((IGH_Param)c, (string)e, (string)f, (string)g, i);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClearGuids(object b)
         {
             ((List<Guid>)b).Clear();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetDescription(object b)
         {
             return ((GH_InstanceDescription)b).Description;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(object b, object c)
         {
             return (string)b + (string)c;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetActiveDoc()
         {
             return RhinoDoc.ActiveDoc;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetObjectTable(object b)
         {
             return ((RhinoDoc)b).Objects;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetCount(object b)
         {
             return ((List<Guid>)b).Count;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool HideObject(object b, Guid c, bool e)
         {
             return ((ObjectTable)b).Hide(c, e);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Guid GetObjectPropertiesPanelId()
         {
             return PanelIds.ObjectProperties;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsPropertiesPanelVisible(Guid b)
         {
             return Panels.IsPanelVisible(b);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClosePropertiesPanel(Guid b)
         {
             Panels.ClosePanel(b);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void OpenPropertiesPanel(Guid b)
         {
             Panels.OpenPanel(b);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetViewTable(object b)
         {
             return ((RhinoDoc)b).Views;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RedrawViews(object b)
         {
             ((ViewTable)b).Redraw();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool ShowObject(object b, Guid c, bool e)
         {
             return ((ObjectTable)b).Show(c, e);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetIconResource()
         {
             return Properties.Resources.TXaHDvwGqP();

@@ -45,13 +45,11 @@ namespace BriviMex
       {"List_Statistics", "Get statistics of an list of numbers, the max number, the min number, the medium number, the range(max_number - min_number)", "The input list of numbers to get statistics from.", "Description", "Indices", "The maximum number from this list.", "The medium number from this list.", "The range of this list."};
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
       pManager.AddGenericParameter(InputWarnings[0], InputWarnings[7], Output_Default_Text[1], GH_ParamAccess.list);
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
     {
       pManager.AddIntegerParameter("Range", Output_Default_Text[5], Output_Default_Text[3], GH_ParamAccess.item);
@@ -61,7 +59,6 @@ namespace BriviMex
       ExpireSolution(true);
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void SolveInstance(IGH_DataAccess DA)
     {
       List<IGH_Goo> Data = new List<IGH_Goo>();
@@ -101,7 +98,6 @@ namespace BriviMex
       }
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void AfterSolveInstance()
     {
       // The statistics are cleared after each solve, so values from an earlier list never reach a
@@ -109,7 +105,6 @@ namespace BriviMex
       _statistics.Clear();
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void UpdateParam(List<string> pa)
     {
       Description = pa[0];
@@ -117,7 +112,6 @@ namespace BriviMex
       Params.Output[0].Description = pa[3];
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool CanInsertParameter(GH_ParameterSide side, int index)
     {
       bool b;
@@ -135,7 +129,6 @@ namespace BriviMex
       return b;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool CanRemoveParameter(GH_ParameterSide side, int index)
     {
       bool b;
@@ -152,7 +145,6 @@ namespace BriviMex
       return b;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public IGH_Param CreateParameter(GH_ParameterSide side, int index)
     {
       var p = Params.Output.Select(x => x.Name);
@@ -190,7 +182,6 @@ namespace BriviMex
       return Param;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public bool DestroyParameter(GH_ParameterSide side, int index)
     {
       // Removal always succeeds; the component keeps no per-parameter state to release.
@@ -198,7 +189,6 @@ namespace BriviMex
       return b;
     }
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void VariableParameterMaintenance()
     {
       

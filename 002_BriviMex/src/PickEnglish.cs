@@ -73,7 +73,6 @@ namespace BriviMex
         /// </summary>
         /// <param name="text">文字列</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<string> PickEnglishMethod(string text,bool delete)
         {
             // The optional strip runs before matching, so words split across a line break can be
@@ -107,7 +106,6 @@ namespace BriviMex
         /// </summary>
         protected override System.Drawing.Bitmap Icon
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
                 System.Drawing.Bitmap result = global::BriviMex.Properties.Resources.WSN5UUcLsK();
@@ -127,7 +125,6 @@ namespace BriviMex
         {
             // This GUID identifies the component in saved files; changing it breaks existing
             // definitions that use it.
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get { return new Guid(@"a8fb22ab-f5e4-4ec7-8ddb-38b558145f19"); }
         }
     }

@@ -74,7 +74,6 @@ namespace BriviMex
         /// </summary>
         /// <param name="text">文字列</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<string> PickNumberMethod(string text, bool delete)
         {
             // Stripping happens before matching, so the pieces returned can differ from those
@@ -107,7 +106,6 @@ namespace BriviMex
         /// </summary>
         protected override System.Drawing.Bitmap Icon
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
                 System.Drawing.Bitmap result = global::BriviMex.Properties.Resources.Uqd5pv5eBl();
@@ -126,7 +124,6 @@ namespace BriviMex
         public override Guid ComponentGuid
         {
             // Must stay unique and fixed; saved definitions refer to this component by it.
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get { return new Guid(@"d90b4fce-a345-4709-8efd-ef0503a7cdf3"); }
         }
     }

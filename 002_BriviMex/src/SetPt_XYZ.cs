@@ -14,7 +14,6 @@ using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 
 using BriviMex.Properties;
-using System.Runtime.CompilerServices;
 
 namespace BriviMex
 {
@@ -34,7 +33,6 @@ namespace BriviMex
         private double mEXLF8IVv = double.NaN;
 
         //Static constructor to fill the name and description lists
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static SetPt_XYZ()
         {
             // The indices into this list are used by the base constructor, so reordering it
@@ -87,7 +85,6 @@ namespace BriviMex
         #region properties
         public override GH_Exposure Exposure
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return GH_Exposure.quinary;
@@ -95,7 +92,6 @@ namespace BriviMex
         }
         protected override Bitmap Icon
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return (Bitmap)Resources.xUO5V0m48l();
@@ -104,7 +100,6 @@ namespace BriviMex
         
         public override Guid ComponentGuid
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // The GUID identifies the component in saved files and must stay constant.
@@ -118,7 +113,6 @@ namespace BriviMex
         // INPUTS AND OUTPUTS:
         //###############################################################################################################################################
         #region inputs & outputs
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), CxniT4aNJ[1], GH_ParamAccess.item);
@@ -132,13 +126,11 @@ namespace BriviMex
             pManager[3].Optional = true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
             pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), CxniT4aNJ[5], GH_ParamAccess.item);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalComponentMenuItems(menu);
@@ -151,7 +143,6 @@ namespace BriviMex
             formatItem.ToolTipText = UyHbpY1Dm[6];
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormatTextChanged(GH_MenuTextBox sender, string text)
         {
             // Typed text is held here and only applied when the menu item is clicked, so each
@@ -159,7 +150,6 @@ namespace BriviMex
             e6wag0AYn = text;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormatItemClicked(object sender, EventArgs e)
         {
             // An empty or null entry clears the stored precision and re-solves, but does not call
@@ -194,7 +184,6 @@ namespace BriviMex
         // SOLVE:
         //###############################################################################################################################################
         #region solve
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             GH_Point point = new GH_Point();
@@ -309,7 +298,6 @@ namespace BriviMex
         //###############################################################################################################################################
         #region updates params
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ValuesChanged()
         {
             string txt_pre = GetValue(GetResourceString(2754), (string)null);
@@ -335,7 +323,6 @@ namespace BriviMex
         // MENU AND CUSTOM ITEMS:
         //###############################################################################################################################################
         #region menu and custom items
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateParam(List<string> param)
         {
             // The list must hold at least six entries in this order: component description, three
@@ -353,7 +340,6 @@ namespace BriviMex
         //METHODS:
         //###############################################################################################################################################
         #region methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetResourceString(int id)
         {
             return (string)StringTable.Default.p3FUn4AA20(id);

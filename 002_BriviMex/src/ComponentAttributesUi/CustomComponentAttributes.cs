@@ -28,7 +28,6 @@ namespace ComponentAttributesUi
         {
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void Layout()
         {
             // Clearing Bounds before base.Layout keeps the band growth from the previous layout
@@ -67,7 +66,6 @@ namespace ComponentAttributesUi
                 this.Bounds.Height + 8f);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void Render(GH_Canvas b, Graphics c, GH_CanvasChannel e)
         {
             // Owner is assumed to be a GetGuid; a different owner type would give null here and
@@ -156,7 +154,6 @@ namespace ComponentAttributesUi
             topCapsule.Dispose();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas b, GH_CanvasMouseEvent c)
         {
             BriviMex.GetGuid owner = base.Owner as BriviMex.GetGuid;
@@ -194,7 +191,6 @@ namespace ComponentAttributesUi
             return base.RespondToMouseDown(b, c);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override GH_ObjectResponse RespondToMouseUp(GH_Canvas b, GH_CanvasMouseEvent c)
         {
             // Releasing outside the lower button clears its hover state.
@@ -227,7 +223,6 @@ namespace ComponentAttributesUi
             return base.RespondToMouseUp(b, c);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override GH_ObjectResponse RespondToMouseMove(GH_Canvas b, GH_CanvasMouseEvent c)
         {
             BriviMex.GetGuid owner = base.Owner as BriviMex.GetGuid;

@@ -16,7 +16,6 @@ namespace ViewportRotation {
 
       private object document;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       public RotatedObjectPreview(System.Collections.Generic.List<System.Guid> b)
       {
@@ -27,7 +26,6 @@ namespace ViewportRotation {
         this.objectIds = b;
     }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       public void DrawRotatedObjects(Grasshopper.Kernel.IGH_PreviewArgs b)
       {
@@ -169,7 +167,6 @@ namespace ViewportRotation {
 
       }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetHatchNormal(Rhino.Geometry.Hatch hatch)
       {
@@ -183,7 +180,6 @@ namespace ViewportRotation {
         return zAxis;
     }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetBrepNormal(Rhino.Geometry.Brep b)
       {
@@ -206,7 +202,6 @@ namespace ViewportRotation {
         return GetZeroVector();
     }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetCurveNormal(Rhino.Geometry.Curve b)
       {
@@ -226,7 +221,6 @@ namespace ViewportRotation {
         return GetZeroVector();
     }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetMeshNormal(Rhino.Geometry.Mesh b)
       {
@@ -246,7 +240,6 @@ namespace ViewportRotation {
 
       }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetTextNormal(Rhino.Geometry.AnnotationBase annotation)
       {
@@ -258,7 +251,6 @@ namespace ViewportRotation {
         return plane.ZAxis;
       }
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       private Rhino.Geometry.Vector3d GetInstanceNormal(Rhino.DocObjects.InstanceObject instanceObject)
       {
@@ -327,37 +319,29 @@ namespace ViewportRotation {
 
       ///Grasshopper
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetViewport(object b) => ((Grasshopper.Kernel.IGH_PreviewArgs)b).Viewport;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Point3d GetCameraLocation(object b) => ((Rhino.Display.RhinoViewport)b).CameraLocation;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Vector3d GetCameraDirection(object b) => ((Rhino.Display.RhinoViewport)b).CameraDirection;
 
       ///RhinoCommon
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetObjectTable(object b) => ((Rhino.RhinoDoc)b).Objects;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetGeometry(object b) => ((Rhino.DocObjects.RhinoObject)b).Geometry;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.BoundingBox GetBoundingBox4(object b, bool c) => ((Rhino.Geometry.GeometryBase)b).GetBoundingBox(c);
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.DocObjects.ObjectType GetObjectType(object b) => ((Rhino.Geometry.GeometryBase)b).ObjectType;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Vector3d GetZeroVector() => Rhino.Geometry.Vector3d.Zero;
 
@@ -365,81 +349,62 @@ namespace ViewportRotation {
       /// This is exact equality, so only an exact zero counts as no normal. A tiny non-zero vector
       /// still goes on to the rotation.
       /// </summary>
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static bool AreVectorsEqual(Rhino.Geometry.Vector3d b, Rhino.Geometry.Vector3d c) => b == c;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Transform CreateRotation(Rhino.Geometry.Vector3d b, Rhino.Geometry.Vector3d c, Rhino.Geometry.Point3d e) => Rhino.Geometry.Transform.Rotation(b,c,e);
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static System.Guid TransformObject(object b, System.Guid c, Rhino.Geometry.Transform e, bool f) => ((Rhino.DocObjects.Tables.ObjectTable)b).Transform(c, e, f);
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetDisplayPipeline(object b) => ((Grasshopper.Kernel.IGH_PreviewArgs)b).Display;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static void PushModelTransform2(object b, Rhino.Geometry.Transform c) => ((Rhino.Display.DisplayPipeline)b).PushModelTransform(c);
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static void PopModelTransform2(object b) => ((Rhino.Display.DisplayPipeline)b).PopModelTransform();
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetViewTable(object b) => ((Rhino.RhinoDoc)b).Views;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static void RedrawViews(object b) => ((Rhino.DocObjects.Tables.ViewTable)b).Redraw();
 
     #region More Utilities
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Plane GetHatchPlane(object b) => ((Rhino.Geometry.Hatch)b).Plane;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetBrepFaces(object b) => ((Rhino.Geometry.Brep)b).Faces;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetFaceAt(object b, int c) => ((Rhino.Geometry.Collections.BrepFaceList)b)[c];
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Plane GetWorldXYPlane() => Rhino.Geometry.Plane.WorldXY;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static bool IsSurfacePlanar(object b) => ((Rhino.Geometry.Surface)b).IsPlanar();
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Plane GetUnsetPlane() => Rhino.Geometry.Plane.Unset;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static bool IsCurvePlanar(object b) => ((Rhino.Geometry.Curve)b).IsPlanar();
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object GetMeshNakedEdges(object b) => ((Rhino.Geometry.Mesh)b).GetNakedEdges();
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static object ConvertToNurbsCurve(object b) => ((Rhino.Geometry.Polyline)b).ToNurbsCurve();
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static Rhino.Geometry.Plane GetAnnotationPlane(object b) => ((Rhino.Geometry.AnnotationBase)b).Plane;
 
-      [MethodImpl(MethodImplOptions.NoInlining)]
 
       internal static bool TransformGeometry(object b, Rhino.Geometry.Transform c) => ((Rhino.Geometry.GeometryBase)b).Transform(c);
 
