@@ -20,22 +20,22 @@ namespace Lanlalor.Geometry
 
 		public static Brep[] SortBrepFaces(this Brep brep)
 		{
-			if ((object)brep == null)
+			if (brep == null)
 			{
 				return null;
 			}
 			// Join tolerance is just over twice the model tolerance, so faces whose shared edges
 			// sit up to one tolerance apart on each side still rejoin.
-			double num = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
+			double joinTolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
 			BrepFaceList faces = brep.Faces;
-			List<Brep> list = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			List<Brep> faceBreps = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
+			Dictionary<int, int> faceOrder = new Dictionary<int, int>();
 			// Face 0 seeds the walk with order 0; every other face starts at -1, meaning not yet
 			// reached.
-			dictionary.Add(0, 0);
+			faceOrder.Add(0, 0);
 			for (int i = 1; i < faces.Count; i++)
 			{
-				dictionary.Add(i, -1);
+				faceOrder.Add(i, -1);
 			}
 			List<int> current = new List<int>();
 			current.Add(0);
@@ -45,29 +45,29 @@ namespace Lanlalor.Geometry
 			// are still at -1 (a brep of separate pieces), the first of them seeds the next piece.
 			for (int j = 0; j < faces.Count; j++)
 			{
-				if (current.Count == 0 && dictionary.ContainsValue(-1))
+				if (current.Count == 0 && faceOrder.ContainsValue(-1))
 				{
-					int seed = dictionary.First((KeyValuePair<int, int> pair) => pair.Value == -1).Key;
-					dictionary[seed] = ++order;
+					int seed = faceOrder.First((KeyValuePair<int, int> pair) => pair.Value == -1).Key;
+					faceOrder[seed] = ++order;
 					current.Add(seed);
 				}
 				List<int> next = new List<int>();
 				foreach (int index in current)
 				{
-					int[] array = faces[index].AdjacentFaces();
-					for (int k = 0; k < array.Count<int>(); k++)
+					int[] adjacentFaces = faces[index].AdjacentFaces();
+					for (int k = 0; k < adjacentFaces.Count<int>(); k++)
 					{
 						// Stops scanning neighbours once no face is left at -1.
-						if (dictionary.Values.Where((int values) => values == -1).ToList<int>().Count == 0)
+						if (faceOrder.Values.Where((int values) => values == -1).ToList<int>().Count == 0)
 						{
 							break;
 						}
-						if (dictionary[array[k]] == -1)
+						if (faceOrder[adjacentFaces[k]] == -1)
 						{
 							// Order numbers rise by one per newly reached face, so faces come out
 							// in the order the rings reach them.
-							dictionary[array[k]] = order + 1;
-							next.Add(array[k]);
+							faceOrder[adjacentFaces[k]] = order + 1;
+							next.Add(adjacentFaces[k]);
 							order++;
 						}
 					}
@@ -75,56 +75,56 @@ namespace Lanlalor.Geometry
 				current = next;
 			}
 			// Inverts face-to-order into order-to-face; every face has its own order number by now.
-			Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
-			foreach (int key in dictionary.Keys)
+			Dictionary<int, int> orderToFace = new Dictionary<int, int>();
+			foreach (int key in faceOrder.Keys)
 			{
-				dictionary2[dictionary[key]] = key;
+				orderToFace[faceOrder[key]] = key;
 			}
-			List<Brep> list2 = new List<Brep>();
+			List<Brep> sortedFaces = new List<Brep>();
 			// Keys 0..Count-1 are read as order numbers here.
-			foreach (int key in dictionary.Keys)
+			foreach (int key in faceOrder.Keys)
 			{
-				list2.Add(list[dictionary2[key]]);
+				sortedFaces.Add(faceBreps[orderToFace[key]]);
 			}
-			return Brep.JoinBreps(list2, num);
+			return Brep.JoinBreps(sortedFaces, joinTolerance);
 		}
 
 
 		public static Brep[] SortBrepFaces(this Brep brep, Curve curve)
 		{
-			if ((object)brep == null)
+			if (brep == null)
 			{
 				return null;
 			}
-			if ((object)curve == null)
+			if (curve == null)
 			{
 				return null;
 			}
-			double num = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
-			List<Brep> list = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
+			double joinTolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1;
+			List<Brep> faceBreps = brep.Faces.Select((BrepFace srf) => srf.DuplicateFace(false)).ToList<Brep>();
 			// Samples each face at the midpoint of its domain; the points are read from the faces,
 			// so they line up with the face list.
-			List<Point3d> list2 = brep.Faces.Select((BrepFace srf) => srf.PointAt(srf.Domain(0).Mid, srf.Domain(1).Mid)).ToList<Point3d>();
+			List<Point3d> samplePoints = brep.Faces.Select((BrepFace srf) => srf.PointAt(srf.Domain(0).Mid, srf.Domain(1).Mid)).ToList<Point3d>();
 			List<int> indexs = new List<int>();
 			// The indexes that come back order the faces by where their sample points fall along
 			// the curve.
-			LanlalorPoint.SortAlongCurve(list2, curve, out indexs);
-			List<Brep> list3 = new List<Brep>();
+			LanlalorPoint.SortAlongCurve(samplePoints, curve, out indexs);
+			List<Brep> sortedFaces = new List<Brep>();
 			foreach (int index in indexs)
 			{
-				list3.Add(list[index]);
+				sortedFaces.Add(faceBreps[index]);
 			}
-			return Brep.JoinBreps(list3, num);
+			return Brep.JoinBreps(sortedFaces, joinTolerance);
 		}
 
 
 		public static bool BrepMatchBrep(this Brep brep1, Brep brep2, double tolerance)
 		{
-			if ((object)brep1 == null)
+			if (brep1 == null)
 			{
 				return false;
 			}
-			if ((object)brep2 == null)
+			if (brep2 == null)
 			{
 				return false;
 			}
@@ -139,21 +139,21 @@ namespace Lanlalor.Geometry
 			{
 				return true;
 			}
-			Brep brep = null;
-			List<Point3d> list = new List<Point3d>();
+			Brep target = null;
+			List<Point3d> vertices = new List<Point3d>();
 			// The larger shape, measured by volume, bounding box or area, becomes the target, and
 			// the vertices of the smaller one are tested against it.
 			if (brep1.IsSolid && brep2.IsSolid)
 			{
 				if (brep1.GetVolume() >= brep2.GetVolume())
 				{
-					brep = brep1;
-					list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+					target = brep1;
+					vertices = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 				}
 				else
 				{
-					brep = brep2;
-					list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+					target = brep2;
+					vertices = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 				}
 			}
 			else if (brep1.IsSolid || brep2.IsSolid)
@@ -165,30 +165,30 @@ namespace Lanlalor.Geometry
 				Box box2 = LanlalorBoundingBox.ToBox(brep2.GetBoundingBox(plane), plane);
 				if (box.Volume > box2.Volume)
 				{
-					brep = brep1;
-					list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+					target = brep1;
+					vertices = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 				}
 				else
 				{
-					brep = brep2;
-					list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+					target = brep2;
+					vertices = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 				}
 			}
 			else if (brep1.GetArea() >= brep2.GetArea())
 			{
-				brep = brep1;
-				list = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				target = brep1;
+				vertices = brep2.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 			}
 			else
 			{
-				brep = brep2;
-				list = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
+				target = brep2;
+				vertices = brep1.Vertices.Select((BrepVertex x) => x.Location).ToList<Point3d>();
 			}
 			List<bool> toCheck = new List<bool>();
-			foreach (Point3d point3d2 in list)
+			foreach (Point3d vertex in vertices)
 			{
-				Point3d point3d = brep.ClosestPoint(point3d2);
-				if (point3d.DistanceTo(point3d2) < tolerance)
+				Point3d closestPoint = target.ClosestPoint(vertex);
+				if (closestPoint.DistanceTo(vertex) < tolerance)
 				{
 					toCheck.Add(true);
 				}
@@ -199,12 +199,12 @@ namespace Lanlalor.Geometry
 			}
 			// True only when every vertex lies within tolerance of the target. A shape with no
 			// vertices gives an empty list and so false.
-			List<bool> list2 = toCheck.Distinct<bool>().ToList<bool>();
-			if (list2.Count != 1)
+			List<bool> results = toCheck.Distinct<bool>().ToList<bool>();
+			if (results.Count != 1)
 			{
 				return false;
 			}
-			return list2[0];
+			return results[0];
 		}
 
 
@@ -213,11 +213,11 @@ namespace Lanlalor.Geometry
 		/// </summary>
 		public static bool IsDuplicate(this GeometryBase brep1, GeometryBase brep2, double tolerance, bool subBrep = false)
 		{
-			if ((object)brep1 == null)
+			if (brep1 == null)
 			{
 				return false;
 			}
-			if ((object)brep2 == null)
+			if (brep2 == null)
 			{
 				return false;
 			}
@@ -225,10 +225,9 @@ namespace Lanlalor.Geometry
 			{
 				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 			}
-			// Both inputs go through TryToBrep and are cast to Brep, so non-Brep results must be
-			// handled there.
-			Brep brep3 = (Brep)LanlalorGeometryBase.TryToBrep(brep1);
-			Brep brep4 = (Brep)LanlalorGeometryBase.TryToBrep(brep2);
+			// Both inputs go through TryToBrep, so input that is no Brep must be handled there.
+			Brep brep3 = LanlalorGeometryBase.TryToBrep(brep1);
+			Brep brep4 = LanlalorGeometryBase.TryToBrep(brep2);
 			if (!brep3.IsValid || !brep4.IsValid)
 			{
 				return false;
@@ -237,46 +236,46 @@ namespace Lanlalor.Geometry
 			{
 				return true;
 			}
-			bool flag = false;
+			bool sameSize = false;
 			// Compares volumes for two solids, otherwise areas; the same tolerance value is used
 			// as an absolute difference in volume or area units.
 			if (brep3.IsSolid && brep4.IsSolid)
 			{
 				if (Math.Abs(brep3.GetVolume() - brep4.GetVolume()) < tolerance)
 				{
-					flag = true;
+					sameSize = true;
 				}
 			}
 			else if (Math.Abs(brep3.GetArea() - brep4.GetArea()) < tolerance)
 			{
-				flag = true;
+				sameSize = true;
 			}
-			bool flag2 = BrepMatchBrep(brep3, brep4, tolerance);
+			bool verticesMatch = BrepMatchBrep(brep3, brep4, tolerance);
 			// With subBrep, only the vertex test counts, so a smaller shape lying on a larger one
 			// also matches.
 			if (subBrep)
 			{
-				return flag2;
+				return verticesMatch;
 			}
-			return flag2 & flag;
+			return verticesMatch & sameSize;
 		}
 		public static List<GeometryBase> DeleteDup(this IEnumerable<GeometryBase> geos, ref List<int> indexs)
 		{
-			List<GeometryBase> list = new List<GeometryBase>();
-			List<int> list2 = new List<int>();
-			int num = 0;
+			List<GeometryBase> distinct = new List<GeometryBase>();
+			List<int> distinctIndexs = new List<int>();
+			int index = 0;
 			// Keeps the first of each group of equal geometries and records its input index.
 			foreach (GeometryBase value in geos)
 			{
-				if (!list.Any((GeometryBase o) => GeometryBase.GeometryEquals(o, value)))
+				if (!distinct.Any((GeometryBase o) => GeometryBase.GeometryEquals(o, value)))
 				{
-					list.Add(value);
-					list2.Add(num);
+					distinct.Add(value);
+					distinctIndexs.Add(index);
 				}
-				num++;
+				index++;
 			}
-			indexs = list2;
-			return list;
+			indexs = distinctIndexs;
+			return distinct;
 		}
 		public static List<List<GeometryBase>> DupGroup(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
 		{
@@ -285,29 +284,29 @@ namespace Lanlalor.Geometry
 				return null;
 			}
 			List<int> indexs2 = new List<int>();
-			List<GeometryBase> list = DeleteDup(geos, ref indexs2);
-			int count = list.Count;
-			List<List<GeometryBase>> list2 = new List<List<GeometryBase>>();
-			List<List<int>> list3 = new List<List<int>>();
+			List<GeometryBase> distinct = DeleteDup(geos, ref indexs2);
+			int count = distinct.Count;
+			List<List<GeometryBase>> groups = new List<List<GeometryBase>>();
+			List<List<int>> groupIndexs = new List<List<int>>();
 			for (int i = 0; i < count; i++)
 			{
-				List<int> list4 = new List<int>();
-				List<GeometryBase> list5 = new List<GeometryBase>();
+				List<int> groupIndex = new List<int>();
+				List<GeometryBase> group = new List<GeometryBase>();
 				// Count and ElementAt walk the sequence again on every step, so each group costs
 				// O(n²) over a lazy input.
 				for (int j = 0; j < geos.Count<GeometryBase>(); j++)
 				{
-					if (GeometryBase.GeometryEquals(list[i], geos.ElementAt(j)))
+					if (GeometryBase.GeometryEquals(distinct[i], geos.ElementAt(j)))
 					{
-						list5.Add(geos.ElementAt(j));
-						list4.Add(j);
+						group.Add(geos.ElementAt(j));
+						groupIndex.Add(j);
 					}
 				}
-				list2.Add(list5);
-				list3.Add(list4);
+				groups.Add(group);
+				groupIndexs.Add(groupIndex);
 			}
-			indexs = list3;
-			return list2;
+			indexs = groupIndexs;
+			return groups;
 		}
 		public static List<List<GeometryBase>> DupGroupTask(this IEnumerable<GeometryBase> geos, ref List<List<int>> indexs)
 		{
@@ -315,12 +314,12 @@ namespace Lanlalor.Geometry
 			{
 				return null;
 			}
-			List<int> list = new List<int>();
-			List<GeometryBase> dupGeos = DeleteDup(geos, ref list);
-			int num = dupGeos.Count;
+			List<int> distinctIndexs = new List<int>();
+			List<GeometryBase> dupGeos = DeleteDup(geos, ref distinctIndexs);
+			int distinctCount = dupGeos.Count;
 			ConcurrentDictionary<int, ConcurrentBag<GeometryBase>> outDictGeos = new ConcurrentDictionary<int, ConcurrentBag<GeometryBase>>();
 			ConcurrentDictionary<int, ConcurrentBag<int>> outDictIndexs = new ConcurrentDictionary<int, ConcurrentBag<int>>();
-			Parallel.For(0, num, (int index) =>
+			Parallel.For(0, distinctCount, (int index) =>
 			{
 				ConcurrentBag<GeometryBase> geoBag = new ConcurrentBag<GeometryBase>();
 				ConcurrentBag<int> indexBag = new ConcurrentBag<int>();
@@ -340,7 +339,7 @@ namespace Lanlalor.Geometry
 					outDictIndexs.TryAdd(index, indexBag);
 				}
 			});
-			Parallel.For(0, num, (int index) =>
+			Parallel.For(0, distinctCount, (int index) =>
 			{
 				GeometryBase[] geoArray = outDictGeos[index].ToArray();
 				int[] indexArray = outDictIndexs[index].ToArray();
@@ -361,8 +360,8 @@ namespace Lanlalor.Geometry
 
 		public static List<GeometryBase> DeleteDup(this List<GeometryBase> geos, double tolerance, ref List<int> indexs, bool subBrep = false)
 		{
-			List<GeometryBase> list = new List<GeometryBase>();
-			List<int> list2 = new List<int>();
+			List<GeometryBase> distinct = new List<GeometryBase>();
+			List<int> distinctIndexs = new List<int>();
 			List<MySortData<double, GeometryBase>> sortMemory = new List<MySortData<double, GeometryBase>>();
 			for (int i = 0; i < geos.Count; i++)
 			{
@@ -373,24 +372,24 @@ namespace Lanlalor.Geometry
 			}
 			sortMemory.Sort();
 			sortMemory.Reverse();
-			List<GeometryBase> list3 = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myData).ToList<GeometryBase>();
-			List<int> list4 = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myIndex).ToList<int>();
+			List<GeometryBase> sortedGeos = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myData).ToList<GeometryBase>();
+			List<int> sortedIndexs = sortMemory.Select((MySortData<double, GeometryBase> geo) => geo.myIndex).ToList<int>();
 			if (tolerance == 0.0)
 			{
 				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 			}
-			int num = 0;
-			foreach (GeometryBase geo in list3)
+			int position = 0;
+			foreach (GeometryBase geo in sortedGeos)
 			{
-				if (!list.Any((GeometryBase x) => IsDuplicate(x, geo, tolerance, subBrep)))
+				if (!distinct.Any((GeometryBase x) => IsDuplicate(x, geo, tolerance, subBrep)))
 				{
-					list.Add(geo);
-					list2.Add(list4[num]);
+					distinct.Add(geo);
+					distinctIndexs.Add(sortedIndexs[position]);
 				}
-				num++;
+				position++;
 			}
-			indexs = list2;
-			return list;
+			indexs = distinctIndexs;
+			return distinct;
 		}
 		public static Grasshopper.DataTree<GeometryBase> DupGroup(this List<GeometryBase> geos, ref Grasshopper.DataTree<int> indexs, double tolerance, bool subBrep = false)
 		{
@@ -402,34 +401,34 @@ namespace Lanlalor.Geometry
 			{
 				tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 			}
-			Grasshopper.DataTree<GeometryBase> value = new Grasshopper.DataTree<GeometryBase>();
-			Grasshopper.DataTree<int> value2 = new Grasshopper.DataTree<int>();
-			List<int> list = new List<int>();
-			List<GeometryBase> list2 = DeleteDup(geos, tolerance, ref list, subBrep);
-			for (int num = 0; num < list2.Count; num++)
+			Grasshopper.DataTree<GeometryBase> groups = new Grasshopper.DataTree<GeometryBase>();
+			Grasshopper.DataTree<int> groupIndexs = new Grasshopper.DataTree<int>();
+			List<int> distinctIndexs = new List<int>();
+			List<GeometryBase> distinct = DeleteDup(geos, tolerance, ref distinctIndexs, subBrep);
+			for (int groupIndex = 0; groupIndex < distinct.Count; groupIndex++)
 			{
-				List<int> list6 = new List<int>();
-				List<GeometryBase> list7 = new List<GeometryBase>();
+				List<int> memberIndexs = new List<int>();
+				List<GeometryBase> members = new List<GeometryBase>();
 				for (int i = 0; i < geos.Count; i++)
 				{
 					// A failing comparison is skipped, which leaves that item out of this group.
 					try
 					{
-						if (IsDuplicate(list2[num], geos[i], tolerance, subBrep))
+						if (IsDuplicate(distinct[groupIndex], geos[i], tolerance, subBrep))
 						{
-							list7.Add(geos[i]);
-							list6.Add(i);
+							members.Add(geos[i]);
+							memberIndexs.Add(i);
 						}
 					}
 					catch (Exception)
 					{
 					}
 				}
-				value.AddRange(list7, new GH_Path(num));
-				value2.AddRange(list6, new GH_Path(num));
+				groups.AddRange(members, new GH_Path(groupIndex));
+				groupIndexs.AddRange(memberIndexs, new GH_Path(groupIndex));
 			}
-			indexs = value2;
-			return value;
+			indexs = groupIndexs;
+			return groups;
 		}
 
 		public static List<Brep> Split(this Brep brep, List<Curve> curves)
@@ -442,47 +441,47 @@ namespace Lanlalor.Geometry
 			}
 			// Split tolerance is one tenth of the model tolerance; the pull uses the model
 			// tolerance and the intersection fallback uses ten times it.
-			double num = 0.1 * RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-			List<Curve> list = new List<Curve>();
+			double splitTolerance = 0.1 * RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+			List<Curve> pulledCurves = new List<Curve>();
 			Plane bestIfit = Plane.WorldXY;
 			// Only the first face is used. When it is planar, the curves are projected onto its
 			// plane before pulling.
-			bool flag2 = brep.Faces[0].TryGetPlane(out bestIfit);
+			bool isPlanar = brep.Faces[0].TryGetPlane(out bestIfit);
 			foreach (Curve curve in curves)
 			{
 				Curve curve2 = curve;
-				if (flag2)
+				if (isPlanar)
 				{
 					curve2 = Curve.ProjectToPlane(curve, bestIfit);
 				}
 				// Pulls each curve onto the face. When nothing comes back, the curve-brep
 				// intersection overlap curves are used instead.
-				Curve[] array = curve2.PullToBrepFace(brep.Faces[0], num * 10.0);
-				if (array == null || array.Length == 0)
+				Curve[] pulled = curve2.PullToBrepFace(brep.Faces[0], splitTolerance * 10.0);
+				if (pulled == null || pulled.Length == 0)
 				{
-					Point3d[] array2 = null;
-					Intersection.CurveBrep(curve2, brep, 100.0 * num, out array, out array2);
+					Point3d[] points = null;
+					Intersection.CurveBrep(curve2, brep, 100.0 * splitTolerance, out pulled, out points);
 				}
-				list.AddRange(array);
+				pulledCurves.AddRange(pulled);
 			}
-			if (list.Count == 0)
+			if (pulledCurves.Count == 0)
 			{
 				List<Brep> evenLineList2 = new List<Brep>();
 				evenLineList2.Add(brep);
 				return evenLineList2;
 			}
-			Brep source = brep.Faces[0].Split(list, num);
-			if (source == null)
+			Brep splitBrep = brep.Faces[0].Split(pulledCurves, splitTolerance);
+			if (splitBrep == null)
 			{
 				return null;
 			}
-			List<Brep> list2 = new List<Brep>();
-			int count = source.Faces.Count;
+			List<Brep> faces = new List<Brep>();
+			int count = splitBrep.Faces.Count;
 			for (int i = 0; i < count; i++)
 			{
-				list2.Add(source.Faces[i].DuplicateFace(false));
+				faces.Add(splitBrep.Faces[i].DuplicateFace(false));
 			}
-			return list2;
+			return faces;
 		}
 
 	}
