@@ -200,15 +200,14 @@ namespace Lanlalor.Data
         /// <returns> 返回一个字符串中所有数字的集成类对象。 </returns>
         public static MatchCollection PickNumber(this string str, bool deleteNull)
         {
-            // Declared as object only to feed the casts below. It always holds a string.
-            object temp;
+            string temp;
             if (!deleteNull)
                 temp = str;
             else
                 temp = str.DeleteNullChar();
             string pattern = $@"{PickNumberRegex}";
             // Takes the pattern text of PickNumberRegex without its IgnoreCase option.
-            return Regex.Matches((string)temp, pattern);
+            return Regex.Matches(temp, pattern);
         }
 
         /// <summary>
@@ -231,7 +230,7 @@ namespace Lanlalor.Data
         /// <returns> 返回一个布尔类型的值。 </returns>
         public static bool IsNumber(this string str, bool deleteNull)
         {
-            object temp;
+            string temp;
             if (!deleteNull)
                 temp = str;
             else
@@ -240,7 +239,7 @@ namespace Lanlalor.Data
             // The null or empty guard comes first so IsNumeric is never asked about an empty
             // string. With deleteNull true, a string of only spaces also lands here and returns
             // false.
-            if (string.IsNullOrEmpty((string)temp))
+            if (string.IsNullOrEmpty(temp))
                 return false;
             else
                 return Microsoft.VisualBasic.CompilerServices.Versioned.IsNumeric(temp);
@@ -343,10 +342,10 @@ namespace Lanlalor.Data
         /// <returns> 返回布尔类型的值。 </returns>
         public static bool IsLayer(this string layerName)
         {
-            // FindByFullPath returns the given not-found value (-2147483647) when no layer has
-            // this full path, so any other result is an existing layer index. RhinoDoc.ActiveDoc
-            // must not be null when this is called.
-            if (Rhino.RhinoDoc.ActiveDoc.Layers.FindByFullPath(layerName, -2147483647) != -2147483647)
+            // FindByFullPath returns the given not-found value (RhinoMath.UnsetIntIndex) when no
+            // layer has this full path, so any other result is an existing layer index.
+            // RhinoDoc.ActiveDoc must not be null when this is called.
+            if (Rhino.RhinoDoc.ActiveDoc.Layers.FindByFullPath(layerName, Rhino.RhinoMath.UnsetIntIndex) != Rhino.RhinoMath.UnsetIntIndex)
                 return true;
             return false;
         }

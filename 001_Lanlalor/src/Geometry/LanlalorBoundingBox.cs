@@ -18,11 +18,9 @@ namespace Lanlalor.Geometry
         /// <returns></returns>
         public static Box ToBox(this BoundingBox box, Plane p)
         {
-            var plane = Plane.WorldXY;
-            plane = p;
             // The box's min and max are taken as coordinates in p, not in world space. The box
             // should already be measured in p's frame.
-            return new Box(plane,
+            return new Box(p,
                 new Interval(box.Min.X, box.Max.X),
                 new Interval(box.Min.Y, box.Max.Y),
                 new Interval(box.Min.Z, box.Max.Z));
@@ -135,8 +133,7 @@ namespace Lanlalor.Geometry
         {
             // Unset is returned only for a null sequence. If every item is null the result is
             // BoundingBox.Empty.
-            var boxes = BoundingBox.Unset;
-            if (geos == null) return boxes;
+            if (geos == null) return BoundingBox.Unset;
             var target_plane = Plane.WorldXY;
             if (plane.IsValid) target_plane = plane;
 
@@ -152,9 +149,7 @@ namespace Lanlalor.Geometry
                 }
             }
 
-            boxes = result;
-
-            return boxes;
+            return result;
         }
 
         /// <summary>
@@ -167,8 +162,7 @@ namespace Lanlalor.Geometry
         {
             // Unset is returned only for a null sequence. If every item is null the result is
             // BoundingBox.Empty.
-            var boxes = BoundingBox.Unset;
-            if (geos == null) return boxes;
+            if (geos == null) return BoundingBox.Unset;
             var target_plane = Plane.WorldXY;
             if (plane.IsValid) target_plane = plane;
 
@@ -184,9 +178,7 @@ namespace Lanlalor.Geometry
                 }
             }
 
-            boxes = result;
-
-            return boxes;
+            return result;
         }
 
 
@@ -252,23 +244,23 @@ namespace Lanlalor.Geometry
         /// <summary>
         /// 最小のバウンディングボックスが回転した結果を返す
         /// </summary>
-        /// <param name="b"></param>
+        /// <param name="geo"></param>
         /// <param name="plane"></param>
         /// <param name="iter"></param>
         /// <returns></returns>
-        private static Plane RotateToMinPlane(object b, Plane plane, int iter = 2)
+        private static Plane RotateToMinPlane(GeometryBase geo, Plane plane, int iter = 2)
         {
             // Each earlier pass turns the plane first, and this pass refines the plane it returns.
-            if (iter > 1) plane = RotateToMinPlane(b, plane, iter - 1);
+            if (iter > 1) plane = RotateToMinPlane(geo, plane, iter - 1);
             // Rotations run X, then Y, then Z. Each axis is searched on the plane already turned
             // by the previous step, so the order changes the result.
-            var min_angle_x = GetMinAngle(b, plane, plane.XAxis);
+            var min_angle_x = GetMinAngle(geo, plane, plane.XAxis);
             var p1 = plane;
             p1.Rotate(min_angle_x, plane.XAxis);
-            var min_angle_y = GetMinAngle(b, p1, p1.YAxis);
+            var min_angle_y = GetMinAngle(geo, p1, p1.YAxis);
             var p2 = p1;
             p2.Rotate(min_angle_y, p1.YAxis);
-            var min_angle_z = GetMinAngle(b, p2, p2.ZAxis);
+            var min_angle_z = GetMinAngle(geo, p2, p2.ZAxis);
             p2.Rotate(min_angle_z, p2.ZAxis);
             return p2;
         }
@@ -276,14 +268,13 @@ namespace Lanlalor.Geometry
         /// <summary>
         /// 最小のバウンディングボックスの回転角度を返す
         /// </summary>
-        /// <param name="b"></param>
+        /// <param name="geo"></param>
         /// <param name="plane"></param>
         /// <param name="axis"></param>
         /// <returns></returns>
-        private static double GetMinAngle(object b, Plane plane, Vector3d axis)
+        private static double GetMinAngle(GeometryBase geo, Plane plane, Vector3d axis)
         {
             var n_min = -1;
-            var geo = (GeometryBase)b;
             var v = new double[_split];
             var radAngleFactor = _angleFactor * (Math.PI / 180);
             // Each index writes only its own slot of v, so the parallel loop needs no locking.

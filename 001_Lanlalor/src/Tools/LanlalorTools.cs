@@ -229,10 +229,9 @@ namespace Lanlalor.Tools
         }
 
         //将哈希表中的值转为列表
-        private static List<int> HashtableToList(object table)
+        private static List<int> HashtableToList(Hashtable hashtable)
         {
             // Keys and values are the same number, so only values are read.
-            var hashtable = (Hashtable)table;
             List<int> back_List = new List<int>(hashtable.Count);
 
             foreach (var value in hashtable.Values)
@@ -259,7 +258,7 @@ namespace Lanlalor.Tools
         }
 
         //根据列表返回随机列表
-        private static List<int> CreateRandomList(object rnd, int count, ref List<int> originData)
+        private static List<int> CreateRandomList(Random rnd, int count, ref List<int> originData)
         {
             var result = new Hashtable();
 
@@ -268,7 +267,7 @@ namespace Lanlalor.Tools
             while (result.Count < count)
             {
                 //创建一个随机值
-                var random_i = ((Random)rnd).Next(originData.ToList().Count);
+                var random_i = rnd.Next(originData.ToList().Count);
 
                 //获取索引值必然是originData的下标，当随机出来的值已存在时，则为重复属性，应当去除并跳过
                 int index_i = originData.ToList()[random_i];
@@ -932,7 +931,6 @@ namespace Lanlalor.Tools
         {
             // The result stays -1 when no item equals num.
             var result = -1;
-            var count = nums.Count();
             var index = 0;
             foreach (T n in nums)
             {
