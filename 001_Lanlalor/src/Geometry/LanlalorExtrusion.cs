@@ -62,7 +62,7 @@ namespace Lanlalor.Geometry
             }
             // The up vector must be perpendicular to the path; the dot product may differ from
             // zero by about 1.49e-8 at most.
-            if (Math.Abs(path * direction) > 1.490116119385e-08)
+            if (Math.Abs(path * direction) > RhinoMath.SqrtEpsilon)
             {
                 return null;
             }

@@ -45,12 +45,11 @@ namespace Lanlalor.LanlalorDoc
         {
             if (!Rhino.DocObjects.Layer.IsValidName(layerName)) return null;
             var doc = Rhino.RhinoDoc.ActiveDoc;
-            // -2147483647 is the value FindByFullPath returns when nothing is found, and the check
-            // below compares against the same value. If one is changed, the other must change with
-            // it.
-            int index = doc.Layers.FindByFullPath(layerName, -2147483647);
+            // RhinoMath.UnsetIntIndex is the value FindByFullPath returns when nothing is found, and
+            // the check below compares against the same value.
+            int index = doc.Layers.FindByFullPath(layerName, Rhino.RhinoMath.UnsetIntIndex);
             Rhino.DocObjects.Layer layer;
-            if (index != -2147483647)
+            if (index != Rhino.RhinoMath.UnsetIntIndex)
             {
                 layer = doc.Layers[index];
             }
@@ -110,9 +109,9 @@ namespace Lanlalor.LanlalorDoc
             foreach (var layerName in layerNames)
             {
                 if (!Rhino.DocObjects.Layer.IsValidName(layerName)) continue;
-                int index = doc.Layers.FindByFullPath(layerName, -2147483647);
+                int index = doc.Layers.FindByFullPath(layerName, Rhino.RhinoMath.UnsetIntIndex);
                 Rhino.DocObjects.Layer layer;
-                if (index != -2147483647)
+                if (index != Rhino.RhinoMath.UnsetIntIndex)
                 {
                     layer = doc.Layers[index];
                 }
@@ -176,9 +175,9 @@ namespace Lanlalor.LanlalorDoc
             foreach (var layerName in layerNames)
             {
                 if (!Rhino.DocObjects.Layer.IsValidName(layerName)) continue;
-                int index = doc.Layers.FindByFullPath(layerName, -2147483647);
+                int index = doc.Layers.FindByFullPath(layerName, Rhino.RhinoMath.UnsetIntIndex);
                 Rhino.DocObjects.Layer layer;
-                if (index != -2147483647)
+                if (index != Rhino.RhinoMath.UnsetIntIndex)
                 {
                     layer = doc.Layers[index];
                 }
