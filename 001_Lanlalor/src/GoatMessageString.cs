@@ -1,7 +1,7 @@
 namespace Lanlalor
 {
     /// <summary>
-    /// 错误信息 (plain texts)
+    /// 错误信息
     /// </summary>
     public static class GoatMessageString
     {

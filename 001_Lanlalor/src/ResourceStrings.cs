@@ -1,7 +1,7 @@
 namespace Lanlalor
 {
     /// <summary>
-    /// 库内用到的文字 (plain texts)
+    /// 库内用到的文字
     /// </summary>
     public static class ResourceStrings
     {

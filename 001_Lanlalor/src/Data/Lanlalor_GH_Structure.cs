@@ -63,8 +63,8 @@ namespace Lanlalor.Data
                 itemPathItem.AppendRange(apList, ghPath.Increment(length - 1, j + 1));
             }
 
-            // The padding branches are appended first and data2 is merged in after them, so the
-            // original branches end up behind the padded ones in branch order.
+            // MergeStructure adds data2's branches; the structure keeps its branches sorted by path,
+            // so the padding paths, raised past data2's last path, come after them.
             itemPathItem.MergeStructure(data2);
 
 
@@ -245,7 +245,6 @@ namespace Lanlalor.Data
                 // branches. The loop below relies on newBranch holding only the leftover branches.
                 var newBranch = data2.Branches.TryGetIntervalData(paths1.Count, paths2.Count + 1, 1);
 
-                var length = data2.Paths[paths2.Count - 1].Indices.Length;
                 int num = paths1.Count;
 
                 foreach (var item in newBranch)
@@ -357,24 +356,24 @@ namespace Lanlalor.Data
         /// <returns></returns>
         public static int TreeAllData<T>(this GH_Structure<T> trees, bool deleteNull) where T : IGH_Goo
         {
-            var target = trees.Branches;
+            var branches = trees.Branches;
             var num = 0;
 
-            for (int i = 0; i < target.Count; i++)
+            for (int i = 0; i < branches.Count; i++)
             {
-                var target2 = target[i];
-                var target3 = target2.Count;
+                var branch = branches[i];
+                var branchCount = branch.Count;
 
-                for (int j = 0; j < target3; j++)
+                for (int j = 0; j < branchCount; j++)
                 {
-                    var target4 = target2[j];
+                    var item = branch[j];
 
                     // When deleteNull is set, items equal to default(T) are skipped. For
                     // reference-type goo that means null entries. Value-type goo also skips items
                     // equal to the default value.
                     if (deleteNull)
                     {
-                        if (Object.Equals(target4, default(T)))
+                        if (Object.Equals(item, default(T)))
                         {
                             continue;
                         }

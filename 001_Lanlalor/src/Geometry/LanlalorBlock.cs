@@ -89,27 +89,26 @@ namespace Lanlalor.Geometry
         }
 
         /// <summary>
-        /// The scale is 1 on every axis and the rotation is 0 radians, so l reduces to a pure move
-        /// to pt, e.g. pt (5,0,0) gives a shift of 5 along X.
+        /// The scale is 1 on every axis and the rotation is 0 radians, so placement reduces to a
+        /// pure move to pt, e.g. pt (5,0,0) gives a shift of 5 along X.
         /// </summary>
         public static Transform GetTransform(Transform transform, Point3d pt)
         {
-            Transform m = Rhino.Geometry.Transform.Translation(pt.X, pt.Y, pt.Z);
-            Transform n = Rhino.Geometry.Transform.Scale(Rhino.Geometry.Plane.WorldXY, 1, 1, 1);
-            Transform o = Rhino.Geometry.Transform.Rotation(0, new Vector3d(0, 0, 1), Point3d.Origin);
-            Transform l = Transform.Multiply(Transform.Multiply(m, n), o);
-            Transform p = transform;
+            Transform move = Rhino.Geometry.Transform.Translation(pt.X, pt.Y, pt.Z);
+            Transform scale = Rhino.Geometry.Transform.Scale(Rhino.Geometry.Plane.WorldXY, 1, 1, 1);
+            Transform rotation = Rhino.Geometry.Transform.Rotation(0, Vector3d.ZAxis, Point3d.Origin);
+            Transform placement = Transform.Multiply(Transform.Multiply(move, scale), rotation);
             // A default Transform is all zeros, so it marks an unset transform and the plain move
             // is returned on its own.
-            if (!(p == default(Transform)))
+            if (transform != default(Transform))
             {
-                // transform * l applies the move first, then the caller's transform to the moved
-                // result.
-                return transform * l;
+                // transform * placement applies the move first, then the caller's transform to the
+                // moved result.
+                return transform * placement;
             }
             else
             {
-                return l;
+                return placement;
             }
         }
         public static String BakeBlock(List<GeometryBase> geometrys, String blockName, Point3d location, List<object> atts, Transform transform, out Guid g)
@@ -176,8 +175,7 @@ namespace Lanlalor.Geometry
             }
             // The definition's base point is location, and tran also moves by location, so the
             // placement lands relative to that base point.
-            Guid m = RhinoDoc.ActiveDoc.Objects.AddInstanceObject(block, tran);
-            g = m;
+            g = RhinoDoc.ActiveDoc.Objects.AddInstanceObject(block, tran);
             return blockName;
 
         }

@@ -41,9 +41,9 @@ namespace Lanlalor.Geometry
                 {
                     // The input Brep is returned as the same instance, so editing the result also
                     // edits the input.
-                    Brep brepFromSurface = geo as Brep;
-                    if (brepFromSurface != null)
-                        b = brepFromSurface;
+                    Brep brep = geo as Brep;
+                    if (brep != null)
+                        b = brep;
                 }
                 else if (geo.ObjectType is ObjectType.Mesh)
                 {

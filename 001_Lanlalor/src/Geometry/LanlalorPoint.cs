@@ -34,7 +34,6 @@ namespace Lanlalor.Geometry
             //计算参数各参数值以及索引值
             for (int i = 0; i < pts.Count(); ++i)
             {
-                pts.ElementAt(i);
                 Point3d pt = pts.ElementAt(i);
                 // Invalid points are dropped, so the returned lists can be shorter than pts. The
                 // indices then skip those positions.

@@ -257,9 +257,8 @@ namespace Lanlalor.Geometry
             // A closed four-segment polyline yields four corner angles from the closed branch.
             if (numOfLines == 4 && isPlanar && isClosed)
             {
-                var angCount = localAngles;
                 // Corners pass when they are within the model angle tolerance of 90 degrees.
-                if (angCount.All(x => Math.Abs(x - 90) <= RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees))
+                if (localAngles.All(x => Math.Abs(x - 90) <= RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees))
                 {
                     return true;
                 }

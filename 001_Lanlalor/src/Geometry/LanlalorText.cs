@@ -45,13 +45,13 @@ namespace Lanlalor.Geometry
             }
 
             bounding = new BoundingBox(box.X.Min, box.Y.Min, box.Z.Min, box.X.Max, box.Y.Max, box.Z.Max);
-            Rectangle3d ttt = new Rectangle3d(Plane.WorldXY,
+            Rectangle3d rectangle = new Rectangle3d(Plane.WorldXY,
                 new Interval(bounding.Min.X, bounding.Max.X),
                 new Interval(bounding.Min.Y, bounding.Max.Y));
             // The rectangle is built on WorldXY from the box extents, then moved onto the original
             // text plane.
-            ttt.Transform(Transform.ChangeBasis(plane, Plane.WorldXY));
-            return ttt;
+            rectangle.Transform(Transform.ChangeBasis(plane, Plane.WorldXY));
+            return rectangle;
         }
         //function
         public static bool IsChinese(this TextObject text, bool deleteNull)
