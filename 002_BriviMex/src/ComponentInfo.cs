@@ -89,11 +89,11 @@ namespace BriviMex
                                 continue;
                             }
 
-                            bool customObj = AetsBZtsLr.Contains(type.Name);
+                            bool customObj = TypeNameFilters.Contains(type.Name);
 
                             if (customObj)
                             {
-                                // Objects of type names in AetsBZtsLr in the "Lanlalor" / "Command"
+                                // Objects of type names in TypeNameFilters in the "Lanlalor" / "Command"
                                 // category fall through to the assembly lookup below instead of
                                 // the file-name lookup.
                                 bool ownCategory = obj.Category == "Lanlalor" && obj.SubCategory == "Command";
@@ -147,7 +147,7 @@ namespace BriviMex
             }
         }
 
-        private void OnSolutionScheduled(GH_Document b)
+        private void OnSolutionScheduled(GH_Document doc)
         {
             // False means the component is expired without triggering a solution here, since the
             // scheduled solution is already running.
@@ -163,7 +163,7 @@ namespace BriviMex
             {
                 if (obj.ComponentGuid == this.ComponentGuid && obj.InstanceGuid != this.InstanceGuid)
                 {
-                    MessageBox.Show(m0osvPVWHI[5]);
+                    MessageBox.Show(Messages[5]);
                     // Removes this newly added copy from the active canvas document, keeping the
                     // existing one.
                     Grasshopper.Instances.ActiveCanvas.Document.RemoveObject(this, false);
@@ -212,12 +212,12 @@ namespace BriviMex
         /// Type names of objects that come from a file rather than from a loaded library (clusters and
         /// script components); their location is looked up by name among the .gha files.
         /// </summary>
-        static public List<string> AetsBZtsLr = new List<string> { "GH_Cluster", "ZuiPythonComponent", "Component_CSNET_Script", "Component_VBNET_Script" };
+        static public List<string> TypeNameFilters = new List<string> { "GH_Cluster", "ZuiPythonComponent", "Component_CSNET_Script", "Component_VBNET_Script" };
 
         /// <summary>
         /// Same layout as ParamDescriptions; [5] is the warning shown when a second copy is added.
         /// </summary>
-        static public List<string> m0osvPVWHI = new List<string>
+        static public List<string> Messages = new List<string>
         {
             "Outputs the library location, namespace and type name of the selected canvas objects",
             "Keep refreshing while true",

@@ -11,13 +11,13 @@ namespace BriviMex
 {
 	public partial class CreateLine: GH_Component, ILanlalorUpdataInterface
 	{
-		private static List<string> Yf5sxmG8JO;
-		private static List<string> bEosnc1aFI;
-		private List<string> RrHslYgdEq = DataInteractionClass.DisplayChinese(Yf5sxmG8JO, bEosnc1aFI);
+		private static List<string> defaultTexts;
+		private static List<string> alternateTexts;
+		private List<string> activeTexts = DataInteractionClass.DisplayChinese(defaultTexts, alternateTexts);
 
-		public CreateLine() : base("CreateLine", "CreateLine", Yf5sxmG8JO[0], "Lanlalor", "Curve")
+		public CreateLine() : base("CreateLine", "CreateLine", defaultTexts[0], "Lanlalor", "Curve")
 		{
-			UpdateParam(RrHslYgdEq);
+			UpdateParam(activeTexts);
 		}
 
 		/// <summary>
@@ -26,32 +26,32 @@ namespace BriviMex
 		/// </summary>
 		static CreateLine()
 		{
-			List<string> list2 = new List<string>();
-			list2.Add((string)LookupString(28932));
-			list2.Add((string)LookupString(28966));
-			list2.Add((string)LookupString(28980));
-			list2.Add((string)LookupString(28994));
-			list2.Add((string)LookupString(29008));
-			Yf5sxmG8JO = list2;
+			List<string> defaults = new List<string>();
+			defaults.Add((string)LookupString(28932));
+			defaults.Add((string)LookupString(28966));
+			defaults.Add((string)LookupString(28980));
+			defaults.Add((string)LookupString(28994));
+			defaults.Add((string)LookupString(29008));
+			defaultTexts = defaults;
 
-			List<string> list = new List<string>();
-			list.Add((string)LookupString(29034));
-			list.Add((string)LookupString(29192));
-			list.Add((string)LookupString(29228));
-			list.Add((string)LookupString(29262));
-			list.Add((string)LookupString(29290));
-			bEosnc1aFI = list;
+			List<string> alternates = new List<string>();
+			alternates.Add((string)LookupString(29034));
+			alternates.Add((string)LookupString(29192));
+			alternates.Add((string)LookupString(29228));
+			alternates.Add((string)LookupString(29262));
+			alternates.Add((string)LookupString(29290));
+			alternateTexts = alternates;
 		}
 
 		protected override void RegisterInputParams(GH_InputParamManager pManager)
 		{
-			pManager.AddPointParameter((string)LookupString(28756), (string)LookupString(4128), bEosnc1aFI[1], GH_ParamAccess.item);
-			pManager.AddPointParameter((string)LookupString(28782), (string)LookupString(7292), bEosnc1aFI[2], GH_ParamAccess.item);
+			pManager.AddPointParameter((string)LookupString(28756), (string)LookupString(4128), alternateTexts[1], GH_ParamAccess.item);
+			pManager.AddPointParameter((string)LookupString(28782), (string)LookupString(7292), alternateTexts[2], GH_ParamAccess.item);
 		}
 
 		protected override void RegisterOutputParams(GH_OutputParamManager pManager)
 		{
-			pManager.AddLineParameter((string)LookupString(20668), (string)LookupString(114), bEosnc1aFI[3], GH_ParamAccess.item);
+			pManager.AddLineParameter((string)LookupString(20668), (string)LookupString(114), alternateTexts[3], GH_ParamAccess.item);
 		}
 
 		protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
@@ -60,7 +60,7 @@ namespace BriviMex
 			// The menu item is checked when the option is on; a node with nothing stored reads as
 			// on.
 			ToolStripMenuItem toolStripMenuItem = GH_DocumentObject.Menu_AppendItem(menu, (string)LookupString(8888), new EventHandler(Menu_OptionClicked), true, GetValue((string)LookupString(8888), true));
-			toolStripMenuItem.ToolTipText = RrHslYgdEq[4];
+			toolStripMenuItem.ToolTipText = activeTexts[4];
 		}
 
 		private void Menu_OptionClicked(object sender, EventArgs e)
@@ -102,9 +102,9 @@ namespace BriviMex
 			// Expects at least four entries: the node description, then the two inputs and the
 			// output, in that order.
 			base.Description = pa[0];
-			((IGH_InstanceDescription)base.Params.Input[0]).Description = pa[1];
-			((IGH_InstanceDescription)base.Params.Input[1]).Description = pa[2];
-			((IGH_InstanceDescription)base.Params.Output[0]).Description = pa[3];
+			base.Params.Input[0].Description = pa[1];
+			base.Params.Input[1].Description = pa[2];
+			base.Params.Output[0].Description = pa[3];
 		}
 
 		protected override void SolveInstance(IGH_DataAccess DA)
@@ -126,8 +126,8 @@ namespace BriviMex
 			{
 				// Reflect the first point through the second: with a=(0,0,0) and end=(2,0,0), b
 				// becomes (-2,0,0), so the line runs from (-2,0,0) to (2,0,0), centred on a.
-				Vector3d a2 = a - end;
-				Point3d b = a + a2;
+				Vector3d offset = a - end;
+				Point3d b = a + offset;
 				DA.SetData(0, new GH_Line(new Line(b, end)));
 			}
 			else
@@ -153,7 +153,7 @@ namespace BriviMex
 		{
 			get
 			{
-				return (Bitmap)BriviMex.Properties.Resources.AGfHTAffKT();
+				return BriviMex.Properties.Resources.AGfHTAffKT();
 			}
 		}
 

@@ -20,29 +20,29 @@ namespace BriviMex
     public partial class Cylinder : GH_Component, ILanlalorUpdataInterface
     {
         private List<Extrusion> ExtrusionCache = new List<Extrusion>();
-        private static List<string> OutputDescriptions;
-        private static List<string> InputDescriptions;
-        private List<string> MenuTooltips = DataInteractionClass.DisplayChinese(InputDescriptions, OutputDescriptions);
+        private static List<string> AlternateTexts;
+        private static List<string> Texts;
+        private List<string> MenuTooltips = DataInteractionClass.DisplayChinese(Texts, AlternateTexts);
 
-        public Cylinder() : base("Cylinder", "Cylinder", InputDescriptions[0], "Lanlalor", "Surface")
+        public Cylinder() : base("Cylinder", "Cylinder", Texts[0], "Lanlalor", "Surface")
         {
             UpdateParam(MenuTooltips);
         }
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddPlaneParameter(LookupText(134), LookupText(148), InputDescriptions[1], GH_ParamAccess.item, Plane.WorldXY);
-            pManager.AddNumberParameter(LookupText(5780), LookupText(4918), InputDescriptions[2], GH_ParamAccess.item, 1d);
-            pManager.AddNumberParameter(LookupText(8844), LookupText(8860), InputDescriptions[3], GH_ParamAccess.item, 2d);
+            pManager.AddPlaneParameter(LookupText(134), LookupText(148), Texts[1], GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddNumberParameter(LookupText(5780), LookupText(4918), Texts[2], GH_ParamAccess.item, 1d);
+            pManager.AddNumberParameter(LookupText(8844), LookupText(8860), Texts[3], GH_ParamAccess.item, 2d);
 
-            pManager.AddBooleanParameter(LookupText(2730), LookupText(92), InputDescriptions[4], GH_ParamAccess.item, true);
+            pManager.AddBooleanParameter(LookupText(2730), LookupText(92), Texts[4], GH_ParamAccess.item, true);
 
             pManager.HideParameter(0);
         }
 
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddBrepParameter(LookupText(18072), LookupText(92), InputDescriptions[5], GH_ParamAccess.item);
+            pManager.AddBrepParameter(LookupText(18072), LookupText(92), Texts[5], GH_ParamAccess.item);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -123,9 +123,9 @@ namespace BriviMex
         {
             base.AppendAdditionalComponentMenuItems(menu);
 
-            var mu2menu = (ToolStripMenuItem)Menu_AppendItem(menu, LookupText(8942), OnOriginBakeClicked, true, GetValue(LookupText(8900), true));
+            var mu2menu = Menu_AppendItem(menu, LookupText(8942), OnOriginBakeClicked, true, GetValue(LookupText(8900), true));
             mu2menu.ToolTipText = MenuTooltips[6];
-            var rh2menu = (ToolStripMenuItem)Menu_AppendItem(menu, LookupText(8888), OnCenteredModeClicked, true, GetValue(LookupText(8888), false));
+            var rh2menu = Menu_AppendItem(menu, LookupText(8888), OnCenteredModeClicked, true, GetValue(LookupText(8888), false));
             rh2menu.ToolTipText = MenuTooltips[7];
         }
 
@@ -187,26 +187,26 @@ namespace BriviMex
         /// </summary>
         static Cylinder()
         {
-            List<string> ics0rek = new List<string>();
-            ics0rek.Add(LookupText(18168));
-            ics0rek.Add(LookupText(18184));
-            ics0rek.Add(LookupText(18196));
-            ics0rek.Add(LookupText(18212));
-            ics0rek.Add(LookupText(18228));
-            ics0rek.Add(LookupText(18266));
-            ics0rek.Add(LookupText(18282));
-            ics0rek.Add(LookupText(18344));
-            OutputDescriptions = ics0rek;
-            List<string> nics0rek = new List<string>();
-            nics0rek.Add(LookupText(18374));
-            nics0rek.Add(LookupText(18414));
-            nics0rek.Add(LookupText(18438));
-            nics0rek.Add(LookupText(18472));
-            nics0rek.Add(LookupText(18508));
-            nics0rek.Add(LookupText(18574));
-            nics0rek.Add(LookupText(9466));
-            nics0rek.Add(LookupText(18614));
-            InputDescriptions = nics0rek;
+            List<string> alternateTexts = new List<string>();
+            alternateTexts.Add(LookupText(18168));
+            alternateTexts.Add(LookupText(18184));
+            alternateTexts.Add(LookupText(18196));
+            alternateTexts.Add(LookupText(18212));
+            alternateTexts.Add(LookupText(18228));
+            alternateTexts.Add(LookupText(18266));
+            alternateTexts.Add(LookupText(18282));
+            alternateTexts.Add(LookupText(18344));
+            AlternateTexts = alternateTexts;
+            List<string> texts = new List<string>();
+            texts.Add(LookupText(18374));
+            texts.Add(LookupText(18414));
+            texts.Add(LookupText(18438));
+            texts.Add(LookupText(18472));
+            texts.Add(LookupText(18508));
+            texts.Add(LookupText(18574));
+            texts.Add(LookupText(9466));
+            texts.Add(LookupText(18614));
+            Texts = texts;
         }
         internal static string LookupText(int id) { return StringTable.Default.p3FUn4AA20(id); }
     }

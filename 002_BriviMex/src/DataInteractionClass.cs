@@ -15,37 +15,36 @@ namespace BriviMex
 	{
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private static bool m1KwUEEGxc;
+		private static bool display;
 
 		static DataInteractionClass()
 		{
 			// Any failure here leaves Display false, so labels fall back to English.
 			try
 			{
-				string fieldBfuJeny = ((GH_AssemblyInfo)Instances.ComponentServer.FindAssembly(new Guid(ProjectKey.BriviMex))).Location;
+				string path = Instances.ComponentServer.FindAssembly(new Guid(ProjectKey.BriviMex)).Location;
 
-				bool flag;
+				bool chinese;
 
 				// Drops the final 17 characters of the assembly location before appending the
 				// settings path, so the location must end in exactly that many characters.
-				fieldBfuJeny = fieldBfuJeny.Substring(0, fieldBfuJeny.Length - 17) + "Resources\\Settings\\chin.conf";
-				if (File.Exists(fieldBfuJeny))
+				path = path.Substring(0, path.Length - 17) + "Resources\\Settings\\chin.conf";
+				if (File.Exists(path))
 				{
-					List<string> list = XmlReadAndWrite.XmlRead(fieldBfuJeny, "ChineseSetting", "Language", new List<string>
+					List<string> list = XmlReadAndWrite.XmlRead(path, "ChineseSetting", "Language", new List<string>
 					{
 						"0"
 					});
 					// Any stored value other than "0" selects Chinese; a missing entry reads as
 					// "0".
-					flag = list[0] != "0";
+					chinese = list[0] != "0";
 				}
 				else
 				{
-					LanguageType languageType = RhinoLanguage.GetLanguage();
-					flag = languageType == LanguageType.Chinese;
+					chinese = RhinoLanguage.GetLanguage() == LanguageType.Chinese;
 				}
 
-				DisChin(flag);
+				DisChin(chinese);
 			}
 			catch (Exception)
 			{
@@ -56,11 +55,11 @@ namespace BriviMex
 		{
 			get
 			{
-				return m1KwUEEGxc;
+				return display;
 			}
 			private set
 			{
-				m1KwUEEGxc = value;
+				display = value;
 			}
 		}
 

@@ -14,11 +14,11 @@ namespace BriviMex
     {
         private static List<string> AlternateTexts;
         private static List<string> ParamDescriptions;
-        private List<string> pJKsywYVW1 = DataInteractionClass.DisplayChinese(AlternateTexts, ParamDescriptions);
+        private List<string> ActiveTexts = DataInteractionClass.DisplayChinese(AlternateTexts, ParamDescriptions);
 
         public DeleteDupCurve() : base("DeleteDupCurve", "DeleteDupCurve", AlternateTexts[0], "Lanlalor", "Curve")
         {
-            UpdateParam(pJKsywYVW1);
+            UpdateParam(ActiveTexts);
         }
 
         static DeleteDupCurve()
@@ -45,7 +45,7 @@ namespace BriviMex
 
         internal static string GetResourceString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -63,22 +63,22 @@ namespace BriviMex
             // means the work runs only in the solve pass, on the current thread.
             if (InPreSolve == true) { return; }
 
-            var path = (GH_Path)DA.ParameterTargetPath(0);
+            var path = DA.ParameterTargetPath(0);
             var curveTree = new List<Curve>();
 
-            bool flag;
+            bool noCurves;
 
             // A failed fetch and an empty list both end the solve with no output, so the outputs
             // are never set.
             if (!DA.GetDataList(0, curveTree))
             {
-                flag = true;
+                noCurves = true;
             }
             else
             {
-                flag = curveTree.Count == 0;
+                noCurves = curveTree.Count == 0;
             }
-            if (flag) { return; }
+            if (noCurves) { return; }
 
             bool useSimpleCheck = GetValue(GetResourceString(9816), true);
             bool useTasks = UseTasks;
@@ -133,8 +133,8 @@ namespace BriviMex
 
             // The menu check state reads the same key as SolveInstance with the same default of
             // true, so a new component shows the simple check as on.
-            System.Windows.Forms.ToolStripMenuItem menuItem = (System.Windows.Forms.ToolStripMenuItem)Menu_AppendItem(menu, GetResourceString(9832), ToggleOption_Click, true, GetValue(GetResourceString(9816), true));
-            menuItem.ToolTipText = pJKsywYVW1[4];
+            System.Windows.Forms.ToolStripMenuItem menuItem = Menu_AppendItem(menu, GetResourceString(9832), ToggleOption_Click, true, GetValue(GetResourceString(9816), true));
+            menuItem.ToolTipText = ActiveTexts[4];
         }
         private void ToggleOption_Click(object sender, EventArgs e)
         {
@@ -190,7 +190,7 @@ namespace BriviMex
         {
             get
             {
-                string tooltip = base.Description + pJKsywYVW1[5];
+                string tooltip = base.Description + ActiveTexts[5];
 
                 return tooltip;
             }

@@ -11,10 +11,10 @@ namespace BriviMex
 {
     public partial class Explode_Dot : GH_Component, ILanlalorUpdataInterface
     {
-        private static List<string> dCh3xuJfmS;
-        private static List<string> RcY3nUX5BC;
+        private static List<string> EnglishTexts;
+        private static List<string> ChineseTexts;
 
-        public Explode_Dot() : base("Explode_Dot", "Explode_Dot", dCh3xuJfmS[0], "Lanlalor", "Block")
+        public Explode_Dot() : base("Explode_Dot", "Explode_Dot", EnglishTexts[0], "Lanlalor", "Block")
         {
         }
 
@@ -23,10 +23,10 @@ namespace BriviMex
         /// </summary>
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            // The descriptions take RcY3nUX5BC entries 1 to 5 in parameter order, so inserting a
+            // The descriptions take ChineseTexts entries 1 to 5 in parameter order, so inserting a
             // parameter shifts every later one.
-            pManager.AddParameter(new Param_Guid(), "RhObjGuid", "Guid", RcY3nUX5BC[1], GH_ParamAccess.list);
-            pManager.AddBooleanParameter("Switch", "Switch", RcY3nUX5BC[2], GH_ParamAccess.item, false);
+            pManager.AddParameter(new Param_Guid(), "RhObjGuid", "Guid", ChineseTexts[1], GH_ParamAccess.list);
+            pManager.AddBooleanParameter("Switch", "Switch", ChineseTexts[2], GH_ParamAccess.item, false);
         }
 
         /// <summary>
@@ -34,9 +34,9 @@ namespace BriviMex
         /// </summary>
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddPointParameter("TextDotPt", "Pt", RcY3nUX5BC[3], GH_ParamAccess.list);
-            pManager.AddTextParameter("TextDotStr", "TD", RcY3nUX5BC[4], GH_ParamAccess.list);
-            pManager.AddTextParameter("TextDotId", "Id", RcY3nUX5BC[5], GH_ParamAccess.list);
+            pManager.AddPointParameter("TextDotPt", "Pt", ChineseTexts[3], GH_ParamAccess.list);
+            pManager.AddTextParameter("TextDotStr", "TD", ChineseTexts[4], GH_ParamAccess.list);
+            pManager.AddTextParameter("TextDotId", "Id", ChineseTexts[5], GH_ParamAccess.list);
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace BriviMex
         {
             #region buble
 
-            dCh3xuJfmS = new List<string>()
+            EnglishTexts = new List<string>()
         {
             "Break down the plan as rhino Original text (limited to textdot)",
 
@@ -206,7 +206,7 @@ namespace BriviMex
             "This is the output scale name",
             "This is the output Id",
         };
-            RcY3nUX5BC = new List<string>()
+            ChineseTexts = new List<string>()
         {
             "网格",
             "炸开段落原始文字（限文本点）",

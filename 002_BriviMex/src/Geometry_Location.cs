@@ -16,12 +16,12 @@ namespace BriviMex
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             // Item access means one ID per solve, so a list of IDs makes this run once for each.
-            pManager.AddParameter(new Param_Guid(), "ID", "ID", o8QspGi1CZ[1], GH_ParamAccess.item);
+            pManager.AddParameter(new Param_Guid(), "ID", "ID", alternateTexts[1], GH_ParamAccess.item);
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddPointParameter("Point", "P", o8QspGi1CZ[2], GH_ParamAccess.item);
+            pManager.AddPointParameter("Point", "P", alternateTexts[2], GH_ParamAccess.item);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -47,13 +47,13 @@ namespace BriviMex
                     return;
 
                 // find the object by its id
-                if ((obj = (RhinoObject)RhinoDoc.ActiveDoc.Objects.FindId(id)) != null)
+                if ((obj = RhinoDoc.ActiveDoc.Objects.FindId(id)) != null)
                 {
                     // skip deleted objects
                     if (obj.IsDeleted == false)
                     {
                         // get the object bounding box
-                        geo = (GeometryBase)obj.Geometry;
+                        geo = obj.Geometry;
                         // The box is aligned to the world XY plane, so a rotated object gets a
                         // larger, axis-aligned box.
                         var bbox = geo.GetBoundingBox(Plane.WorldXY);
@@ -80,7 +80,7 @@ namespace BriviMex
         {
             get
             {
-                return (base.Description + BTasU20OTp[3]);
+                return (base.Description + activeTexts[3]);
             }
         }
 
@@ -97,31 +97,31 @@ namespace BriviMex
             Params.Output[0].Description = pa[2];
         }
 
-        private static List<string> B72sr5NHKD;
-        private static List<string> o8QspGi1CZ;
+        private static List<string> defaultTexts;
+        private static List<string> alternateTexts;
 
-        private List<string> BTasU20OTp = DataInteractionClass.DisplayChinese(B72sr5NHKD, o8QspGi1CZ);
+        private List<string> activeTexts = DataInteractionClass.DisplayChinese(defaultTexts, alternateTexts);
 
-        public Geometry_Location() : base("Geometry_Location", "Geometry_Location", B72sr5NHKD[0], "Lanlalor", "Document")
+        public Geometry_Location() : base("Geometry_Location", "Geometry_Location", defaultTexts[0], "Lanlalor", "Document")
         {
-            UpdateParam(BTasU20OTp);
+            UpdateParam(activeTexts);
         }
 
         static Geometry_Location()
         {
-            List<string> c = new List<string>();
-            c.Add("指定したオブジェクトの、中心位置を取りだす（大まかに求める）");
-            c.Add("ID : オブジェクトの ID");
-            c.Add("P : 点の出力");
-            c.Add(string.Empty);
-            B72sr5NHKD = c;
+            List<string> defaults = new List<string>();
+            defaults.Add("指定したオブジェクトの、中心位置を取りだす（大まかに求める）");
+            defaults.Add("ID : オブジェクトの ID");
+            defaults.Add("P : 点の出力");
+            defaults.Add(string.Empty);
+            defaultTexts = defaults;
 
-            List<string> d = new List<string>();
-            d.Add("入力 IDで指定したオブジェクトの中点の座標を割り出す。");
-            d.Add("ID :オブジェクトのID");
-            d.Add("P :  中点（バウンディングボックスのセンター）");
-            d.Add(string.Empty);
-            o8QspGi1CZ = d;
+            List<string> alternates = new List<string>();
+            alternates.Add("入力 IDで指定したオブジェクトの中点の座標を割り出す。");
+            alternates.Add("ID :オブジェクトのID");
+            alternates.Add("P :  中点（バウンディングボックスのセンター）");
+            alternates.Add(string.Empty);
+            alternateTexts = alternates;
         }
 
         public override GH_Exposure Exposure

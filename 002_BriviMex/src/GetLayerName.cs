@@ -31,11 +31,11 @@ namespace BriviMex
 			RG.Texts["Ctrl00_00Description"]
 		};
 
-		private static List<string> sIJ3Slsdhg = DataInteractionClass.DisplayChinese(DescriptionTexts, ParamDescriptions);
+		private static List<string> ActiveTexts = DataInteractionClass.DisplayChinese(DescriptionTexts, ParamDescriptions);
 
-		public GetLayerName() : base("GetLayerName", "GetLayerName", sIJ3Slsdhg[0], "Lanlalor", "Layer")
+		public GetLayerName() : base("GetLayerName", "GetLayerName", ActiveTexts[0], "Lanlalor", "Layer")
 		{
-			UpdateParam(sIJ3Slsdhg);
+			UpdateParam(ActiveTexts);
 		}
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -130,7 +130,7 @@ namespace BriviMex
 			Param_FilePath param = new Param_FilePath();
 			param.Name = RG.Texts["Btn00_01Name"];
 			param.NickName = RG.Texts["Btn00_01NickName"];
-			param.Description = sIJ3Slsdhg[2];
+			param.Description = ActiveTexts[2];
 			param.Access = GH_ParamAccess.item;
 			return param;
 
@@ -206,7 +206,7 @@ namespace BriviMex
 
 			}, true, GetValue("Button00", false));
 
-			tool.ToolTipText = sIJ3Slsdhg[4];
+			tool.ToolTipText = ActiveTexts[4];
 		}
         #endregion
 

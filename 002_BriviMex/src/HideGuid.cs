@@ -18,13 +18,11 @@ namespace BriviMex
         {
             get
             {
-                List<string> result;
-                result = PE26OlDlEW;
-                return result;
+                return paramTexts;
             }
             set
             {
-                PE26OlDlEW = value;
+                paramTexts = value;
             }
         }
 
@@ -49,7 +47,7 @@ namespace BriviMex
         {
             // The collected ids are kept in the field for HideGuids and ShowGuids; nothing is
             // hidden or shown during the solve itself.
-            if (!DA.GetDataList<Guid>(0, bNO6J44sro))
+            if (!DA.GetDataList<Guid>(0, guids))
             {
                 return;
             }
@@ -59,7 +57,7 @@ namespace BriviMex
         {
             // Empties the stored ids before each solve so a failed or empty input does not leave
             // ids from an earlier run to be hidden or shown.
-            HideGuid.ClearGuids(bNO6J44sro);
+            HideGuid.ClearGuids(guids);
         }
 
         protected override string HelpDescription
@@ -68,7 +66,7 @@ namespace BriviMex
             {
                 // Appends the third entry of the parameter text list to the base description, so
                 // that list must hold at least three entries when help is requested.
-                return (string)HideGuid.ConcatStrings(HideGuid.GetDescription(this), PE26OlDlEW[2]);
+                return (string)HideGuid.ConcatStrings(HideGuid.GetDescription(this), paramTexts[2]);
             }
         }
 
@@ -76,13 +74,13 @@ namespace BriviMex
 
         private static List<string> inputTexts;
 
-        private List<string> PE26OlDlEW = DataInteractionClass.DisplayChinese(HideGuid.componentInfo, HideGuid.inputTexts);
+        private List<string> paramTexts = DataInteractionClass.DisplayChinese(HideGuid.componentInfo, HideGuid.inputTexts);
 
-        private List<Guid> bNO6J44sro = new List<Guid>();
+        private List<Guid> guids = new List<Guid>();
 
         public HideGuid() : base("HideGuid", "HideGuid", HideGuid.componentInfo[0], "Lanlalor", "Document")
         {
-            UpdateParam(PE26OlDlEW);
+            UpdateParam(paramTexts);
         }
 
         static HideGuid()
@@ -113,7 +111,7 @@ namespace BriviMex
         {
             // The list is created elsewhere, so a null list means nothing to act on and no redraw
             // happens.
-            if (bNO6J44sro == null)
+            if (guids == null)
             {
                 return;
             }
@@ -121,9 +119,9 @@ namespace BriviMex
             ObjectTable objectTable = (ObjectTable)HideGuid.GetObjectTable(activeDoc);
             // Batches of 2000 or more ids take the slower path that closes the object properties
             // panel while the objects change; smaller batches skip the panel calls entirely.
-            if (HideGuid.GetCount(bNO6J44sro) < 2000)
+            if (HideGuid.GetCount(guids) < 2000)
             {
-                foreach (Guid current in bNO6J44sro)
+                foreach (Guid current in guids)
                 {
                     // The second argument false is passed straight to ObjectTable.Hide; its return
                     // value is ignored, so ids that match no object are passed over without error.
@@ -140,7 +138,7 @@ namespace BriviMex
                 {
                     HideGuid.ClosePropertiesPanel(panelId);
                 }
-                foreach (Guid current in bNO6J44sro)
+                foreach (Guid current in guids)
                 {
                     HideGuid.HideObject(objectTable, current, false);
                 }
@@ -158,16 +156,16 @@ namespace BriviMex
 
         public void ShowGuids()
         {
-            if (bNO6J44sro == null)
+            if (guids == null)
             {
                 return;
             }
             RhinoDoc activeDoc = (RhinoDoc)HideGuid.GetActiveDoc();
             ObjectTable objectTable = (ObjectTable)HideGuid.GetObjectTable(activeDoc);
             // Same 2000 threshold as HideGuids.
-            if (HideGuid.GetCount(bNO6J44sro) < 2000)
+            if (HideGuid.GetCount(guids) < 2000)
             {
-                foreach (Guid current in bNO6J44sro)
+                foreach (Guid current in guids)
                 {
                     HideGuid.ShowObject(objectTable, current, false);
                 }
@@ -180,7 +178,7 @@ namespace BriviMex
                 {
                     HideGuid.ClosePropertiesPanel(panelId);
                 }
-                foreach (Guid current in bNO6J44sro)
+                foreach (Guid current in guids)
                 {
                     HideGuid.ShowObject(objectTable, current, false);
                 }
@@ -210,9 +208,7 @@ namespace BriviMex
         {
             get
             {
-                Bitmap hideGuid;
-                hideGuid = (Bitmap)HideGuid.GetIconResource();
-                return hideGuid;
+                return (Bitmap)HideGuid.GetIconResource();
             }
         }
 
@@ -231,29 +227,29 @@ namespace BriviMex
             global::RuntimeBootstrap.Instance.ztpYUp5zhj1Lk();
         }
 
-        internal static object LookupString(int b)
+        internal static object LookupString(int id)
         {
-            return global::StringTable.Default.p3FUn4AA20(b);
+            return global::StringTable.Default.p3FUn4AA20(id);
         }
 
-        internal static int AddInputParam(object b, object c, object e, object f, object g, GH_ParamAccess i)
+        internal static int AddInputParam(object pManager, object param, object name, object nickname, object description, GH_ParamAccess access)
         {
-            return ((GH_Component.GH_InputParamManager)b).AddParameter((IGH_Param)c, (string)e, (string)f, (string)g, i);
+            return ((GH_Component.GH_InputParamManager)pManager).AddParameter((IGH_Param)param, (string)name, (string)nickname, (string)description, access);
         }
 
-        internal static void ClearGuids(object b)
+        internal static void ClearGuids(object guids)
         {
-            ((List<Guid>)b).Clear();
+            ((List<Guid>)guids).Clear();
         }
 
-        internal static object GetDescription(object b)
+        internal static object GetDescription(object component)
         {
-            return ((GH_InstanceDescription)b).Description;
+            return ((GH_InstanceDescription)component).Description;
         }
 
-        internal static object ConcatStrings(object b, object c)
+        internal static object ConcatStrings(object first, object second)
         {
-            return (string)b + (string)c;
+            return (string)first + (string)second;
         }
 
         internal static object GetActiveDoc()
@@ -261,19 +257,19 @@ namespace BriviMex
             return RhinoDoc.ActiveDoc;
         }
 
-        internal static object GetObjectTable(object b)
+        internal static object GetObjectTable(object doc)
         {
-            return ((RhinoDoc)b).Objects;
+            return ((RhinoDoc)doc).Objects;
         }
 
-        internal static int GetCount(object b)
+        internal static int GetCount(object guids)
         {
-            return ((List<Guid>)b).Count;
+            return ((List<Guid>)guids).Count;
         }
 
-        internal static bool HideObject(object b, Guid c, bool e)
+        internal static bool HideObject(object objectTable, Guid objectId, bool ignoreLayerMode)
         {
-            return ((ObjectTable)b).Hide(c, e);
+            return ((ObjectTable)objectTable).Hide(objectId, ignoreLayerMode);
         }
 
         internal static Guid GetObjectPropertiesPanelId()
@@ -281,34 +277,34 @@ namespace BriviMex
             return PanelIds.ObjectProperties;
         }
 
-        internal static bool IsPropertiesPanelVisible(Guid b)
+        internal static bool IsPropertiesPanelVisible(Guid panelId)
         {
-            return Panels.IsPanelVisible(b);
+            return Panels.IsPanelVisible(panelId);
         }
 
-        internal static void ClosePropertiesPanel(Guid b)
+        internal static void ClosePropertiesPanel(Guid panelId)
         {
-            Panels.ClosePanel(b);
+            Panels.ClosePanel(panelId);
         }
 
-        internal static void OpenPropertiesPanel(Guid b)
+        internal static void OpenPropertiesPanel(Guid panelId)
         {
-            Panels.OpenPanel(b);
+            Panels.OpenPanel(panelId);
         }
 
-        internal static object GetViewTable(object b)
+        internal static object GetViewTable(object doc)
         {
-            return ((RhinoDoc)b).Views;
+            return ((RhinoDoc)doc).Views;
         }
 
-        internal static void RedrawViews(object b)
+        internal static void RedrawViews(object viewTable)
         {
-            ((ViewTable)b).Redraw();
+            ((ViewTable)viewTable).Redraw();
         }
 
-        internal static bool ShowObject(object b, Guid c, bool e)
+        internal static bool ShowObject(object objectTable, Guid objectId, bool ignoreLayerMode)
         {
-            return ((ObjectTable)b).Show(c, e);
+            return ((ObjectTable)objectTable).Show(objectId, ignoreLayerMode);
         }
 
         internal static object GetIconResource()

@@ -13,13 +13,13 @@ namespace BriviMex
 {
     public partial class Offset_Curve:GH_Component,ILanlalorUpdataInterface
     {
-        private static List<string> mrr9viO7L;
-        private static List<string> V8S8tS0fx;
-        private List<string> vSFIZNy2e = DataInteractionClass.DisplayChinese(mrr9viO7L, V8S8tS0fx);
+        private static List<string> defaultTexts;
+        private static List<string> alternateTexts;
+        private List<string> paramTexts = DataInteractionClass.DisplayChinese(defaultTexts, alternateTexts);
 
-        public Offset_Curve() : base("Offset_Curve", "Offset_Curve", mrr9viO7L[0], "Lanlalor", "Curve")
+        public Offset_Curve() : base("Offset_Curve", "Offset_Curve", defaultTexts[0], "Lanlalor", "Curve")
         {
-            UpdateParam(vSFIZNy2e);
+            UpdateParam(paramTexts);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace BriviMex
         /// </summary>
         static Offset_Curve()
         {
-            mrr9viO7L=new List<string>
+            defaultTexts=new List<string>
             {
                 LookupString(3060),
                 LookupString(2338),
@@ -41,7 +41,7 @@ namespace BriviMex
                 LookupString(3274),
                 LookupString(3296)
             };
-            V8S8tS0fx=new List<string>
+            alternateTexts=new List<string>
             {
                 LookupString(3320),
                 LookupString(3406),
@@ -58,11 +58,11 @@ namespace BriviMex
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddCurveParameter(LookupString(78), LookupString(92), V8S8tS0fx[1], GH_ParamAccess.item);
-            pManager.AddNumberParameter(LookupString(2190), LookupString(2210), V8S8tS0fx[2], GH_ParamAccess.item);
-            pManager.AddPlaneParameter(LookupString(134), LookupString(148), V8S8tS0fx[3], GH_ParamAccess.item, Plane.WorldXY);
-            pManager.AddIntegerParameter(LookupString(2714), LookupString(92), V8S8tS0fx[4], GH_ParamAccess.item, 0);
-            pManager.AddIntegerParameter(LookupString(2730), LookupString(92), V8S8tS0fx[5], GH_ParamAccess.item, 0);
+            pManager.AddCurveParameter(LookupString(78), LookupString(92), alternateTexts[1], GH_ParamAccess.item);
+            pManager.AddNumberParameter(LookupString(2190), LookupString(2210), alternateTexts[2], GH_ParamAccess.item);
+            pManager.AddPlaneParameter(LookupString(134), LookupString(148), alternateTexts[3], GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddIntegerParameter(LookupString(2714), LookupString(92), alternateTexts[4], GH_ParamAccess.item, 0);
+            pManager.AddIntegerParameter(LookupString(2730), LookupString(92), alternateTexts[5], GH_ParamAccess.item, 0);
             // Hiding the plane input keeps its preview from drawing in the viewport.
             pManager.HideParameter(2);
             Param_Integer param = pManager[3] as Param_Integer;
@@ -81,7 +81,7 @@ namespace BriviMex
             }
         }
 
-        protected override void RegisterOutputParams(GH_OutputParamManager pManager) => pManager.AddCurveParameter(LookupString(78), LookupString(92), V8S8tS0fx[6], GH_ParamAccess.list);
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager) => pManager.AddCurveParameter(LookupString(78), LookupString(92), alternateTexts[6], GH_ParamAccess.list);
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
@@ -275,9 +275,9 @@ namespace BriviMex
         {
             base.AppendAdditionalComponentMenuItems(menu);
             ToolStripMenuItem shortItem = Menu_AppendItem(menu, LookupString(2830), OnShortOffsetClicked, true, GetValue(LookupString(2830), true));
-            shortItem.ToolTipText = vSFIZNy2e[8];
+            shortItem.ToolTipText = paramTexts[8];
             ToolStripMenuItem bothItem = Menu_AppendItem(menu, LookupString(2856), OnBothOffsetClicked, true, GetValue(LookupString(2856), false));
-            bothItem.ToolTipText = vSFIZNy2e[9];
+            bothItem.ToolTipText = paramTexts[9];
         }
 
         private void OnShortOffsetClicked(object sender, EventArgs e)
@@ -342,9 +342,9 @@ namespace BriviMex
             Params.Output[0].Description = pa[6];
         }
 
-        protected override Bitmap Icon => (Bitmap)Properties.Resources.hxd5O3I96U();
+        protected override Bitmap Icon => Properties.Resources.hxd5O3I96U();
 
-        protected override string HelpDescription => Description + vSFIZNy2e[7];
+        protected override string HelpDescription => Description + paramTexts[7];
 
         public override GH_Exposure Exposure => GH_Exposure.senary;
 
@@ -352,7 +352,7 @@ namespace BriviMex
 
         internal static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         /// <summary>

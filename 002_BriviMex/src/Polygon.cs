@@ -15,13 +15,13 @@ namespace BriviMex
 {
     public partial class Polygon : GH_Component, ILanlalorUpdataInterface
     {
-        private static List<string> lJc3HugrSZ;
-        private static List<string> Ogr35rYxi3;
-        private List<string> rDD3w6kbCw = DataInteractionClass.DisplayChinese(Ogr35rYxi3, lJc3HugrSZ);
+        private static List<string> paramDescriptions;
+        private static List<string> paramNames;
+        private List<string> paramTexts = DataInteractionClass.DisplayChinese(paramNames, paramDescriptions);
 
-        public Polygon() : base("Polygon", "Polygon", lJc3HugrSZ[0], "Lanlalor", "Curve")
+        public Polygon() : base("Polygon", "Polygon", paramDescriptions[0], "Lanlalor", "Curve")
         {
-            UpdateParam(rDD3w6kbCw);
+            UpdateParam(paramTexts);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace BriviMex
                 p1.Add("Doit toujours être sur false");
                 p1.Add("Plan sur lequel le polygone sera créé");
                 p1.Add("Longeur du cote du polygone");
-                lJc3HugrSZ = p1;
+                paramDescriptions = p1;
             }
 
             {
@@ -57,13 +57,13 @@ namespace BriviMex
                 p2.Add("Creates a new PolygonObj");
                 p2.Add("Force actualization");
                 p2.Add("plane/Slider");
-                Ogr35rYxi3 = p2;
+                paramNames = p2;
             }
         }
 
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         /// <summary>
@@ -71,10 +71,10 @@ namespace BriviMex
         /// </summary>
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddPlaneParameter(GetResourceString(134), GetResourceString(148), Ogr35rYxi3[1], GH_ParamAccess.item, Plane.WorldXY);
-            pManager.AddNumberParameter(GetResourceString(5780), GetResourceString(4918), Ogr35rYxi3[2], GH_ParamAccess.item, 3);
-            pManager.AddIntegerParameter(GetResourceString(31616), GetResourceString(2234), Ogr35rYxi3[3], GH_ParamAccess.item, 6);
-            pManager.AddNumberParameter(GetResourceString(31636), GetResourceString(31666), Ogr35rYxi3[4], GH_ParamAccess.item, 0.0);
+            pManager.AddPlaneParameter(GetResourceString(134), GetResourceString(148), paramNames[1], GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddNumberParameter(GetResourceString(5780), GetResourceString(4918), paramNames[2], GH_ParamAccess.item, 3);
+            pManager.AddIntegerParameter(GetResourceString(31616), GetResourceString(2234), paramNames[3], GH_ParamAccess.item, 6);
+            pManager.AddNumberParameter(GetResourceString(31636), GetResourceString(31666), paramNames[4], GH_ParamAccess.item, 0.0);
 
             // The plane input is hidden from the viewport preview so only the polygon is drawn.
             pManager.HideParameter(0);
@@ -85,8 +85,8 @@ namespace BriviMex
         /// </summary>
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddCurveParameter(GetResourceString(31598), GetResourceString(148), Ogr35rYxi3[5], GH_ParamAccess.item);
-            pManager.AddNumberParameter(GetResourceString(98), GetResourceString(114), Ogr35rYxi3[6], GH_ParamAccess.item);
+            pManager.AddCurveParameter(GetResourceString(31598), GetResourceString(148), paramNames[5], GH_ParamAccess.item);
+            pManager.AddNumberParameter(GetResourceString(98), GetResourceString(114), paramNames[6], GH_ParamAccess.item);
         }
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
@@ -94,8 +94,8 @@ namespace BriviMex
             base.AppendAdditionalComponentMenuItems(menu);
             // The checkmark shows the current mode, defaulting to checked when no value has been
             // stored yet.
-            tt = (ToolStripMenuItem)Menu_AppendItem(menu, "Update geometry", new EventHandler(this.Actualize), true, base.GetValue(GetResourceString(31598), true));
-            tt.ToolTipText = rDD3w6kbCw[7];
+            tt = Menu_AppendItem(menu, "Update geometry", new EventHandler(this.Actualize), true, base.GetValue(GetResourceString(31598), true));
+            tt.ToolTipText = paramTexts[7];
         }
 
         /// <summary>
@@ -155,14 +155,14 @@ namespace BriviMex
             // both outputs empty instead of building a degenerate curve.
             if (_Count < 3)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, rDD3w6kbCw[9]);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, paramTexts[9]);
                 return;
             }
             // Zero or negative side lengths are rejected the same way; a fillet radius is not
             // range checked here, and only a positive radius changes the output.
             if (_Size <= 0)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, rDD3w6kbCw[8]);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, paramTexts[8]);
                 return;
             }
 

@@ -12,11 +12,11 @@ namespace BriviMex
     {
         private static List<string> Instance_names;
         private static List<string> UserDescription;
-        private List<string> Gqm0tFnUlQ = DataInteractionClass.DisplayChinese(UserDescription, Instance_names);
+        private List<string> ActiveTexts = DataInteractionClass.DisplayChinese(UserDescription, Instance_names);
 
         public Populate_2C() : base("Populate_2C", "Populate_2C", Instance_names[0], "Lanlalor", "Point")
         {
-            UpdateParam(Gqm0tFnUlQ);
+            UpdateParam(ActiveTexts);
         }
 
         static Populate_2C()
@@ -38,7 +38,7 @@ namespace BriviMex
 
         private static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -81,7 +81,7 @@ namespace BriviMex
             // a warning.
             if (K <= 0)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Gqm0tFnUlQ[9]);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, ActiveTexts[9]);
                 DA.SetDataList(0, pts);
                 return;
             }
@@ -100,7 +100,7 @@ namespace BriviMex
             var plane = Plane.WorldXY;
             if (!crv.IsClosed)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Gqm0tFnUlQ[7]);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ActiveTexts[7]);
                 DA.SetDataList(0, pts);
                 return;
             }
@@ -200,7 +200,7 @@ namespace BriviMex
             Params.Output[0].Description = pa[6];
         }
 
-        protected override string HelpDescription => Description + Gqm0tFnUlQ[8];
+        protected override string HelpDescription => Description + ActiveTexts[8];
 
         protected override System.Drawing.Bitmap Icon => BriviMex.Properties.Resources.Population1;
         public override GH_Exposure Exposure => GH_Exposure.quinary;

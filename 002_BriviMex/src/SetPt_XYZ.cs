@@ -24,20 +24,20 @@ namespace BriviMex
         // CONSTRUCTORS:
         //###############################################################################################################################################
         #region constructors
-        private static List<String> L3vu4opnO;
-        private static List<String> CxniT4aNJ;
-        private List<String> UyHbpY1Dm = DataInteractionClass.DisplayChinese(L3vu4opnO, CxniT4aNJ);
+        private static List<String> defaultTexts;
+        private static List<String> alternateTexts;
+        private List<String> paramTexts = DataInteractionClass.DisplayChinese(defaultTexts, alternateTexts);
         // Text typed in the menu box, applied when the item is clicked; the precision last applied
         // (NaN while none is applied).
-        private string e6wag0AYn;
-        private double mEXLF8IVv = double.NaN;
+        private string formatText;
+        private double precision = double.NaN;
 
         //Static constructor to fill the name and description lists
         static SetPt_XYZ()
         {
             // The indices into this list are used by the base constructor, so reordering it
             // changes the component's name fields.
-            L3vu4opnO = new List<String>() {
+            defaultTexts = new List<String>() {
                 "1",
                 "Point to operate",
                 "X coordinate",
@@ -51,7 +51,7 @@ namespace BriviMex
             // Entries 1 to 5 are the parameter descriptions, taken by position in
             // RegisterInputParams and RegisterOutputParams, so their order must match the order of
             // the parameters.
-            CxniT4aNJ = new List<String>() {
+            alternateTexts = new List<String>() {
                 //[0]
                 "Bu.set pt xyz",
                 //[1]
@@ -69,13 +69,13 @@ namespace BriviMex
 
         //Default public constructor to initialize the name, description, tab and subcategory
         public SetPt_XYZ() : base(
-            CxniT4aNJ[0],
-            (L3vu4opnO[0]),
-            (L3vu4opnO[5]),
+            alternateTexts[0],
+            (defaultTexts[0]),
+            (defaultTexts[5]),
             "Lanlalor",
-            (L3vu4opnO[3]))
+            (defaultTexts[3]))
         {
-            UpdateParam(UyHbpY1Dm);
+            UpdateParam(paramTexts);
         }
         #endregion
 
@@ -94,7 +94,7 @@ namespace BriviMex
         {
             get
             {
-                return (Bitmap)Resources.xUO5V0m48l();
+                return Resources.xUO5V0m48l();
             }
         } 
         
@@ -115,10 +115,10 @@ namespace BriviMex
         #region inputs & outputs
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), CxniT4aNJ[1], GH_ParamAccess.item);
-            pManager.AddNumberParameter(GetResourceString(7724), GetResourceString(7754), CxniT4aNJ[2], GH_ParamAccess.item);
-            pManager.AddNumberParameter(GetResourceString(7760), GetResourceString(7790), CxniT4aNJ[3], GH_ParamAccess.item);
-            pManager.AddNumberParameter(GetResourceString(7796), GetResourceString(7826), CxniT4aNJ[4], GH_ParamAccess.item);
+            pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), alternateTexts[1], GH_ParamAccess.item);
+            pManager.AddNumberParameter(GetResourceString(7724), GetResourceString(7754), alternateTexts[2], GH_ParamAccess.item);
+            pManager.AddNumberParameter(GetResourceString(7760), GetResourceString(7790), alternateTexts[3], GH_ParamAccess.item);
+            pManager.AddNumberParameter(GetResourceString(7796), GetResourceString(7826), alternateTexts[4], GH_ParamAccess.item);
             // Inputs 1 to 3 are optional; when one is unconnected, the matching coordinate of the
             // input point is kept.
             pManager[1].Optional = true;
@@ -128,7 +128,7 @@ namespace BriviMex
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), CxniT4aNJ[5], GH_ParamAccess.item);
+            pManager.AddPointParameter(GetResourceString(7702), GetResourceString(7716), alternateTexts[5], GH_ParamAccess.item);
         }
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
@@ -140,25 +140,25 @@ namespace BriviMex
             // Index 0 is the text box that Menu_AppendTextItem adds to the dropdown, so the click
             // handler only applies the text after the user confirms it.
             formatItem.DropDownItems[0].Click += FormatItemClicked;
-            formatItem.ToolTipText = UyHbpY1Dm[6];
+            formatItem.ToolTipText = paramTexts[6];
         }
 
         private void FormatTextChanged(GH_MenuTextBox sender, string text)
         {
             // Typed text is held here and only applied when the menu item is clicked, so each
             // keystroke does not trigger a solve.
-            e6wag0AYn = text;
+            formatText = text;
         }
 
         private void FormatItemClicked(object sender, EventArgs e)
         {
             // An empty or null entry clears the stored precision and re-solves, but does not call
             // ValuesChanged, so the displayed message is not reset here.
-            bool txt_pre_is_null_or_empty = e6wag0AYn == null || e6wag0AYn == string.Empty;
+            bool txt_pre_is_null_or_empty = formatText == null || formatText == string.Empty;
             if (txt_pre_is_null_or_empty)
             {
                 SetValue(GetResourceString(2754), string.Empty);
-                mEXLF8IVv = double.NaN;
+                precision = double.NaN;
                 ExpireSolution(true);
                 return;
             }
@@ -168,13 +168,13 @@ namespace BriviMex
             // the same as "2" and changes nothing. Text that does not parse as a number changes
             // nothing either.
             double pre;
-            if (!double.TryParse(e6wag0AYn, out pre) || RhinoMath.EpsilonEquals(Math.Abs(pre), mEXLF8IVv, double.Epsilon))
+            if (!double.TryParse(formatText, out pre) || RhinoMath.EpsilonEquals(Math.Abs(pre), precision, double.Epsilon))
                 return;
 
             // The absolute value is stored and written back before ValuesChanged, which reads the
             // stored value to update the message.
-            mEXLF8IVv = Math.Abs(pre);
-            SetValue(GetResourceString(2754), mEXLF8IVv.ToString());
+            precision = Math.Abs(pre);
+            SetValue(GetResourceString(2754), precision.ToString());
             ValuesChanged();
             ExpireSolution(true);
         }
@@ -342,7 +342,7 @@ namespace BriviMex
         #region methods
         internal static string GetResourceString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
         #endregion
     }

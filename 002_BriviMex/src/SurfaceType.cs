@@ -79,9 +79,7 @@ namespace BriviMex
                 results = Init(face, tol);
             }
 
-            bool data = results != null;
-
-            if (data)
+            if (results != null)
             {
                 DA.SetData(0, results.Value);
             }
@@ -110,7 +108,7 @@ namespace BriviMex
             // Resets both domains to [0,1] on the face passed in, so the caller's face is changed
             // too. An invalid face is returned untouched. The flip flag is not used after this
             // call.
-            var srf = XgyOCmTsIW(face, out flip);
+            var srf = ResetDomains(face, out flip);
 
             IEnumerable<Point3d> controlPoints = srf.ToNurbsSurface().Points.Select(x => x.Location);
 
@@ -122,7 +120,7 @@ namespace BriviMex
             
             if (minCP)
             {
-                var t = (NurbsSurface)srf.Rebuild(3, 3, 4, 4);
+                var t = srf.Rebuild(3, 3, 4, 4);
                 controlPoints = t.Points.Select(x => x.Location);
             }
             else
@@ -130,7 +128,7 @@ namespace BriviMex
                 var maxCP = controlPoints.Count() > 100;
                 if (maxCP)
                 {
-                    var surface = (NurbsSurface)srf.Rebuild(3, 3, 10, 10);
+                    var surface = srf.Rebuild(3, 3, 10, 10);
                     controlPoints = surface.Points.Select(x => x.Location);
                 }
             }
@@ -178,7 +176,7 @@ namespace BriviMex
         }
 
 
-        static Rhino.Geometry.BrepFace XgyOCmTsIW(object face, out bool Flip)
+        static Rhino.Geometry.BrepFace ResetDomains(object face, out bool Flip)
         {
             if (!((Rhino.Runtime.CommonObject)face).IsValid)
             {

@@ -24,18 +24,18 @@ namespace BriviMex
 
 		private static List<string> ParamNames;
 
-		private List<string> GFPssfLJ0c = DataInteractionClass.DisplayChinese(ParamDescriptions, ParamNames);
+		private List<string> paramTexts = DataInteractionClass.DisplayChinese(ParamDescriptions, ParamNames);
 
 		// 上次计算输出的物体ID,开关关闭时再次输出
-		private GH_Structure<GH_Guid> eAqs3mtTlD = new GH_Structure<GH_Guid>();
+		private GH_Structure<GH_Guid> outputIds = new GH_Structure<GH_Guid>();
 
-		private Rhino.DocObjects.Tables.ObjectTable O0hs61xEKD;
+		private Rhino.DocObjects.Tables.ObjectTable objectTable;
 
-		private RhinoDoc Vp2swGmPiu;
+		private RhinoDoc doc;
 
 		public Transform_RhinoObject() : base("Transform_RhinoObject", "Transform_RhinoObject", ParamDescriptions[0], "Lanlalor", "Document")
 		{
-			UpdateParam(GFPssfLJ0c);
+			UpdateParam(paramTexts);
 		}
 
 		static Transform_RhinoObject()
@@ -63,7 +63,7 @@ namespace BriviMex
 
 		private static string ResolveString(int id)
 		{
-			return (string)StringTable.Default.p3FUn4AA20(id);
+			return StringTable.Default.p3FUn4AA20(id);
 		}
 
 		protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -80,8 +80,8 @@ namespace BriviMex
 
 		protected override void SolveInstance(IGH_DataAccess DA)
 		{
-			Vp2swGmPiu = RhinoDoc.ActiveDoc;
-			O0hs61xEKD = Vp2swGmPiu.Objects;
+			doc = RhinoDoc.ActiveDoc;
+			objectTable = doc.Objects;
 
 			bool flag_Dup_Obj = false;
 
@@ -131,7 +131,7 @@ namespace BriviMex
 
 				// The output tree is reset only when processing is on. With the boolean off, the
 				// tree from the last run is output again.
-				eAqs3mtTlD = new GH_Structure<GH_Guid>();
+				outputIds = new GH_Structure<GH_Guid>();
 
 				int count_Tree = tree_RhinoObjID.PathCount;
 
@@ -155,10 +155,10 @@ namespace BriviMex
 						// The name set on the referenced object uses the branch index, so all
 						// objects in branch 2 are named "Transform_Object_2" and the duplicate
 						// carries that name.
-						string name_ReferObj = NameRhinoObject(((GH_Goo<Guid>)list_ReferId[j]).Value, i);
+						string name_ReferObj = NameRhinoObject(list_ReferId[j].Value, i);
 						list_Name.Add(name_ReferObj);
 
-						Guid guid_0 = DuplicateAndTransform(((GH_Goo<Guid>)list_ReferId[j]).Value, ((GH_Goo<Transform>)list_MalTransM[j]).Value);
+						Guid guid_0 = DuplicateAndTransform(list_ReferId[j].Value, list_MalTransM[j].Value);
 						if (guid_0 != Guid.Empty)
 						{
 							// An empty ID is left out, so a branch's output list can be shorter
@@ -174,37 +174,33 @@ namespace BriviMex
 						// Only runs when the menu switch is on, so with it off the copies are
 						// still made, named and output but not grouped. An empty branch makes no
 						// copy and no group.
-						int index_Group = Vp2swGmPiu.Groups.Add(list_Name[0] + ResolveString(18940) + DateTime.Now.ToString());
-						Vp2swGmPiu.Groups.AddToGroup(index_Group, list_NewId);
+						int index_Group = doc.Groups.Add(list_Name[0] + ResolveString(18940) + DateTime.Now.ToString());
+						doc.Groups.AddToGroup(index_Group, list_NewId);
 					}
 					;
-					eAqs3mtTlD.AppendRange(list_NewId.Select(id => new GH_Guid(id)), tree_RhinoObjID.Paths[i]);
+					outputIds.AppendRange(list_NewId.Select(id => new GH_Guid(id)), tree_RhinoObjID.Paths[i]);
 				}
 			}
 			;
 
 			// Nothing is set when the tree is empty, which leaves the output without data instead
 			// of clearing it.
-			if (Lanlalor_GH_Structure.TreeAllData(eAqs3mtTlD, true) > 0)
+			if (Lanlalor_GH_Structure.TreeAllData(outputIds, true) > 0)
 			{
-				DA.SetDataTree(0, eAqs3mtTlD);
+				DA.SetDataTree(0, outputIds);
 			}
 			;
 		}
 
 		private Guid DuplicateAndTransform(Guid guid, Transform TransformMatrix)
 		{
-			Guid result = Guid.Empty;
-
-			Guid guid_temp = O0hs61xEKD.Duplicate(guid);
+			Guid guid_temp = objectTable.Duplicate(guid);
 
 			// The boolean argument is true, so the duplicate is transformed in place rather than
 			// copied again.
-			O0hs61xEKD.Transform(guid_temp, TransformMatrix, true);
+			objectTable.Transform(guid_temp, TransformMatrix, true);
 
-			result = guid_temp;
-
-			return result;
+			return guid_temp;
 		}
 
 		private string NameRhinoObject(Guid guid_0, int i)
@@ -212,15 +208,15 @@ namespace BriviMex
 			// The name is returned even when the ID is empty or the object is not found; only the
 			// document attributes are left unchanged.
 			string text = string.Format("Transform_Object_{0}", i);
-			bool flag = guid_0 != Guid.Empty;
-			if (flag)
+			bool hasId = guid_0 != Guid.Empty;
+			if (hasId)
 			{
-				RhinoObject rhinoObject = O0hs61xEKD.FindId(guid_0);
+				RhinoObject rhinoObject = objectTable.FindId(guid_0);
 				if (rhinoObject != null)
 				{
 					ObjectAttributes objectAttributes = rhinoObject.Attributes;
 					objectAttributes.Name = text;
-					O0hs61xEKD.ModifyAttributes(rhinoObject, objectAttributes, true);
+					objectTable.ModifyAttributes(rhinoObject, objectAttributes, true);
 				}
 				;
 			}
@@ -257,7 +253,7 @@ namespace BriviMex
 			// The check state is read with a default of true, matching the default used in
 			// SolveInstance, so the switch starts on.
 			ToolStripMenuItem toolStripMenuItem_Araignee = Menu_AppendItem(menu, "Lanlalor_Duplicate_Originalobject", new EventHandler(this.Bub_Active_Custom), true, GetValue("Bub_Button_ExchangeObject", true));
-			toolStripMenuItem_Araignee.ToolTipText = GFPssfLJ0c[5];
+			toolStripMenuItem_Araignee.ToolTipText = paramTexts[5];
 		}
 
 		private void Bub_Active_Custom(object sender, EventArgs e)
@@ -265,8 +261,8 @@ namespace BriviMex
 			// The undo label is chosen from the value before the toggle; the default here is false
 			// while the toggle below defaults to true, so the two reads disagree on an unset
 			// value.
-			bool flag = GetValue("Bub_Button_ExchangeObject", false);
-			if (flag)
+			bool originalObj_Active = GetValue("Bub_Button_ExchangeObject", false);
+			if (originalObj_Active)
 			{
 				RecordUndoEvent("Custom_Bub_Button_Hide_Original Object");
 			}
