@@ -355,7 +355,7 @@ namespace BriviMex.Tests
             };
             if (confirmation) steps.Add(box => All<Button>(box).First().PerformClick());
             WhenShown(steps.ToArray());
-            Click(c, "part2");
+            Click(c, "buttonBounds");
         }
 
         /// <summary>Chooses the stored sets with these names in SaveGuid's dialog and saves them to the output.</summary>
@@ -367,7 +367,7 @@ namespace BriviMex.Tests
                     item.Selected = names.Contains(item.SubItems[1].Text);
                 PressButton(form, Token(29464));
             });
-            Click(c, "part2");
+            Click(c, "buttonBounds");
         }
 
         [Fact]
@@ -438,7 +438,7 @@ namespace BriviMex.Tests
                 All<ListView>(form).Single().Items[0].Selected = true;
                 PressButton(form, Token(9816));
             });
-            Click(c, "part2");
+            Click(c, "buttonBounds");
             Input(c, A + ";" + B);
             StoreSet(c, "set", false);
             ChooseSets(c, "set");

@@ -20,7 +20,7 @@ namespace ComponentAttributesUi
         private RectangleF topBand;
         private RectangleF savedTopBand;
         private bool mousePressed;
-        private bool dragging;
+        private bool bottomHovered;
         private bool hovered;
         private bool clickArmed;
 
@@ -66,16 +66,16 @@ namespace ComponentAttributesUi
                 this.Bounds.Height + 8f);
         }
 
-        protected override void Render(GH_Canvas b, Graphics c, GH_CanvasChannel e)
+        protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             // Owner is assumed to be a GetGuid; a different owner type would give null here and
             // fail at the OrderSelected read below.
             BriviMex.GetGuid owner = base.Owner as BriviMex.GetGuid;
 
-            base.Render(b, c, e);
+            base.Render(canvas, graphics, channel);
             // Buttons are drawn only on the Objects channel, after the base node, so they paint
             // over the body and not over wires.
-            if (e != GH_CanvasChannel.Objects)
+            if (channel != GH_CanvasChannel.Objects)
             {
                 return;
             }
@@ -91,8 +91,8 @@ namespace ComponentAttributesUi
                     this.bottomBand, this.bottomBand, GH_Palette.Black,
                     StringTable.Default.GetString(29464),
                     GH_FontServer.Small, 3, 0);
-                bottomCapsule.RenderEngine.RenderBackground(c, b.Viewport.Zoom, bottomStyle);
-                bottomCapsule.RenderEngine.RenderText(c, Color.White);
+                bottomCapsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, bottomStyle);
+                bottomCapsule.RenderEngine.RenderText(graphics, Color.White);
             }
             else
             {
@@ -101,21 +101,21 @@ namespace ComponentAttributesUi
                     this.bottomBand, this.bottomBand, GH_Palette.White,
                     StringTable.Default.GetString(29464),
                     GH_FontServer.Small, 3, 0);
-                bottomCapsule.RenderEngine.RenderBackground(c, b.Viewport.Zoom, bottomStyle);
-                bottomCapsule.RenderEngine.RenderText(c, Color.Black);
+                bottomCapsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, bottomStyle);
+                bottomCapsule.RenderEngine.RenderText(graphics, Color.Black);
             }
 
             // The highlight is left off while pressed so the button reads as pushed in.
             if (!mousePressed)
             {
-                bottomCapsule.RenderEngine.RenderHighlight(c);
+                bottomCapsule.RenderEngine.RenderHighlight(graphics);
             }
-            bottomCapsule.RenderEngine.RenderOutlines(c, b.Viewport.Zoom, bottomStyle);
+            bottomCapsule.RenderEngine.RenderOutlines(graphics, canvas.Viewport.Zoom, bottomStyle);
 
             // A translucent blue fill is laid over the lower button while the pointer rests on it.
-            if (dragging)
+            if (bottomHovered)
             {
-                bottomCapsule.RenderEngine.RenderBackground_Alternative(c, Color.FromArgb(50, Color.Blue), false);
+                bottomCapsule.RenderEngine.RenderBackground_Alternative(graphics, Color.FromArgb(50, Color.Blue), false);
             }
             // Capsules hold drawing resources and are rebuilt each frame, so each one is disposed
             // straight after use.
@@ -132,8 +132,8 @@ namespace ComponentAttributesUi
                     topBand, topBand, GH_Palette.Black,
                     StringTable.Default.GetString(29480),
                     GH_FontServer.Small, 3, 0);
-                topCapsule.RenderEngine.RenderBackground(c, b.Viewport.Zoom, topStyle);
-                topCapsule.RenderEngine.RenderText(c, Color.White);
+                topCapsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, topStyle);
+                topCapsule.RenderEngine.RenderText(graphics, Color.White);
             }
             else
             {
@@ -142,26 +142,26 @@ namespace ComponentAttributesUi
                     topBand, topBand, GH_Palette.White,
                     StringTable.Default.GetString(29494),
                     GH_FontServer.Small, 3, 0);
-                topCapsule.RenderEngine.RenderBackground(c, b.Viewport.Zoom, topStyle);
-                topCapsule.RenderEngine.RenderText(c, Color.Black);
+                topCapsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, topStyle);
+                topCapsule.RenderEngine.RenderText(graphics, Color.Black);
             }
 
             if (!owner.OrderSelected)
             {
-                topCapsule.RenderEngine.RenderHighlight(c);
+                topCapsule.RenderEngine.RenderHighlight(graphics);
             }
-            topCapsule.RenderEngine.RenderOutlines(c, b.Viewport.Zoom, topStyle);
+            topCapsule.RenderEngine.RenderOutlines(graphics, canvas.Viewport.Zoom, topStyle);
             topCapsule.Dispose();
         }
 
-        public override GH_ObjectResponse RespondToMouseDown(GH_Canvas b, GH_CanvasMouseEvent c)
+        public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
             BriviMex.GetGuid owner = base.Owner as BriviMex.GetGuid;
 
             // Clicks count only at zoom 0.5 or higher, where the buttons are large enough to aim
             // at.
-            if (c.Button == MouseButtons.Left && b.Viewport.Zoom >= 0.5f
-                && bottomBand.Contains(c.CanvasLocation))
+            if (e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f
+                && bottomBand.Contains(e.CanvasLocation))
             {
                 // Capture keeps the mouse-up on this node so mousePressed is reset even if the
                 // pointer leaves the button.
@@ -170,8 +170,8 @@ namespace ComponentAttributesUi
                 return GH_ObjectResponse.Capture;
             }
 
-            if (c.Button == MouseButtons.Left && b.Viewport.Zoom >= 0.5f
-                && topBand.Contains(c.CanvasLocation))
+            if (e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f
+                && topBand.Contains(e.CanvasLocation))
             {
                 // The flag flips before the add or remove call, so those calls see the new state;
                 // the solution then recomputes.
@@ -188,15 +188,15 @@ namespace ComponentAttributesUi
                 return GH_ObjectResponse.Handled;
             }
 
-            return base.RespondToMouseDown(b, c);
+            return base.RespondToMouseDown(sender, e);
         }
 
-        public override GH_ObjectResponse RespondToMouseUp(GH_Canvas b, GH_CanvasMouseEvent c)
+        public override GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
             // Releasing outside the lower button clears its hover state.
-            if (!bottomBand.Contains(c.CanvasLocation))
+            if (!bottomBand.Contains(e.CanvasLocation))
             {
-                dragging = false;
+                bottomHovered = false;
             }
 
             // A press on the lower button is always released here, whatever else the mouse-up
@@ -204,11 +204,11 @@ namespace ComponentAttributesUi
             if (mousePressed)
             {
                 mousePressed = false;
-                b.Invalidate();
+                sender.Invalidate();
                 return GH_ObjectResponse.Release;
             }
 
-            if (!topBand.Contains(c.CanvasLocation))
+            if (!topBand.Contains(e.CanvasLocation))
             {
                 hovered = false;
             }
@@ -216,43 +216,43 @@ namespace ComponentAttributesUi
             if (clickArmed)
             {
                 clickArmed = false;
-                b.Invalidate();
+                sender.Invalidate();
                 return GH_ObjectResponse.Release;
             }
 
-            return base.RespondToMouseUp(b, c);
+            return base.RespondToMouseUp(sender, e);
         }
 
-        public override GH_ObjectResponse RespondToMouseMove(GH_Canvas b, GH_CanvasMouseEvent c)
+        public override GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
             BriviMex.GetGuid owner = base.Owner as BriviMex.GetGuid;
-            Point location = GH_Convert.ToPoint(c.CanvasLocation);
+            Point location = GH_Convert.ToPoint(e.CanvasLocation);
 
             // With any button held the move is passed to the base, so node dragging and selection
             // keep working.
-            if (c.Button != MouseButtons.None)
+            if (e.Button != MouseButtons.None)
             {
-                return base.RespondToMouseMove(b, c);
+                return base.RespondToMouseMove(sender, e);
             }
 
             if (bottomBand.Contains(location))
             {
-                if (!dragging)
+                if (!bottomHovered)
                 {
-                    dragging = true;
+                    bottomHovered = true;
                     // Hover text is swapped only on entering or leaving a button, not on every
                     // move; leaving either one restores entry 0.
-                    owner.Description = (string)owner.GetParam[7];
-                    b.Invalidate();
+                    owner.Description = owner.GetParam[7];
+                    sender.Invalidate();
                 }
                 return GH_ObjectResponse.Handled;
             }
 
-            if (dragging)
+            if (bottomHovered)
             {
-                dragging = false;
-                owner.Description = (string)owner.GetParam[0];
-                b.Invalidate();
+                bottomHovered = false;
+                owner.Description = owner.GetParam[0];
+                sender.Invalidate();
             }
 
             if (topBand.Contains(location))
@@ -260,8 +260,8 @@ namespace ComponentAttributesUi
                 if (!hovered)
                 {
                     hovered = true;
-                    owner.Description = (string)owner.GetParam[8];
-                    b.Invalidate();
+                    owner.Description = owner.GetParam[8];
+                    sender.Invalidate();
                 }
                 return GH_ObjectResponse.Handled;
             }
@@ -269,8 +269,8 @@ namespace ComponentAttributesUi
             if (hovered)
             {
                 hovered = false;
-                owner.Description = (string)owner.GetParam[0];
-                b.Invalidate();
+                owner.Description = owner.GetParam[0];
+                sender.Invalidate();
             }
 
             // Release stops this node from claiming moves that fall outside both buttons.

@@ -14,11 +14,11 @@ namespace ComponentButtonUi
         private RectangleF outputButtonBounds;
         private RectangleF cachedOutputBounds;
         private RectangleF inputButtonBounds;
-        private RectangleF defaultBounds;
-        private bool toggleHeld;
-        private bool buttonPressed;
-        private bool isArmed;
-        private bool isHovered;
+        private RectangleF cachedInputBounds;
+        private bool outputPressed;
+        private bool inputPressed;
+        private bool outputHovered;
+        private bool inputHovered;
 
         public ToggleButtonAttributes(GH_Component owner) : base(owner)
         {
@@ -37,7 +37,7 @@ namespace ComponentButtonUi
             outputButtonBounds = new RectangleF(Bounds.Left + 37.5f, Bounds.Bottom, 26f, 16f);
             cachedOutputBounds = outputButtonBounds;
             inputButtonBounds = new RectangleF(Bounds.Left + 8f, Bounds.Bottom, 26f, 16f);
-            defaultBounds = inputButtonBounds;
+            cachedInputBounds = inputButtonBounds;
             // The buttons sit outside the base body, so Bounds must grow to include them or clicks
             // on them will not reach this object.
             Bounds = RectangleF.Union(Bounds, outputButtonBounds);
@@ -60,7 +60,7 @@ namespace ComponentButtonUi
             GH_Capsule showCapsule;
             // While the show button is held down it draws with the Locked palette and without a
             // highlight, which reads as pressed.
-            if (toggleHeld)
+            if (outputPressed)
             {
                 showStyle = GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Locked, Selected, Owner.Locked, true);
                 showCapsule = GH_Capsule.CreateCapsule(outputButtonBounds, GH_Palette.Locked, 5, 0);
@@ -71,7 +71,7 @@ namespace ComponentButtonUi
                 showCapsule = GH_Capsule.CreateCapsule(outputButtonBounds, GH_Palette.Black, 5, 0);
             }
             showCapsule.Render(graphics, Resources.ShowGuidsIcon, showStyle);
-            if (!toggleHeld)
+            if (!outputPressed)
             {
                 showCapsule.RenderEngine.RenderHighlight(graphics);
             }
@@ -82,7 +82,7 @@ namespace ComponentButtonUi
 
             GH_PaletteStyle hideStyle;
             GH_Capsule hideCapsule;
-            if (buttonPressed)
+            if (inputPressed)
             {
                 hideStyle = GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Locked, Selected, Owner.Locked, true);
                 hideCapsule = GH_Capsule.CreateCapsule(inputButtonBounds, GH_Palette.Locked, 5, 0);
@@ -93,7 +93,7 @@ namespace ComponentButtonUi
                 hideCapsule = GH_Capsule.CreateCapsule(inputButtonBounds, GH_Palette.Black, 5, 0);
             }
             hideCapsule.Render(graphics, Resources.HideGuidsIcon, hideStyle);
-            if (!buttonPressed)
+            if (!inputPressed)
             {
                 hideCapsule.RenderEngine.RenderHighlight(graphics);
             }
@@ -112,7 +112,7 @@ namespace ComponentButtonUi
                 && outputButtonBounds.Contains(e.CanvasLocation);
             if (onShowButton)
             {
-                toggleHeld = true;
+                outputPressed = true;
                 owner.ShowGuids();
                 owner.ExpireSolution(true);
                 // Capture keeps the mouse-up on this object so the pressed state can be cleared.
@@ -124,7 +124,7 @@ namespace ComponentButtonUi
                 && inputButtonBounds.Contains(e.CanvasLocation);
             if (onHideButton)
             {
-                buttonPressed = true;
+                inputPressed = true;
                 owner.HideGuids();
                 owner.ExpireSolution(true);
                 return GH_ObjectResponse.Capture;
@@ -139,22 +139,22 @@ namespace ComponentButtonUi
             // the message and description again.
             if (!outputButtonBounds.Contains(e.CanvasLocation))
             {
-                isArmed = false;
+                outputHovered = false;
             }
-            if (toggleHeld)
+            if (outputPressed)
             {
-                toggleHeld = false;
+                outputPressed = false;
                 sender.Invalidate();
                 return GH_ObjectResponse.Release;
             }
 
             if (!inputButtonBounds.Contains(e.CanvasLocation))
             {
-                isHovered = false;
+                inputHovered = false;
             }
-            if (buttonPressed)
+            if (inputPressed)
             {
-                buttonPressed = false;
+                inputPressed = false;
                 sender.Invalidate();
                 return GH_ObjectResponse.Release;
             }
@@ -176,11 +176,11 @@ namespace ComponentButtonUi
 
             if (outputButtonBounds.Contains((PointF)point))
             {
-                if (!isArmed)
+                if (!outputHovered)
                 {
-                    owner.Message = (string)StringTable.Default.GetString(17218);
+                    owner.Message = StringTable.Default.GetString(17218);
                     owner.Description = owner.GetParam[4];
-                    isArmed = true;
+                    outputHovered = true;
                     sender.Invalidate();
                 }
                 return GH_ObjectResponse.Capture;
@@ -188,31 +188,31 @@ namespace ComponentButtonUi
 
             // The pointer is now off the show button, so the idle text and parameter-0 description
             // come back before the hide button is checked.
-            if (isArmed)
+            if (outputHovered)
             {
                 owner.Message = "";
                 owner.Description = owner.GetParam[0];
-                isArmed = false;
+                outputHovered = false;
                 sender.Invalidate();
             }
 
             if (inputButtonBounds.Contains((PointF)point))
             {
-                if (!isHovered)
+                if (!inputHovered)
                 {
-                    owner.Message = (string)StringTable.Default.GetString(17240);
+                    owner.Message = StringTable.Default.GetString(17240);
                     owner.Description = owner.GetParam[3];
-                    isHovered = true;
+                    inputHovered = true;
                     sender.Invalidate();
                 }
                 return GH_ObjectResponse.Capture;
             }
 
-            if (isHovered)
+            if (inputHovered)
             {
                 owner.Message = "";
                 owner.Description = owner.GetParam[0];
-                isHovered = false;
+                inputHovered = false;
                 sender.Invalidate();
             }
             return GH_ObjectResponse.Release;

@@ -10,7 +10,7 @@ namespace ComponentCanvasRendering
 {
     class CustomComponentAttributes : GH_ComponentAttributes
     {
-        RectangleF part2;
+        RectangleF buttonBounds;
         bool WasClicked;
         bool IsHovered;
 
@@ -30,9 +30,9 @@ namespace ComponentCanvasRendering
             // The button is a 16-unit strip under the body, inset 5 units on each side; for a body
             // 100 wide it is 90 wide.
             RectangleF rec1 = new RectangleF(Rec0.Left + 5, Rec0.Bottom, Rec0.Width - 10, 16);
-            part2 = rec1;
+            buttonBounds = rec1;
 
-            this.Bounds = RectangleF.Union(this.Bounds, part2);
+            this.Bounds = RectangleF.Union(this.Bounds, buttonBounds);
             // Adds 4 units of margin below the button.
             this.Bounds = new RectangleF(this.Bounds.X, this.Bounds.Y, this.Bounds.Width, this.Bounds.Height + 4);
         }
@@ -43,7 +43,7 @@ namespace ComponentCanvasRendering
             if (channel == GH_CanvasChannel.Objects)
             {
                 GH_PaletteStyle style = GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Black, this.Selected, this.Owner.Locked, true);
-                GH_Capsule Capsule1 = GH_Capsule.CreateTextCapsule(part2, part2, GH_Palette.Black, "LanlalorNotes", GH_FontServer.Small, 3, 0);
+                GH_Capsule Capsule1 = GH_Capsule.CreateTextCapsule(buttonBounds, buttonBounds, GH_Palette.Black, "LanlalorNotes", GH_FontServer.Small, 3, 0);
                 Capsule1.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, style);
                 Capsule1.RenderEngine.RenderText(graphics, Color.White);
 
@@ -73,12 +73,12 @@ namespace ComponentCanvasRendering
         {
             // Clicks only count at zoom 0.5 or above, so the button cannot be triggered when it is
             // too small to target; other clicks go to the default handling.
-            if (e.Button == MouseButtons.Left && canvas.Viewport.Zoom >= 0.5f && part2.Contains(e.CanvasLocation))
+            if (e.Button == MouseButtons.Left && canvas.Viewport.Zoom >= 0.5f && buttonBounds.Contains(e.CanvasLocation))
             { // Store click if it is on the button
                 WasClicked = true;
                 // Owner must be a SaveGuid; any other owner leaves caller null and the next call
                 // throws.
-                SaveGuid caller = (object)base.Owner as SaveGuid;
+                SaveGuid caller = base.Owner as SaveGuid;
                 caller.SaveGuids();
                 // Capturing makes the canvas send the matching mouse-up back here, where the
                 // pressed state is cleared.
@@ -96,7 +96,7 @@ namespace ComponentCanvasRendering
         {
             // A release outside the button clears the hover flag, since a press-drag-release
             // bypasses the move handler's own clearing.
-            if (!part2.Contains(e.CanvasLocation))
+            if (!buttonBounds.Contains(e.CanvasLocation))
             {
                 IsHovered = false;
             }
@@ -118,8 +118,8 @@ namespace ComponentCanvasRendering
         /// <param name="e">mouse status at time of mousemove</param>
         public override GH_ObjectResponse RespondToMouseMove(GH_Canvas canvas, GH_CanvasMouseEvent e)
         {
-            SaveGuid caller = (object)base.Owner as SaveGuid;
-            Point caJob = GH_Convert.ToPoint(e.CanvasLocation);
+            SaveGuid caller = base.Owner as SaveGuid;
+            Point point = GH_Convert.ToPoint(e.CanvasLocation);
 
             // While any button is held, hover is left unchanged and the move goes to default
             // handling, so dragging works as usual.
@@ -128,7 +128,7 @@ namespace ComponentCanvasRendering
                 return base.RespondToMouseMove(canvas, e);
             }
 
-            if (this.part2.Contains(caJob))
+            if (this.buttonBounds.Contains(point))
             {
                 // Description and redraw change only on entering the button, not on every move
                 // inside it.

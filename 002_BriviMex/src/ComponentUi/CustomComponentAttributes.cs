@@ -56,8 +56,7 @@ namespace ComponentUi
 
             // Buttons are drawn only on the Objects channel, so they are painted once per frame
             // and over the body.
-            bool flag0 = channel == GH_CanvasChannel.Objects;
-            if (!flag0)
+            if (channel != GH_CanvasChannel.Objects)
             {
                 return;
             }
@@ -110,26 +109,24 @@ namespace ComponentUi
 
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
-            SelectGuid gH_Component = base.Owner as SelectGuid;
+            SelectGuid owner = base.Owner as SelectGuid;
 
             // Buttons ignore clicks below half zoom. The action runs on press, not on release.
-            bool num = e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f && butonBounds.Contains(e.CanvasLocation);
-            if (num)
+            if (e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f && butonBounds.Contains(e.CanvasLocation))
             {
                 rewolver_1 = true;
-                gH_Component.SelectGuids_Click();
-                gH_Component.ExpireSolution(true);
+                owner.SelectGuids_Click();
+                owner.ExpireSolution(true);
                 // Capture makes the matching mouse-up come back here so the pressed look can be
                 // cleared.
                 return GH_ObjectResponse.Capture;
             }
 
-            bool flag = e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f && butonBounds_2.Contains(e.CanvasLocation);
-            if (flag)
+            if (e.Button == MouseButtons.Left && sender.Viewport.Zoom >= 0.5f && butonBounds_2.Contains(e.CanvasLocation))
             {
                 rewolver_2 = true;
-                gH_Component.UnSelectGuids_Click();
-                gH_Component.ExpireSolution(true);
+                owner.UnSelectGuids_Click();
+                owner.ExpireSolution(true);
                 return GH_ObjectResponse.Capture;
             }
 
@@ -167,7 +164,7 @@ namespace ComponentUi
 
         public override GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
-            SelectGuid gH_Component = base.Owner as SelectGuid;
+            SelectGuid owner = base.Owner as SelectGuid;
             System.Drawing.Point point = GH_Convert.ToPoint(e.CanvasLocation);
 
             // While a button is held, moves go to the base class so dragging works as usual.
@@ -182,8 +179,8 @@ namespace ComponentUi
                 // over it.
                 if (!hover_1)
                 {
-                    gH_Component.Message = StringTable.Default.p3FUn4AA20(42374);
-                    gH_Component.Description = gH_Component.GetParam[3];
+                    owner.Message = StringTable.Default.p3FUn4AA20(42374);
+                    owner.Description = owner.GetParam[3];
                     hover_1 = true;
                     sender.Invalidate();
                 }
@@ -195,8 +192,8 @@ namespace ComponentUi
             if (hover_1)
             {
                 // Leaving restores an empty message and the description from GetParam[0].
-                gH_Component.Message = "";
-                gH_Component.Description = gH_Component.GetParam[0];
+                owner.Message = "";
+                owner.Description = owner.GetParam[0];
                 hover_1 = false;
                 sender.Invalidate();
             }
@@ -205,8 +202,8 @@ namespace ComponentUi
             {
                 if (!hover_2)
                 {
-                    gH_Component.Message = StringTable.Default.p3FUn4AA20(42400);
-                    gH_Component.Description = gH_Component.GetParam[4];
+                    owner.Message = StringTable.Default.p3FUn4AA20(42400);
+                    owner.Description = owner.GetParam[4];
                     hover_2 = true;
                     sender.Invalidate();
                 }
@@ -215,8 +212,8 @@ namespace ComponentUi
 
             if (hover_2)
             {
-                gH_Component.Message = "";
-                gH_Component.Description = gH_Component.GetParam[0];
+                owner.Message = "";
+                owner.Description = owner.GetParam[0];
                 hover_2 = false;
                 sender.Invalidate();
             }

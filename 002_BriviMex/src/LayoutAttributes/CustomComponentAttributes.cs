@@ -16,7 +16,7 @@ namespace LayoutAttributes {
         private bool leftPressed;
         private bool rightPressed;
         private bool leftHovered;
-        private bool isHovered;
+        private bool rightHovered;
 
         public CustomComponentAttributes(GH_Component owner) : base(owner) {
         }
@@ -127,7 +127,7 @@ namespace LayoutAttributes {
             }
 
             if (!rightButtonBounds.Contains(e.CanvasLocation)) {
-                isHovered = false;
+                rightHovered = false;
             }
             if (rightPressed) {
                 rightPressed = false;
@@ -169,19 +169,19 @@ namespace LayoutAttributes {
             }
 
             if (rightButtonBounds.Contains(point)) {
-                if (!isHovered) {
+                if (!rightHovered) {
                     lockGuid.Message = StringTable.Default.p3FUn4AA20(29438);
                     lockGuid.Description = lockGuid.GetParam[4];
-                    isHovered = true;
+                    rightHovered = true;
                     sender.Invalidate();
                 }
                 return GH_ObjectResponse.Handled;
             }
 
-            if (isHovered) {
+            if (rightHovered) {
                 lockGuid.Message = "";
                 lockGuid.Description = lockGuid.GetParam[0];
-                isHovered = false;
+                rightHovered = false;
                 sender.Invalidate();
             }
 

@@ -1,6 +1,5 @@
 namespace ViewportRotation {
-  using System.Runtime.CompilerServices;
-  using Rhino.Geometry; // brings the stand-in's Mesh.GetNakedEdges extension member into scope
+  using Rhino.Geometry;
 
     /// <summary>
     /// Turns a fixed list of document objects so that each one's plane normal points along the
@@ -17,23 +16,23 @@ namespace ViewportRotation {
       private object document;
 
 
-      public RotatedObjectPreview(System.Collections.Generic.List<System.Guid> b)
+      public RotatedObjectPreview(System.Collections.Generic.List<System.Guid> objectIds)
       {
         // Tolerance and document are taken from whichever document is active when the object is
         // built. A later document switch does not change them.
         this.tolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
         document = Rhino.RhinoDoc.ActiveDoc;
-        this.objectIds = b;
+        this.objectIds = objectIds;
     }
 
 
-      public void DrawRotatedObjects(Grasshopper.Kernel.IGH_PreviewArgs b)
+      public void DrawRotatedObjects(Grasshopper.Kernel.IGH_PreviewArgs args)
       {
         Rhino.Geometry.Vector3d cameraDirection;
 
         // The camera direction is read once per call. Every object in the list is aimed along the
         // same viewport direction.
-        cameraDirection = GetCameraDirection(GetViewport(b));
+        cameraDirection = GetCameraDirection(GetViewport(args));
 
         Rhino.DocObjects.Tables.ObjectTable objectTable = (Rhino.DocObjects.Tables.ObjectTable)GetObjectTable(document);
 
@@ -58,7 +57,7 @@ namespace ViewportRotation {
 
             // True asks for an accurate box. An invalid box, as from empty geometry, skips the
             // object before any rotation is built.
-            Rhino.Geometry.BoundingBox boundingBox = GetBoundingBox4(geometry, true);
+            Rhino.Geometry.BoundingBox boundingBox = GetBoundingBox(geometry, true);
 
             if (!boundingBox.IsValid)
             {
@@ -151,9 +150,9 @@ namespace ViewportRotation {
             // turned, and keeps its id.
             TransformObject(GetObjectTable(document), id, rotation, true);
 
-            PushModelTransform2(GetDisplayPipeline(b), rotation);
+            PushModelTransform(GetDisplayPipeline(args), rotation);
 
-            PopModelTransform2(GetDisplayPipeline(b));
+            PopModelTransform(GetDisplayPipeline(args));
           }
         }
         finally
@@ -175,17 +174,15 @@ namespace ViewportRotation {
         // test.
         Rhino.Geometry.Plane plane = GetHatchPlane(hatch);
 
-        Rhino.Geometry.Vector3d zAxis = plane.ZAxis;
-
-        return zAxis;
+        return plane.ZAxis;
     }
 
 
-      private Rhino.Geometry.Vector3d GetBrepNormal(Rhino.Geometry.Brep b)
+      private Rhino.Geometry.Vector3d GetBrepNormal(Rhino.Geometry.Brep brep)
       {
         // Only the first face decides the normal. A brep with a planar first face counts as planar
         // even if its other faces are not.
-        Rhino.Geometry.BrepFace face = (Rhino.Geometry.BrepFace)GetFaceAt(GetBrepFaces(b), 0);
+        Rhino.Geometry.BrepFace face = (Rhino.Geometry.BrepFace)GetFaceAt(GetBrepFaces(brep), 0);
 
         Rhino.Geometry.Plane plane = GetWorldXYPlane();
 
@@ -203,17 +200,17 @@ namespace ViewportRotation {
     }
 
 
-      private Rhino.Geometry.Vector3d GetCurveNormal(Rhino.Geometry.Curve b)
+      private Rhino.Geometry.Vector3d GetCurveNormal(Rhino.Geometry.Curve curve)
       {
         Rhino.Geometry.Plane plane = GetUnsetPlane();
 
-        bool isPlanar = IsCurvePlanar(b);
+        bool isPlanar = IsCurvePlanar(curve);
 
         if (isPlanar)
         {
           // This runs only after the planarity test passes, so the plane found here is the curve's
           // own plane and not the unset start value.
-          b.TryGetPlane(out plane);
+          curve.TryGetPlane(out plane);
 
           return plane.ZAxis;
         }
@@ -222,12 +219,12 @@ namespace ViewportRotation {
     }
 
 
-      private Rhino.Geometry.Vector3d GetMeshNormal(Rhino.Geometry.Mesh b)
+      private Rhino.Geometry.Vector3d GetMeshNormal(Rhino.Geometry.Mesh mesh)
       {
 
         // A mesh is given the plane of its first open boundary loop. A closed mesh has no naked
         // edges and returns zero.
-        Rhino.Geometry.Polyline[] nakedEdges = (Rhino.Geometry.Polyline[])GetMeshNakedEdges(b);
+        Rhino.Geometry.Polyline[] nakedEdges = (Rhino.Geometry.Polyline[])GetMeshNakedEdges(mesh);
 
         if (nakedEdges != null && nakedEdges.Length != 0)
         {
@@ -320,27 +317,27 @@ namespace ViewportRotation {
       ///Grasshopper
 
 
-      internal static object GetViewport(object b) => ((Grasshopper.Kernel.IGH_PreviewArgs)b).Viewport;
+      internal static object GetViewport(object args) => ((Grasshopper.Kernel.IGH_PreviewArgs)args).Viewport;
 
 
-      internal static Rhino.Geometry.Point3d GetCameraLocation(object b) => ((Rhino.Display.RhinoViewport)b).CameraLocation;
+      internal static Rhino.Geometry.Point3d GetCameraLocation(object viewport) => ((Rhino.Display.RhinoViewport)viewport).CameraLocation;
 
 
-      internal static Rhino.Geometry.Vector3d GetCameraDirection(object b) => ((Rhino.Display.RhinoViewport)b).CameraDirection;
+      internal static Rhino.Geometry.Vector3d GetCameraDirection(object viewport) => ((Rhino.Display.RhinoViewport)viewport).CameraDirection;
 
       ///RhinoCommon
 
 
-      internal static object GetObjectTable(object b) => ((Rhino.RhinoDoc)b).Objects;
+      internal static object GetObjectTable(object doc) => ((Rhino.RhinoDoc)doc).Objects;
 
 
-      internal static object GetGeometry(object b) => ((Rhino.DocObjects.RhinoObject)b).Geometry;
+      internal static object GetGeometry(object rhinoObject) => ((Rhino.DocObjects.RhinoObject)rhinoObject).Geometry;
 
 
-      internal static Rhino.Geometry.BoundingBox GetBoundingBox4(object b, bool c) => ((Rhino.Geometry.GeometryBase)b).GetBoundingBox(c);
+      internal static Rhino.Geometry.BoundingBox GetBoundingBox(object geometry, bool accurate) => ((Rhino.Geometry.GeometryBase)geometry).GetBoundingBox(accurate);
 
 
-      internal static Rhino.DocObjects.ObjectType GetObjectType(object b) => ((Rhino.Geometry.GeometryBase)b).ObjectType;
+      internal static Rhino.DocObjects.ObjectType GetObjectType(object geometry) => ((Rhino.Geometry.GeometryBase)geometry).ObjectType;
 
 
       internal static Rhino.Geometry.Vector3d GetZeroVector() => Rhino.Geometry.Vector3d.Zero;
@@ -350,63 +347,63 @@ namespace ViewportRotation {
       /// still goes on to the rotation.
       /// </summary>
 
-      internal static bool AreVectorsEqual(Rhino.Geometry.Vector3d b, Rhino.Geometry.Vector3d c) => b == c;
+      internal static bool AreVectorsEqual(Rhino.Geometry.Vector3d first, Rhino.Geometry.Vector3d second) => first == second;
 
 
-      internal static Rhino.Geometry.Transform CreateRotation(Rhino.Geometry.Vector3d b, Rhino.Geometry.Vector3d c, Rhino.Geometry.Point3d e) => Rhino.Geometry.Transform.Rotation(b,c,e);
+      internal static Rhino.Geometry.Transform CreateRotation(Rhino.Geometry.Vector3d startDirection, Rhino.Geometry.Vector3d endDirection, Rhino.Geometry.Point3d rotationCenter) => Rhino.Geometry.Transform.Rotation(startDirection,endDirection,rotationCenter);
 
 
-      internal static System.Guid TransformObject(object b, System.Guid c, Rhino.Geometry.Transform e, bool f) => ((Rhino.DocObjects.Tables.ObjectTable)b).Transform(c, e, f);
+      internal static System.Guid TransformObject(object objectTable, System.Guid objectId, Rhino.Geometry.Transform xform, bool deleteOriginal) => ((Rhino.DocObjects.Tables.ObjectTable)objectTable).Transform(objectId, xform, deleteOriginal);
 
 
-      internal static object GetDisplayPipeline(object b) => ((Grasshopper.Kernel.IGH_PreviewArgs)b).Display;
+      internal static object GetDisplayPipeline(object args) => ((Grasshopper.Kernel.IGH_PreviewArgs)args).Display;
 
 
-      internal static void PushModelTransform2(object b, Rhino.Geometry.Transform c) => ((Rhino.Display.DisplayPipeline)b).PushModelTransform(c);
+      internal static void PushModelTransform(object pipeline, Rhino.Geometry.Transform xform) => ((Rhino.Display.DisplayPipeline)pipeline).PushModelTransform(xform);
 
 
-      internal static void PopModelTransform2(object b) => ((Rhino.Display.DisplayPipeline)b).PopModelTransform();
+      internal static void PopModelTransform(object pipeline) => ((Rhino.Display.DisplayPipeline)pipeline).PopModelTransform();
 
 
-      internal static object GetViewTable(object b) => ((Rhino.RhinoDoc)b).Views;
+      internal static object GetViewTable(object doc) => ((Rhino.RhinoDoc)doc).Views;
 
 
-      internal static void RedrawViews(object b) => ((Rhino.DocObjects.Tables.ViewTable)b).Redraw();
+      internal static void RedrawViews(object viewTable) => ((Rhino.DocObjects.Tables.ViewTable)viewTable).Redraw();
 
     #region More Utilities
 
 
-      internal static Rhino.Geometry.Plane GetHatchPlane(object b) => ((Rhino.Geometry.Hatch)b).Plane;
+      internal static Rhino.Geometry.Plane GetHatchPlane(object hatch) => ((Rhino.Geometry.Hatch)hatch).Plane;
 
 
-      internal static object GetBrepFaces(object b) => ((Rhino.Geometry.Brep)b).Faces;
+      internal static object GetBrepFaces(object brep) => ((Rhino.Geometry.Brep)brep).Faces;
 
 
-      internal static object GetFaceAt(object b, int c) => ((Rhino.Geometry.Collections.BrepFaceList)b)[c];
+      internal static object GetFaceAt(object faces, int index) => ((Rhino.Geometry.Collections.BrepFaceList)faces)[index];
 
 
       internal static Rhino.Geometry.Plane GetWorldXYPlane() => Rhino.Geometry.Plane.WorldXY;
 
 
-      internal static bool IsSurfacePlanar(object b) => ((Rhino.Geometry.Surface)b).IsPlanar();
+      internal static bool IsSurfacePlanar(object surface) => ((Rhino.Geometry.Surface)surface).IsPlanar();
 
 
       internal static Rhino.Geometry.Plane GetUnsetPlane() => Rhino.Geometry.Plane.Unset;
 
 
-      internal static bool IsCurvePlanar(object b) => ((Rhino.Geometry.Curve)b).IsPlanar();
+      internal static bool IsCurvePlanar(object curve) => ((Rhino.Geometry.Curve)curve).IsPlanar();
 
 
-      internal static object GetMeshNakedEdges(object b) => ((Rhino.Geometry.Mesh)b).GetNakedEdges();
+      internal static object GetMeshNakedEdges(object mesh) => ((Rhino.Geometry.Mesh)mesh).GetNakedEdges();
 
 
-      internal static object ConvertToNurbsCurve(object b) => ((Rhino.Geometry.Polyline)b).ToNurbsCurve();
+      internal static object ConvertToNurbsCurve(object polyline) => ((Rhino.Geometry.Polyline)polyline).ToNurbsCurve();
 
 
-      internal static Rhino.Geometry.Plane GetAnnotationPlane(object b) => ((Rhino.Geometry.AnnotationBase)b).Plane;
+      internal static Rhino.Geometry.Plane GetAnnotationPlane(object annotation) => ((Rhino.Geometry.AnnotationBase)annotation).Plane;
 
 
-      internal static bool TransformGeometry(object b, Rhino.Geometry.Transform c) => ((Rhino.Geometry.GeometryBase)b).Transform(c);
+      internal static bool TransformGeometry(object geometry, Rhino.Geometry.Transform xform) => ((Rhino.Geometry.GeometryBase)geometry).Transform(xform);
 
       #endregion
   }
