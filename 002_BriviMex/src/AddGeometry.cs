@@ -165,7 +165,7 @@ namespace BriviMex
                         planes.Add(Rhino.Geometry.Plane.WorldXY);
                     }
 
-                    string layerName = "renkin//";
+                    string objectName = "renkin//";
 
                     // 配置
                     for (int i = 0; i < count; ++i)
@@ -188,7 +188,7 @@ namespace BriviMex
                         // The source object is renamed on every iteration, so it ends with the
                         // last index. With 3 points its name is "renkin//2", and that string is
                         // also the group name below.
-                        layerName = NameSourceObject(otb, guid, i);
+                        objectName = NameSourceObject(otb, guid, i);
 
                         // 複製
                         Guid newGuid = CreateDuplicateAndTransform(otb, guid, tMat);
@@ -207,9 +207,9 @@ namespace BriviMex
                     {
                         // An existing group name is reused as is. Otherwise the current time is
                         // appended to the name.
-                        string groupName = (doc.Groups.FindName(layerName) != null) ? layerName : layerName + DateTime.Now.ToString();
-                        int layerIndex = doc.Groups.Add(groupName);
-                        doc.Groups.AddToGroup(layerIndex, outputIds);
+                        string groupName = (doc.Groups.FindName(objectName) != null) ? objectName : objectName + DateTime.Now.ToString();
+                        int groupIndex = doc.Groups.Add(groupName);
+                        doc.Groups.AddToGroup(groupIndex, outputIds);
                     }
                 }
             }
@@ -239,9 +239,7 @@ namespace BriviMex
         {
             get
             {
-                Guid guid;
-                guid = new Guid("{6c5da64b-7d3f-41eb-8ed0-2e8c8f7ca52f}");
-                return guid;
+                return new Guid("{6c5da64b-7d3f-41eb-8ed0-2e8c8f7ca52f}");
             }
         }
 

@@ -49,10 +49,10 @@ namespace BriviMex
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            ObjectTable2 = RhinoDoc.ActiveDoc.Objects;
+            Objects = RhinoDoc.ActiveDoc.Objects;
             Document = RhinoDoc.ActiveDoc;
-            var flag = false;
-            var indexList = new List<Guid>();
+            var toggle = false;
+            var idList = new List<Guid>();
             var pointList = new List<Point3d>();
             var scaleInterval = new Interval(0.9, 1.0);
             var angleInterval = new Interval(0.0, 360.0);
@@ -61,23 +61,23 @@ namespace BriviMex
             var count = 2;
             // Toggle input off: skip recomputing but fall through and re-emit GuidGroups from the
             // last solve, so earlier copies stay on the output.
-            if (!DA.GetData(0, ref flag)) return;
-            if (flag)
+            if (!DA.GetData(0, ref toggle)) return;
+            if (toggle)
             {
                 // GuidGroups is replaced only when the toggle is on; any early return after this
                 // line leaves it empty, so the output becomes an empty tree.
                 GuidGroups = new List<List<Guid>>();
-                if (!DA.GetDataList(1, indexList)) return;
+                if (!DA.GetDataList(1, idList)) return;
                 if (!DA.GetDataList(2, pointList)) return;
                 if (!DA.GetData(3, ref scaleInterval)) return;
                 if (!DA.GetData(4, ref angleInterval)) return;
                 if (!DA.GetDataList(6, planeList)) return;
                 if (!DA.GetData(7, ref count)) return;
                 if (pointList == null || pointList.Count == 0) return;
-                if (indexList == null || indexList.Count == 0) return;
+                if (idList == null || idList.Count == 0) return;
                 DA.GetDataList(5, weightList);
                 var isGroup = GetValue(LookupString(9914), true);
-                var idCount = indexList.Count;
+                var idCount = idList.Count;
                 //重みのListがIdの数と一致しない場合は全て1とする
                 if (weightList == null || weightList.Count != idCount) weightList = LanlalorTools.CopyDataByCount(1.0, idCount);
                 var splitIndexList = new List<List<int>>();
@@ -88,11 +88,11 @@ namespace BriviMex
                 var indexDataTree = LanlalorDataTree.ListToTree<int>(splitIndexList);
                 //各オブジェクトのBoundingBoxの底面中心を基準平面とする
                 var centerDataTree = new DataTree<Plane>();
-                // Branch i follows indexList[i]. A missing or deleted object still gets a branch,
+                // Branch i follows idList[i]. A missing or deleted object still gets a branch,
                 // holding Plane.Unset, so branch numbers stay aligned with the ids.
                 for (var i = 0; i < idCount; i++)
                 {
-                    var rhinoObject = ObjectTable2.FindId(indexList[i]);
+                    var rhinoObject = Objects.FindId(idList[i]);
                     var path = new GH_Path(i);
                     if (rhinoObject != null && !rhinoObject.IsDeleted)
                     {
@@ -132,7 +132,7 @@ namespace BriviMex
                     var branchScales = scaleDataTree.Branch(i);
                     var branchAngles = angleDataTree.Branch(i);
                     var itemCount = branchPoints.Count;
-                    var indexList2i = new List<Guid>(itemCount);
+                    var copyIds = new List<Guid>(itemCount);
                     var groupName = String.Format(LookupString(13666), i);
                     for (var j = 0; j < itemCount; j++)
                     {
@@ -148,13 +148,13 @@ namespace BriviMex
                         // Composition order matters: orient from the object's base plane onto the
                         // target, then scale and rotate about the target plane's origin and
                         // normal.
-                        var moveTransform = ((GH_Goo<Transform>)LanlalorTransform.TransformCompound(new ITransform[] { orientation, scaling, rotation })).Value;
+                        var moveTransform = LanlalorTransform.TransformCompound(new ITransform[] { orientation, scaling, rotation }).Value;
                         // This renames the source object on each iteration, not the copy. The name
                         // is taken on by the duplicate that follows; the group keeps the branch's
                         // name.
-                        SetObjectName(indexList[i], j);
-                        var tmpGuid = DuplicateAndTransform(indexList[i], moveTransform);
-                        if (tmpGuid != Guid.Empty) indexList2i.Add(tmpGuid);
+                        SetObjectName(idList[i], j);
+                        var tmpGuid = DuplicateAndTransform(idList[i], moveTransform);
+                        if (tmpGuid != Guid.Empty) copyIds.Add(tmpGuid);
                     }
                     if (isGroup)
                     {
@@ -165,14 +165,13 @@ namespace BriviMex
                         // so the current time is appended to keep the name distinct.
                         if (rhinoGroups.FindName(groupName) != null)
                         {
-                            var tmpDateTime = DateTime.Now;
-                            tmpString += tmpDateTime.ToString();
+                            tmpString += DateTime.Now.ToString();
                         }
                         var groupIndex = rhinoGroups.Add(tmpString);
-                        rhinoGroups.AddToGroup(groupIndex, indexList2i);
+                        rhinoGroups.AddToGroup(groupIndex, copyIds);
                     }
                     // Added even when empty, so GuidGroups[i] matches source id i.
-                    GuidGroups.Add(indexList2i);
+                    GuidGroups.Add(copyIds);
                 }
             }
             // Null only before the first solve with the toggle on; until then nothing is output.
@@ -181,16 +180,16 @@ namespace BriviMex
             var gooList = GuidGroups.Select(c => c.Select(o => GH_Convert.ToGeometricGoo(o)));
             DA.SetDataTree(0, Split_Curves.ListToTree_Components(gooList, targetPath));
         }
-        private DataTree<T> ReorderByIndexTree<T>(IEnumerable<T> b, DataTree<int> c)
+        private DataTree<T> ReorderByIndexTree<T>(IEnumerable<T> values, DataTree<int> indexTree)
         {
             var tmpDT = new DataTree<T>();
-            foreach (var path in c.Paths)
+            foreach (var path in indexTree.Paths)
             {
-                var branch = c.Branch(path);
-                // ElementAt walks the sequence for each lookup. An index past the end of b throws,
+                var branch = indexTree.Branch(path);
+                // ElementAt walks the sequence for each lookup. An index past the end of values throws,
                 // which is why the lists are sized to the point count beforehand.
-                var Paths = branch.Select(o => b.ElementAt(o));
-                tmpDT.AddRange(Paths, path);
+                var items = branch.Select(o => values.ElementAt(o));
+                tmpDT.AddRange(items, path);
             }
             return tmpDT;
         }
@@ -232,8 +231,8 @@ namespace BriviMex
         {
             base.AppendAdditionalComponentMenuItems(menu);
             ToolStripMenuItem tmpTSmenu;
-            tmpTSmenu = (ToolStripMenuItem)GH_DocumentObject.Menu_AppendItem(menu, LookupString(13686), OnGroupMenuClick,
-                true, (bool)GetValue(LookupString(9914), true));
+            tmpTSmenu = GH_DocumentObject.Menu_AppendItem(menu, LookupString(13686), OnGroupMenuClick,
+                true, GetValue(LookupString(9914), true));
             //チェックができる関数のツールチップの設定の仕方
             tmpTSmenu.ToolTipText = ActiveTexts[11];
         }
@@ -246,7 +245,7 @@ namespace BriviMex
         {
             // Reads the current state before flipping, so the undo record names the action that is
             // about to happen.
-            var IsChecked = (bool)GetValue(LookupString(9914), false);
+            var IsChecked = GetValue(LookupString(9914), false);
             if (!IsChecked)
             {
                 RecordUndoEvent(LookupString(13742));
@@ -257,7 +256,7 @@ namespace BriviMex
             }
             // Default true keeps this toggle in line with the menu and SolveInstance, where
             // grouping is on until set otherwise.
-            SetValue(LookupString(9914), !(bool)GetValue(LookupString(9914), true));
+            SetValue(LookupString(9914), !GetValue(LookupString(9914), true));
             // Forces a new solve so the new grouping setting affects the next run.
             ExpireSolution(true);
         }
@@ -268,8 +267,8 @@ namespace BriviMex
         {
             // Keeps the component message in step with the grouping setting whenever stored values
             // change.
-            var flag = GetValue(LookupString(9914), true);
-            if (flag) Message = LookupString(9914);
+            var isGroup = GetValue(LookupString(9914), true);
+            if (isGroup) Message = LookupString(9914);
             else Message = "";
         }
         #region 補間メソッド
@@ -290,16 +289,14 @@ namespace BriviMex
         }
         #endregion
         #region プライベートメソッド
-        private Guid DuplicateAndTransform(Guid b, Transform c)
+        private Guid DuplicateAndTransform(Guid guid, Transform xform)
         {
-            var tmp = Guid.Empty;
-            var DuplicateId = ObjectTable2.Duplicate(b);
+            var DuplicateId = Objects.Duplicate(guid);
             // The copy is transformed in place; the true flag deletes the untransformed original,
             // so the duplicate id is kept.
-            ObjectTable2.Transform(DuplicateId, c, true);
-            tmp = DuplicateId;
+            Objects.Transform(DuplicateId, xform, true);
 
-            return tmp;
+            return DuplicateId;
         }
         /// <summary>
         /// 番号から名前を作り、オブジェクトの名前に設定する
@@ -315,28 +312,28 @@ namespace BriviMex
             var checkGuid = guid != Guid.Empty;
             if (checkGuid)
             {
-                var getobject = ObjectTable2.FindId(guid);
+                var getobject = Objects.FindId(guid);
                 if (getobject != null)
                 {
                     var getobjectAttributes = getobject.Attributes;
                     getobjectAttributes.Name = tmpstring;
                     // Writes the name to the document object right away, before any duplicate is
                     // made from it.
-                    ObjectTable2.ModifyAttributes(getobject, getobjectAttributes, true);
+                    Objects.ModifyAttributes(getobject, getobjectAttributes, true);
                 }
             }
             return tmpstring;
         }
         internal static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
         #endregion
         #region Properties
         /// <summary>
         /// Provides an Icon for the component.
         /// </summary>
-        protected override System.Drawing.Bitmap Icon => (Bitmap)Resources.iZswfGpHV7();
+        protected override System.Drawing.Bitmap Icon => Resources.iZswfGpHV7();
 
         /// <summary>
         /// Gets the unique ID for this component. Do not change this ID after release.
@@ -396,7 +393,7 @@ namespace BriviMex
         public static List<string> InputNames { get; set; }
         public static List<string> ActiveTexts { get; set; }
         private List<List<Guid>> GuidGroups;
-        private ObjectTable ObjectTable2;
+        private ObjectTable Objects;
         private RhinoDoc Document;
         #endregion
     }

@@ -122,59 +122,59 @@ namespace BriviMex
 
                 // Each optional tree is matched to the geometry tree's shape, so the branch lists
                 // below can be indexed with the same index as the geometry branches.
-                GH_Structure<GH_Point> gH_Points1 = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_Point>(gH_GeometricGoos, gH_Points);
-                GH_Structure<GH_String> gH_StringS1 = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_String>(gH_GeometricGoos, gH_StringS);
-                GH_Structure<GH_Transform> gH_Transforms1 = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_Transform>(gH_GeometricGoos, gH_Transforms);
-                GH_Structure<IGH_Goo> gH_Goos1 = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, IGH_Goo>(gH_GeometricGoos, gH_Goos);
+                GH_Structure<GH_Point> matchedPoints = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_Point>(gH_GeometricGoos, gH_Points);
+                GH_Structure<GH_String> matchedNames = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_String>(gH_GeometricGoos, gH_StringS);
+                GH_Structure<GH_Transform> matchedTransforms = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, GH_Transform>(gH_GeometricGoos, gH_Transforms);
+                GH_Structure<IGH_Goo> matchedAttributes = Lanlalor_GH_Structure.MatchDataTree<IGH_GeometricGoo, IGH_Goo>(gH_GeometricGoos, gH_Goos);
 
-                IList<GH_Path> paths = (IList<GH_Path>)gH_GeometricGoos.Paths;
-                IList<List<IGH_GeometricGoo>> branches1 = gH_GeometricGoos.Branches;
-                IList<List<GH_Point>> branches2 = gH_Points1.Branches;
-                IList<List<GH_String>> branchesNames = gH_StringS1.Branches;
-                IList<List<GH_Transform>> branches3 = gH_Transforms1.Branches;
-                IList<List<IGH_Goo>> branches4 = gH_Goos1.Branches;
+                IList<GH_Path> paths = gH_GeometricGoos.Paths;
+                IList<List<IGH_GeometricGoo>> geometryBranches = gH_GeometricGoos.Branches;
+                IList<List<GH_Point>> pointBranches = matchedPoints.Branches;
+                IList<List<GH_String>> branchesNames = matchedNames.Branches;
+                IList<List<GH_Transform>> transformBranches = matchedTransforms.Branches;
+                IList<List<IGH_Goo>> attributeBranches = matchedAttributes.Branches;
                 int index1 = 0;
                 // index1 runs in step with the paths and indexes every matched branch list; it
                 // also becomes the name suffix, so branch order fixes the block names.
-                foreach (GH_Path path in (IEnumerable<GH_Path>)paths)
+                foreach (GH_Path path in paths)
                 {
-                    List<IGH_GeometricGoo> branch = branches1[index1];
+                    List<IGH_GeometricGoo> branch = geometryBranches[index1];
                     // Items that do not convert to GeometryBase are dropped, so a branch may reach
                     // the bake step with fewer items or none.
-                    List<GeometryBase> list = branch.Select(g => GH_Convert.ToGeometryBase(g)).Where(g => g != null).ToList();
+                    List<GeometryBase> geometries = branch.Select(g => GH_Convert.ToGeometryBase(g)).Where(g => g != null).ToList();
 
                     // Only the first name in a branch is used, and the branch index is always
                     // appended, so two branches given the same name still get distinct
                     // definitions, for example "Wall" on branch 2 gives "Wall" + separator + "2".
                     string name = branchesNames[index1] != null && branchesNames[index1].Count != 0
-                        ? ((object)branchesNames[index1][0]).ToString() + ResolveText(18940) + index1.ToString()
+                        ? branchesNames[index1][0].ToString() + ResolveText(18940) + index1.ToString()
                         : index1.ToString();
                     // An existing definition with this name is deleted before baking so the new
                     // one can take the name; the replaced definition is lost even if the bake then
                     // fails.
-                    InstanceDefinition instanceDefinition = (RhinoDoc.ActiveDoc.InstanceDefinitions as InstanceDefinitionTable).Find(name);
+                    InstanceDefinition instanceDefinition = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(name);
                     if (instanceDefinition != null)
                     {
-                        (RhinoDoc.ActiveDoc.InstanceDefinitions as InstanceDefinitionTable).Delete(instanceDefinition.Index, false, true);
+                        RhinoDoc.ActiveDoc.InstanceDefinitions.Delete(instanceDefinition.Index, false, true);
                     }
 
                     Point3d point3d;
                     // Without a given point the base point is the bounding box point at (0.5, 0.5,
                     // 0) in WorldXY, the centre of the bottom face.
-                    if (branches2[index1] != null && branches2[index1].Count != 0)
+                    if (pointBranches[index1] != null && pointBranches[index1].Count != 0)
                     {
-                        point3d = branches2[index1][0].Value;
+                        point3d = pointBranches[index1][0].Value;
                     }
                     else
                     {
-                        point3d = Lanlalor.Geometry.LanlalorBoundingBox.GetBoundingBox((IEnumerable<IGH_GeometricGoo>)branches1[index1], Plane.WorldXY).PointAt(0.5, 0.5, 0.0);
+                        point3d = Lanlalor.Geometry.LanlalorBoundingBox.GetBoundingBox(geometryBranches[index1], Plane.WorldXY).PointAt(0.5, 0.5, 0.0);
                     }
 
                     Transform xform;
                     // Only the first transform in a branch is applied.
-                    if (branches3[index1][0] != null)
+                    if (transformBranches[index1][0] != null)
                     {
-                        xform = (branches3[index1][0] as GH_Transform).Value;
+                        xform = transformBranches[index1][0].Value;
                     }
                     else
                     {
@@ -185,7 +185,7 @@ namespace BriviMex
 
                     // The null check reads only the first item; each item is cast to
                     // ObjectAttributes.
-                    List<ObjectAttributes> objectAttributesList = branches4[index1][0] == null ? new List<ObjectAttributes>() : branches4[index1].Select(o =>
+                    List<ObjectAttributes> objectAttributesList = attributeBranches[index1][0] == null ? new List<ObjectAttributes>() : attributeBranches[index1].Select(o =>
                     {
                         ObjectAttributes objectAttributes;
                         o.CastTo(out objectAttributes);
@@ -194,7 +194,7 @@ namespace BriviMex
                     List<object> userObjects = objectAttributesList.Select(o => (object)o).ToList();
 
                     Guid guid = Guid.Empty;
-                    string result = LanlalorBlock.BakeBlock(list, name, point3d, userObjects, xform, out guid);
+                    string result = LanlalorBlock.BakeBlock(geometries, name, point3d, userObjects, xform, out guid);
                     // A result is kept only when a block id came back, so the outputs hold one
                     // branch per baked block and may have fewer branches than the input, with
                     // output indices no longer matching input paths.
@@ -209,8 +209,8 @@ namespace BriviMex
 
             // These fields persist between solutions, so the outputs hold the last reset run's
             // blocks.
-            DA.SetDataTree(0, Lanlalor.Data.LanlalorDataTree.ListToTree<Guid>((IEnumerable<IEnumerable<Guid>>)this.blockIds));
-            DA.SetDataTree(1, Lanlalor.Data.LanlalorDataTree.ListToTree<string>((IEnumerable<IEnumerable<string>>)this.results));
+            DA.SetDataTree(0, Lanlalor.Data.LanlalorDataTree.ListToTree<Guid>(this.blockIds));
+            DA.SetDataTree(1, Lanlalor.Data.LanlalorDataTree.ListToTree<string>(this.results));
         }
 
         public override GH_Exposure Exposure

@@ -19,7 +19,7 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
 
     private static List<string> Excludes;
 
-    private static List<string> CommunityToolkitComponent;
+    private static List<string> ParamDescriptions;
 
     private static IList<GH_AssemblyInfo> Libraries;
 
@@ -49,7 +49,7 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
     /// </summary>
     private static readonly List<string> KnownAssemblyNames = new List<string> { "Grasshopper", "MathComponents", "CurveComponents", "SurfaceComponents", "VectorComponents", "XformComponents", "IntersectComponents", "TriangulationComponents", "FieldComponents", "GalapagosComponents" };
 
-    public BifocalsPlus() : base((string)GetStringResource(26974), (string)GetStringResource(26930), CommunityToolkitComponent[0], "Lanlalor", (string)GetStringResource(27098))
+    public BifocalsPlus() : base((string)GetStringResource(26974), (string)GetStringResource(26930), ParamDescriptions[0], "Lanlalor", (string)GetStringResource(27098))
     {
     }
 
@@ -71,12 +71,12 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
         list2.Add((string)GetStringResource(27602));
         list2.Add((string)GetStringResource(27782));
         list2.Add((string)GetStringResource(27970));
-        CommunityToolkitComponent = list2;
+        ParamDescriptions = list2;
     }
 
     protected override void RegisterInputParams(GH_InputParamManager pManager)
     {
-        pManager.AddBooleanParameter((string)GetStringResource(26958), (string)GetStringResource(26958), CommunityToolkitComponent[1], GH_ParamAccess.item, true);
+        pManager.AddBooleanParameter((string)GetStringResource(26958), (string)GetStringResource(26958), ParamDescriptions[1], GH_ParamAccess.item, true);
     }
 
     protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -89,8 +89,8 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
     /// </summary>
     protected override void SolveInstance(IGH_DataAccess DA)
     {
-        bool nextBool = false;
-        if (!DA.GetData(0, ref nextBool))
+        bool run = false;
+        if (!DA.GetData(0, ref run))
         {
             return;
         }
@@ -118,11 +118,11 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             {
                 // Up to two objects are searched for here, and the handler is attached when
                 // either match carries the nickname; none may be found once it is renamed.
-                List<IGH_DocumentObject> list2 = document.FindObjects(new List<string>
+                List<IGH_DocumentObject> nickNameMatches = document.FindObjects(new List<string>
                 {
                     (string)GetStringResource(26930)
                 }, 2);
-                if (list2.Any((IGH_DocumentObject o) => o.NickName == (string)GetStringResource(26930)))
+                if (nickNameMatches.Any((IGH_DocumentObject o) => o.NickName == (string)GetStringResource(26930)))
                 {
                     // The handler unsubscribes itself on the first expiry. A later solve
                     // re-subscribes it, removing it first so that it is attached only once, and
@@ -140,24 +140,24 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             }
             // Names are gathered in a first pass and assigned in a second. This relies on
             // objNameOutputs being empty at the start, which AfterSolveInstance provides.
-            // Otherwise index num would pick up stale names from an earlier solve.
+            // Otherwise index would pick up stale names from an earlier solve.
             foreach (GH_Group group in _groups)
             {
                 List<IGH_DocumentObject> objs = group.Objects();
                 string text = GetObjectName(objs[0]);
                 objNameOutputs.Add(text);
             }
-            int num = 0;
+            int index = 0;
             foreach (GH_Group group in _groups)
             {
-                group.NickName = objNameOutputs[num];
-                num++;
+                group.NickName = objNameOutputs[index];
+                index++;
             }
         }
         // When the toggle is true, the component reschedules itself 10 ms after each solution, so
         // labels keep following canvas changes. When it is false, the labels are refreshed only on
         // an explicit recompute.
-        if (nextBool)
+        if (run)
         {
             document.ScheduleSolution(10, OnScheduleSolution);
         }
@@ -165,8 +165,8 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
 
     public override void AddedToDocument(GH_Document document)
     {
-        GH_Document gH_Document = OnPingDocument();
-        List<IGH_DocumentObject> list = gH_Document.FindObjects(new List<string>
+        GH_Document doc = OnPingDocument();
+        List<IGH_DocumentObject> list = doc.FindObjects(new List<string>
         {
             (string)GetStringResource(26930)
         }, 3);
@@ -200,8 +200,8 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
     {
         // On removal, every single-object group gets its member's plain Name back, which undoes
         // the prefixed labels.
-        IEnumerable<GH_Group> enumerable = document.Objects.Where((IGH_DocumentObject obj) => obj is GH_Group).Select((IGH_DocumentObject obj) => (GH_Group)obj).Where((GH_Group obj) => obj.Objects().Count == 1);
-        foreach (GH_Group current in enumerable)
+        IEnumerable<GH_Group> singleObjectGroups = document.Objects.Where((IGH_DocumentObject obj) => obj is GH_Group).Select((IGH_DocumentObject obj) => (GH_Group)obj).Where((GH_Group obj) => obj.Objects().Count == 1);
+        foreach (GH_Group current in singleObjectGroups)
         {
             List<IGH_DocumentObject> objs = current.Objects();
             current.NickName = objs[0].Name;
@@ -219,7 +219,7 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
     private string GetObjectName(IGH_DocumentObject obj)
     {
         string name = obj.Name;
-        string text = string.Empty;
+        string label = string.Empty;
         Type type = obj.GetType();
         if (type.FullName == (string)GetStringResource(26994))
         {
@@ -227,7 +227,7 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
             string prefix = !string.IsNullOrEmpty(path) ? Path.GetFileName(path) : name;
             // If a user-object file name happened to equal the object name itself, the comparison
             // falls back to the bare name.
-            text = prefix != name ? prefix + (string)GetStringResource(27072) + name : name;
+            label = prefix != name ? prefix + (string)GetStringResource(27072) + name : name;
         }
         else if (!TypeNameFilters.Contains(type.Name))
         {
@@ -237,29 +237,29 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
                 string assemblyName = Path.GetFileNameWithoutExtension(location);
                 if (!KnownAssemblyNames.Contains(assemblyName))
                 {
-                    text = Path.GetFileName(location) + (string)GetStringResource(27072) + name;
+                    label = Path.GetFileName(location) + (string)GetStringResource(27072) + name;
                 }
                 else
                 {
-                    text = name;
+                    label = name;
                 }
             }
             else
             {
-                text = name;
+                label = name;
             }
         }
         else if (obj.Category == (string)GetStringResource(27084) && obj.SubCategory == (string)GetStringResource(27098))
         {
-            text = name;
+            label = name;
         }
         else
         {
             string path = AssemblyPaths.Where((string i) => LanlalorString.DeleteNullChar(Path.GetFileNameWithoutExtension(i)) == LanlalorString.DeleteNullChar(obj.Name)).FirstOrDefault();
             string prefix = !string.IsNullOrEmpty(path) ? Path.GetFileName(path) : name;
-            text = prefix != name ? prefix + (string)GetStringResource(27072) + name : name;
+            label = prefix != name ? prefix + (string)GetStringResource(27072) + name : name;
         }
-        return text;
+        return label;
     }
 
     /// <summary>
@@ -280,10 +280,10 @@ public partial class BifocalsPlus : GH_Component, ILanlalorUpdataInterface
     public void UpdateParam(List<string> pa)
     {
         base.Description = pa[0];
-        ((IGH_InstanceDescription)base.Params.Input[0]).Description = pa[1];
+        base.Params.Input[0].Description = pa[1];
     }
 
-    protected override Bitmap Icon => (Bitmap)BriviMex.Properties.Resources.Utewtglm8V();
+    protected override Bitmap Icon => BriviMex.Properties.Resources.Utewtglm8V();
 
     protected override string HelpDescription => base.Description + Messages[2];
 

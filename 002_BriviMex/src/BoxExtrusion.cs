@@ -27,7 +27,7 @@ namespace BriviMex
         /// Each instance keeps its own extrusion list, so a solve or bake in one instance leaves
         /// the others' extrusions alone.
         /// </summary>
-        private List<Extrusion> Mesgh = new List<Extrusion>();
+        private List<Extrusion> extrusions = new List<Extrusion>();
 
         /// <summary>
         /// Read once from the active document when the type is first used; a later tolerance change
@@ -94,18 +94,18 @@ namespace BriviMex
             // Collected here rather than at bake time because the bake override cannot see the
             // solved boxes otherwise.
             Extrusion extrusion = Extrusion.CreateBoxExtrusion(box, true);
-            Mesgh.Add(extrusion);
+            extrusions.Add(extrusion);
         }
         public override void BakeGeometry(RhinoDoc doc, ObjectAttributes att, List<Guid> obj_ids)
         {
             var a = GetValue(LookupString(8900), true);
             if (a)
             {
-                if (!(Mesgh is null || Mesgh.Count == 0))
+                if (!(extrusions is null || extrusions.Count == 0))
                 {
                     // Each collected extrusion is added with the same attributes; returned ids are
                     // reported only when the caller passes a list.
-                    var ids = Mesgh.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
+                    var ids = extrusions.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
                     if (obj_ids != null)
                     {
                         obj_ids.AddRange(ids);
@@ -153,8 +153,8 @@ namespace BriviMex
         {
             // The default differs from the other reads (false here, true elsewhere), so the undo
             // label can disagree with the shown state when the value was never set.
-            var xxtstor = this.GetValue(LookupString(8900), false);
-            if (xxtstor)
+            var currentValue = this.GetValue(LookupString(8900), false);
+            if (currentValue)
             {
                 RecordUndoEvent(LookupString(8942));
             }
@@ -177,7 +177,7 @@ namespace BriviMex
         protected override void BeforeSolveInstance()
         {
             // Without clearing, extrusions from earlier solves would be baked again.
-            Mesgh.Clear();
+            extrusions.Clear();
         }
 
         #endregion

@@ -61,7 +61,7 @@ namespace BriviMex
 
         public override GH_LoadingInstruction PriorityLoad()
         {
-            Instances.ComponentServer.AddCategoryIcon(LookupString(48), (Bitmap)BriviMex.Properties.Resources.HvgwjvfJjg());
+            Instances.ComponentServer.AddCategoryIcon(LookupString(48), BriviMex.Properties.Resources.HvgwjvfJjg());
             // The three handlers are attached in this order and run in it. The settings step needs
             // AssemblyPath from the first handler, and the menu step needs ChinFlag from the
             // second to pick tooltips and the check mark.
@@ -187,7 +187,7 @@ namespace BriviMex
                 Name = LookupString(45952),
                 Size = new Size(265, 30),
                 Text = LookupString(45986),
-                Image = (Image)BriviMex.Properties.Resources.DolHUsxe3F(),
+                Image = BriviMex.Properties.Resources.DolHUsxe3F(),
             };
             if (this.ChinFlag)
             {
@@ -211,7 +211,7 @@ namespace BriviMex
                             | Keys.S)
                             | Keys.Alt)),
                 ShowShortcutKeys = true,
-                Image = (Image)BriviMex.Properties.Resources.EJL5BppHnN(),
+                Image = BriviMex.Properties.Resources.EJL5BppHnN(),
             };
             if (this.ChinFlag)
             {
@@ -230,7 +230,7 @@ namespace BriviMex
                 Name = LookupString(46402),
                 Size = new Size(265, 30),
                 Text = LookupString(46430),
-                Image = (Image)BriviMex.Properties.Resources.Lp656kiJ6M(),
+                Image = BriviMex.Properties.Resources.Lp656kiJ6M(),
             };
             if (this.ChinFlag)
             {
@@ -249,7 +249,7 @@ namespace BriviMex
                 Name = LookupString(46512),
                 Size = new Size(265, 30),
                 Text = LookupString(46540),
-                Image = (Image)BriviMex.Properties.Resources.lFUwTLYwCQ(),
+                Image = BriviMex.Properties.Resources.lFUwTLYwCQ(),
             };
             if (this.ChinFlag)
             {
@@ -268,7 +268,7 @@ namespace BriviMex
                 Name = LookupString(46634),
                 Size = new Size(265, 30),
                 Text = LookupString(46662),
-                Image = (Image)BriviMex.Properties.Resources.hHdwgvgvtf(),
+                Image = BriviMex.Properties.Resources.hHdwgvgvtf(),
             };
             if (this.ChinFlag)
             {
@@ -442,11 +442,11 @@ namespace BriviMex
             GH_Archive archive = new GH_Archive();
             if (this.ChinFlag)
             {
-                archive.Deserialize_Binary((byte[])BriviMex.Properties.Resources.EkKU66rYe9());
+                archive.Deserialize_Binary(BriviMex.Properties.Resources.EkKU66rYe9());
             }
             else
             {
-                archive.Deserialize_Binary((byte[])BriviMex.Properties.Resources.yH2Hp3vWym());
+                archive.Deserialize_Binary(BriviMex.Properties.Resources.yH2Hp3vWym());
             }
             archive.ExtractObject(document, LookupString(47192));
             Instances.ActiveCanvas.Document = document;
@@ -546,7 +546,7 @@ namespace BriviMex
                 form.Text = LookupString(46860) + assemblyInfo.Version;
                 // The window icon is made from the same resource bitmap used for the category
                 // icon.
-                form.Icon = Icon.FromHandle(((Bitmap)BriviMex.Properties.Resources.HvgwjvfJjg()).GetHicon());
+                form.Icon = Icon.FromHandle(BriviMex.Properties.Resources.HvgwjvfJjg().GetHicon());
                 form.MinimizeBox = false;
                 form.MaximizeBox = false;
                 form.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -582,7 +582,7 @@ namespace BriviMex
                 PictureBox picture_image = new PictureBox();
                 picture_image.Location = new Point(point1.X + 550, point1.Y + 23);
                 picture_image.Size = new Size(350, 350);
-                picture_image.Image = (Image)BriviMex.Properties.Resources.syLUsvbns8();
+                picture_image.Image = BriviMex.Properties.Resources.syLUsvbns8();
                 form.Controls.Add(picture_image);
                 #endregion
                 #region label_
@@ -616,7 +616,7 @@ namespace BriviMex
             }
             #region form_about
             form.Text = LookupString(48772);
-            form.Icon = Icon.FromHandle(((Bitmap)BriviMex.Properties.Resources.HvgwjvfJjg()).GetHicon());
+            form.Icon = Icon.FromHandle(BriviMex.Properties.Resources.HvgwjvfJjg().GetHicon());
             form.MinimizeBox = false;
             form.MaximizeBox = false;
             form.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -654,14 +654,14 @@ namespace BriviMex
                 // The sources are copied in order, and existing target files are overwritten. The
                 // first failure stops the loop and returns false, so files after it are not
                 // copied.
-                var array = sourceFilePaths.ToArray();
+                var paths = sourceFilePaths.ToArray();
                 // An empty list copies nothing and counts as success.
-                if (array.Length != 0)
+                if (paths.Length != 0)
                 {
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < paths.Length; i++)
                     {
-                        var fileName = Path.GetFileName(array[i]);
-                        File.Copy(array[i], Path.Combine(TargetPath, fileName), true);
+                        var fileName = Path.GetFileName(paths[i]);
+                        File.Copy(paths[i], Path.Combine(TargetPath, fileName), true);
                     }
                 }
                 return true;

@@ -22,7 +22,7 @@ namespace BriviMex
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddPointParameter("Point", "原点", CameraPlane.strings[2], GH_ParamAccess.item, new Point3d(0, 0, 0));
+            pManager.AddPointParameter("Point", "原点", CameraPlane.strings[2], GH_ParamAccess.item, Point3d.Origin);
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
@@ -33,10 +33,9 @@ namespace BriviMex
         {
             Point3d point3d = default(Point3d);
             // When the input has no data, the origin is used, matching the registered default.
-            bool flag = !DA.GetData<Point3d>(0, ref point3d);
-            if (flag)
+            if (!DA.GetData<Point3d>(0, ref point3d))
             {
-                point3d= new Point3d(0, 0, 0);
+                point3d= Point3d.Origin;
             }
             // cameraPlane is only set in DrawViewportMeshes, so before the first viewport redraw
             // its axes are those of a default Plane, and the output follows the camera one redraw
@@ -44,14 +43,13 @@ namespace BriviMex
             Plane plane = new Plane(point3d, cameraPlane.XAxis, cameraPlane.YAxis);
 
             DA.SetData(0, plane);
-            GH_Document gH_Document = base.OnPingDocument();
-            bool flag2 = gH_Document!=null;
-            if (flag2)
+            GH_Document document = base.OnPingDocument();
+            if (document!=null)
             {
                 // Rescheduling a solution 10 ms later on every solve keeps the component
                 // re-solving for as long as it is in a document, so the plane keeps following the
                 // camera.
-                gH_Document.ScheduleSolution(10, delegate (GH_Document doc)
+                document.ScheduleSolution(10, delegate (GH_Document doc)
                 {
                     // Passing false expires without recomputing immediately; the scheduled
                     // solution does the recompute.
@@ -90,8 +88,8 @@ namespace BriviMex
         {
             get
             {
-                // Fprint[3] is appended to the component description for the help text.
-                return base.Description + Fprint[3];
+                // AlternateDescriptions[3] is appended to the component description for the help text.
+                return base.Description + AlternateDescriptions[3];
             }
         }
 
@@ -115,7 +113,7 @@ namespace BriviMex
 
         private Plane cameraPlane;
 
-        private static List<string> Fprint;
+        private static List<string> AlternateDescriptions;
         private static List<string> strings;
 
         static CameraPlane()
@@ -125,13 +123,13 @@ namespace BriviMex
             list.Add("参考点");
             list.Add("摄像机的平面视口。");
             list.Add("这里就不预了");
-            CameraPlane.Fprint = list;
-            List<string> fprint = new List<string>();
-            fprint.Add("这个电池可以Get当前视口朝向的平面,当相机改变的时候该平面将更新。");
-            fprint.Add("摄像机视口的平面输出");
-            fprint.Add("参考点");
-            fprint.Add("摄像机的平面视口");
-            CameraPlane.strings = fprint;
+            CameraPlane.AlternateDescriptions = list;
+            List<string> descriptions = new List<string>();
+            descriptions.Add("这个电池可以Get当前视口朝向的平面,当相机改变的时候该平面将更新。");
+            descriptions.Add("摄像机视口的平面输出");
+            descriptions.Add("参考点");
+            descriptions.Add("摄像机的平面视口");
+            CameraPlane.strings = descriptions;
         }
     }
 

@@ -15,7 +15,7 @@ namespace BriviMex
         /// <summary>
         /// Each Curve_Extrusion instance adds to and clears only its own list.
         /// </summary>
-        List<Extrusion> extrusion = new List<Extrusion>();
+        List<Extrusion> extrusions = new List<Extrusion>();
         static double tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
         static List<string> alternateTexts = new List<string>()
         {
@@ -105,7 +105,7 @@ namespace BriviMex
 
             // This adds to the instance's list that BakeGeometry reads. BeforeSolveInstance
             // clears the list, so it holds only the results of the latest solution.
-            this.extrusion.Add(extrusion);
+            this.extrusions.Add(extrusion);
 
             DA.SetData(0, extrusion);
         }
@@ -120,9 +120,9 @@ namespace BriviMex
             {
                 // An empty list means nothing has been solved since the last clear, so nothing is
                 // baked.
-                if (extrusion == null || extrusion.Count == 0) return;
+                if (extrusions == null || extrusions.Count == 0) return;
 
-                List<Guid> extrusion_guids = extrusion.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
+                List<Guid> extrusion_guids = extrusions.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
             }
             else
             {
@@ -135,7 +135,7 @@ namespace BriviMex
         /// </summary>
         protected override void BeforeSolveInstance()
         {
-            extrusion.Clear();
+            extrusions.Clear();
         }
 
         protected override void ValuesChanged()

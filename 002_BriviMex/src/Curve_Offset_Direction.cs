@@ -191,8 +191,7 @@ namespace BriviMex
         // normal so later side vectors follow the real offset side.
         var Ang2 = Vector3d.CrossProduct(OffsetVector, Tangent);
 
-        var OutPlane = new Plane(TryPt, Ang2);
-        return OutPlane;
+        return new Plane(TryPt, Ang2);
       }
       catch (Exception)
       {

@@ -100,7 +100,7 @@ namespace BriviMex
             {
                 dupGeo = LanlalorBrep.DupGroupTask(geoList, ref pIndices);
             }
-            DA.SetDataTree(0, Split_Curves.ListToTree_Components(dupGeo.Select(p => p.Select(t => (IGH_GeometricGoo)GH_Convert.ToGeometricGoo(t))), tempGHP));
+            DA.SetDataTree(0, Split_Curves.ListToTree_Components(dupGeo.Select(p => p.Select(t => GH_Convert.ToGeometricGoo(t))), tempGHP));
             DA.SetDataTree(1, Split_Curves.ListToTree_Components(pIndices.Select(t => t.Select(p => new GH_Number(p))), tempGHP));
         }
 

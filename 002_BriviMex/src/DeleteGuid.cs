@@ -75,24 +75,24 @@ When deleted it will register as an 'Undo' step in the Rhino command history." }
         {
             RhinoDoc activeDoc = RhinoDoc.ActiveDoc;
             ObjectTable objects = activeDoc.Objects;
-            for (int num = 0; num < this.deletedObjects.Count; num++)
+            for (int i = 0; i < this.deletedObjects.Count; i++)
             {
-                if (this.deletedObjects[num] == null)
+                if (this.deletedObjects[i] == null)
                 {
                     continue;
                 }
                 // Block instances are rebuilt from their definition index and transform, because
                 // re-adding their geometry alone would not recreate the block reference.
-                if (this.deletedObjects[num].ObjectType == ObjectType.InstanceReference)
+                if (this.deletedObjects[i].ObjectType == ObjectType.InstanceReference)
                 {
-                    InstanceObject instanceObject = (InstanceObject)this.deletedObjects[num];
+                    InstanceObject instanceObject = (InstanceObject)this.deletedObjects[i];
                     objects.AddInstanceObject(instanceObject.InstanceDefinition.Index, instanceObject.InstanceXform, instanceObject.Attributes);
                 }
                 else
                 {
                     // Re-added objects receive new ids, so the original guids no longer refer to
                     // them.
-                    objects.Add(this.deletedObjects[num].Geometry, this.deletedObjects[num].Attributes);
+                    objects.Add(this.deletedObjects[i].Geometry, this.deletedObjects[i].Attributes);
                 }
             }
             // Cleared so that a second restore click cannot add the same objects twice.

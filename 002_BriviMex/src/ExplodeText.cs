@@ -64,7 +64,7 @@ namespace BriviMex
             texts = new List<string>(x);
             dtree = new List<List<GH_Curve>>();
             bounds = new List<Rectangle3d>(x);
-            // Outline curves take the AextString path only when bounds are also on; with bounds
+            // Outline curves take the GetTextRectangle path only when bounds are also on; with bounds
             // off, a set outline flag is still honoured later in Explode through outline_ alone.
             bool outline = bounds_ ? outline_ : false;
             List<TextObject> textObjects = new List<TextObject>();
@@ -85,8 +85,7 @@ namespace BriviMex
                     int j = 0;
                     foreach (var o in objs)
                     {
-                        bool t = o.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Annotation;
-                        if (t)
+                        if (o.Geometry.ObjectType == Rhino.DocObjects.ObjectType.Annotation)
                         {
                             // The transform at the same index as the exploded object moves
                             // block-local geometry into world space; objs and transforms are read
@@ -129,7 +128,7 @@ namespace BriviMex
                 {
                     // The 10 ms delay lets the current solution finish before ExpireSolution is
                     // called from the callback.
-                    doc.ScheduleSolution(10, new GH_Document.GH_ScheduleDelegate(OnPingDocument));
+                    doc.ScheduleSolution(10, new GH_Document.GH_ScheduleDelegate(OnScheduledSolution));
                 }
             }
         }
@@ -140,9 +139,7 @@ namespace BriviMex
         /// </summary>
         private List<Plane> Explode(IEnumerable<TextObject> texts, bool outline, ref List<string> renderText, ref List<List<GH_Curve>> curvetree, ref List<Rectangle3d> boxes)
         {
-            bool t = texts == null;
-            bool r = t || texts.Count() == 0;
-            if (r)
+            if (texts == null || texts.Count() == 0)
             {
                 return null;
             }
@@ -159,34 +156,31 @@ namespace BriviMex
                 Plane tp = t1.Plane;
                 textplanes.Add(tp);
                 rendertext.Add(item.DisplayText);
-                bool f = outline;
                 // Curve branches are added only when outlines are produced, so the curve tree can
                 // hold fewer branches than there are planes, and boxes are filled only when bounds
                 // are on.
-                if (f)
+                if (outline)
                 {
                     Curve[] curves;
-                    var cs = AextString(item, true, out curves);
+                    var cs = GetTextRectangle(item, true, out curves);
                     bxs.Add(cs);
                     var curvelist = Enumerable.ToList(Enumerable.Select(curves, (i) => new GH_Curve(i)));
                     ds.Add(curvelist);
                 }
                 else
                 {
-                    bool f2 = bounds_;
-                    if (f2)
+                    if (bounds_)
                     {
                         Curve[] curvts;
-                        var cs = AextString(item, false, out curvts);
+                        var cs = GetTextRectangle(item, false, out curvts);
                         bxs.Add(cs);
                     }
                     else
                     {
-                        bool t2 = outline_;
-                        if (t2)
+                        if (outline_)
                         {
                             // With bounds off, outlines come from exploding the text entity as it
-                            // stands, without the plane reset used in AextString.
+                            // stands, without the plane reset used in GetTextRectangle.
                             var curves = t1.Explode();
                             var curvelist = Enumerable.ToList(Enumerable.Select(curves, (i) => new GH_Curve(i)));
                             ds.Add(curvelist);
@@ -204,7 +198,7 @@ namespace BriviMex
         /// Passes false so the component is only marked expired; the already-scheduled document
         /// solution does the recompute.
         /// </summary>
-        private void OnPingDocument(GH_Document b)
+        private void OnScheduledSolution(GH_Document doc)
         {
             ExpireSolution(false);            
         }
@@ -212,7 +206,7 @@ namespace BriviMex
         /// Returns the text's bounding rectangle on its own plane; crvs holds the transformed
         /// outline curves when outline is true and null otherwise.
         /// </summary>
-        private Rectangle3d AextString(TextObject tobj, bool outline, out Curve[] crvs)
+        private Rectangle3d GetTextRectangle(TextObject tobj, bool outline, out Curve[] crvs)
         {
             Box box = new Box(BoundingBox.Empty);
             TextEntity t = tobj.TextGeometry;
@@ -236,20 +230,20 @@ namespace BriviMex
                 crvs = null;
             }
             Interval x = box.X;
-            double f = x.Min;
+            double minX = x.Min;
             x = box.Y;
-            double at = x.Min;
+            double minY = x.Min;
             x = box.Z;
-            double ch = x.Min;
+            double minZ = x.Min;
             x = box.X;
-            double im = x.Max;
+            double maxX = x.Max;
             x = box.Y;
-            double bs = x.Max;
+            double maxY = x.Max;
             x = box.Z;
-            BoundingBox souhou = new BoundingBox(f, at, ch, im, bs, x.Max);                        
+            BoundingBox textBox = new BoundingBox(minX, minY, minZ, maxX, maxY, x.Max);                        
             // Only the X and Y extents are kept, so the rectangle is flat in the text plane; for a
             // box of X 0..12 and Y 0..3 it is a 12 by 3 rectangle at the text origin.
-            var rec = new Rectangle3d(Plane.WorldXY, new Interval(souhou.Min.X, souhou.Max.X),new Interval(souhou.Min.Y,souhou.Max.Y));
+            var rec = new Rectangle3d(Plane.WorldXY, new Interval(textBox.Min.X, textBox.Max.X),new Interval(textBox.Min.Y,textBox.Max.Y));
             rec.Transform(Transform.ChangeBasis(textplane, Plane.WorldXY));
 
             return rec;            
@@ -295,8 +289,7 @@ namespace BriviMex
             get
             {
                 // HelpTexts holds ten entries, set by the static constructor.
-                var s = Description + HelpTexts[9];
-                return s;
+                return Description + HelpTexts[9];
             }
         }
         /// <summary>
@@ -334,7 +327,7 @@ namespace BriviMex
 
         internal static string LookupString(int id)
         {
-            return (string)global::StringTable.Default.GetString(id);
+            return global::StringTable.Default.GetString(id);
         }
     }
 }

@@ -137,7 +137,7 @@ namespace BriviMex
             if (InputBool == true)
             {
                 GH_Document doc = OnPingDocument();
-                if (doc != null) doc.ScheduleSolution(10, IAttributeRemoval);
+                if (doc != null) doc.ScheduleSolution(10, OnScheduledSolution);
             }
         }
 
@@ -145,7 +145,7 @@ namespace BriviMex
         /// Passing false expires without recomputing at once; the scheduled solution performs the
         /// recompute.
         /// </summary>
-        void IAttributeRemoval(GH_Document sender) => ExpireSolution(false);
+        void OnScheduledSolution(GH_Document sender) => ExpireSolution(false);
 
         /// <summary>
         /// pa must hold at least eight entries: the component description, then the two input and

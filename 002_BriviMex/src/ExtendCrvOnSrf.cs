@@ -117,12 +117,11 @@ namespace BriviMex
         {
             get
             {
-                Bitmap bitmapIcon = BriviMex.Properties.Resources.vTlH8r67Ap();
-                return bitmapIcon;
+                return BriviMex.Properties.Resources.vTlH8r67Ap();
             }
         }
         public override GH_Exposure Exposure
-        { get { GH_Exposure location = GH_Exposure.senary; return location; } }
+        { get { return GH_Exposure.senary; } }
 
         public override Guid ComponentGuid
         {

@@ -61,24 +61,24 @@ namespace BriviMex
                 return;
             }
 
-            Curve outCurve = ChamferCorners(curve, angle);
+            Curve outCurve = FilletCurveCorners(curve, angle);
 
             DA.SetData(0, outCurve);
         }
         /// <summary>
-        /// Despite the name, this makes round fillets; angle is passed on as the fillet radius.
+        /// This makes round fillets; angle is passed on as the fillet radius.
         /// </summary>
-        private static Curve ChamferCorners(object curve, double angle)
+        private static Curve FilletCurveCorners(Curve curve, double angle)
         {
             // A zero or negative radius returns the input unchanged instead of calling the fillet
             // routine.
             if (angle <= 0)
             {
-                return (Curve)curve;
+                return curve;
             }
 
             Curve ch = Curve.CreateFilletCornersCurve(
-                (Curve)curve,
+                curve,
                 angle,
                 modelTolerance,
                 modelAngleTolerance
@@ -88,9 +88,9 @@ namespace BriviMex
             // the output is never empty for valid input.
             if (ch != null && ch.IsValid)
             {
-                return (Curve)ch;
+                return ch;
             }
-            return (Curve)curve;
+            return curve;
         }
         /// <summary>
         /// Expects at least four entries in the order component, first input, second input, output;

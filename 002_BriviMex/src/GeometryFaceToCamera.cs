@@ -19,7 +19,7 @@ namespace BriviMex
         public GeometryFaceToCamera() : base("Geometry Face To Camera", "FaceToCamera", g_up[0], "Lanlalor", "View") { }
 
         #region Fields
-        private bool m_active_viewport;
+        private bool m_display;
         private List<Guid> m_geometry_guid = new List<Guid>();
         private Line m_camera_line;
         private List<RotatedObjectPreview> ActiveObject = new List<RotatedObjectPreview>();
@@ -106,7 +106,7 @@ namespace BriviMex
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             //Dataf
-            if (!DA.GetData(0, ref m_active_viewport)) return;
+            if (!DA.GetData(0, ref m_display)) return;
             // GetDataList appends to the existing list, so it relies on BeforeSolveInstance having
             // cleared it; otherwise ids from earlier runs would pile up.
             if (!DA.GetDataList(1, m_geometry_guid)) return;
@@ -145,7 +145,7 @@ namespace BriviMex
         {
             // The Display input is stored in this field, so drawing follows the value from the
             // most recent solve.
-            bool inputDisplay = m_active_viewport;
+            bool inputDisplay = m_display;
 
             if (inputDisplay)
             {
@@ -159,7 +159,6 @@ namespace BriviMex
                 // towards the camera along the view's centre.
                 Rhino.Geometry.Line cameraCenterLine = new Rhino.Geometry.Line(cameraFarPlane.Origin,
                     cameraNearPlane.Origin);
-                Point3d mid = cameraCenterLine.PointAt(0.99);
                 m_camera_line = cameraCenterLine;
 
                 foreach (RotatedObjectPreview o in ActiveObject)
@@ -186,7 +185,7 @@ namespace BriviMex
             // the clipping box is never empty; a box that is too small could let the preview be
             // clipped.
             UpdateBox = BoundingBox.Empty;
-            UpdateBox.Union(new Point3d(0, 0, 0));
+            UpdateBox.Union(Point3d.Origin);
             UpdateBox.Union(new Point3d(1, 1, 1));
         }
 
@@ -197,8 +196,7 @@ namespace BriviMex
         {
             get
             {
-                BoundingBox b = UpdateBox;
-                return b;
+                return UpdateBox;
             }
         }
         #endregion

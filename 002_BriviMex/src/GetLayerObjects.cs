@@ -89,7 +89,7 @@ namespace BriviMex
 
             // The tree path of the first input becomes the base path of every output branch, so
             // the outputs line up with the incoming layer-name branches.
-            source_pass = (GH_Path)DA.ParameterTargetPath(0);
+            source_pass = DA.ParameterTargetPath(0);
 
             // A lone sentinel value becomes a null filter, which is passed on as "all object
             // types". Any other list is cast value by value to ObjectType without range checks.
@@ -161,16 +161,14 @@ namespace BriviMex
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
 
-            bool can = false;
-            return can;
+            return false;
 
         }
 
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
         {
 
-            bool can = false;
-            return can;
+            return false;
 
         }
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
@@ -193,8 +191,7 @@ namespace BriviMex
         }
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-            bool destroy = true;
-            return destroy;
+            return true;
 
         }
         public void VariableParameterMaintenance()
@@ -258,10 +255,10 @@ namespace BriviMex
             base.AppendAdditionalComponentMenuItems(menu);
             // The check state mirrors the stored flag, so the menu always reflects the current
             // mode.
-            var assignMaterialToAllSubDMenu = (ToolStripMenuItem)GH_DocumentObject.Menu_AppendItem(menu, "Limited scope but Tidy", new System.EventHandler(OnMultiSearchToggled), true, this.GetValue("UpperBBBool", false));
-            assignMaterialToAllSubDMenu.ToolTipText = MenuTexts[7];
-            var assignMaterialToAllSubDMenu2 = (ToolStripMenuItem)GH_DocumentObject.Menu_AppendItem(menu, "Edit custom layout", new System.EventHandler(OnExplodeToggled), true, this.GetValue("Bool", true));
-            assignMaterialToAllSubDMenu2.ToolTipText = MenuTexts[9];
+            var multiSearchItem = GH_DocumentObject.Menu_AppendItem(menu, "Limited scope but Tidy", new System.EventHandler(OnMultiSearchToggled), true, this.GetValue("UpperBBBool", false));
+            multiSearchItem.ToolTipText = MenuTexts[7];
+            var explodeItem = GH_DocumentObject.Menu_AppendItem(menu, "Edit custom layout", new System.EventHandler(OnExplodeToggled), true, this.GetValue("Bool", true));
+            explodeItem.ToolTipText = MenuTexts[9];
 
         }
 

@@ -63,7 +63,7 @@ namespace BriviMex
             System.Windows.Forms.ToolStripMenuItem tsmi;
             // The check mark mirrors the stored value, using the same default of true as
             // SolveInstance.
-            tsmi = (System.Windows.Forms.ToolStripMenuItem)Grasshopper.Kernel.GH_DocumentObject.Menu_AppendItem(menu, k_run, TsmiMove2D, true, this.GetValue(k_run, true));
+            tsmi = Grasshopper.Kernel.GH_DocumentObject.Menu_AppendItem(menu, k_run, TsmiMove2D, true, this.GetValue(k_run, true));
             tsmi.ToolTipText = Messages[7];
         }
 
@@ -267,7 +267,7 @@ namespace BriviMex
 
         private static string LookupString(int index)
         {
-            return (string)StringTable.Default.GetString(index);
+            return StringTable.Default.GetString(index);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace BriviMex
 
         private static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         protected override void RegisterInputParams(Grasshopper.Kernel.GH_Component.GH_InputParamManager pManager)
@@ -48,7 +48,7 @@ namespace BriviMex
             // Descriptions come from InputNames[1] to [4], so index 0 of that list is not used for
             // an input.
             pManager.AddPointParameter(LookupString(24382), LookupString(148), InputNames[1], GH_ParamAccess.item);
-            pManager.AddVectorParameter(LookupString(44722), LookupString(2210), InputNames[2], GH_ParamAccess.item, new Vector3d(0, 0, 1));
+            pManager.AddVectorParameter(LookupString(44722), LookupString(2210), InputNames[2], GH_ParamAccess.item, Vector3d.ZAxis);
             pManager.AddNumberParameter(LookupString(44744), LookupString(44770), InputNames[3], GH_ParamAccess.item, 1.0);
             pManager.AddNumberParameter(LookupString(44778), LookupString(44800), InputNames[4], GH_ParamAccess.item, 0.0);
         }

@@ -17,13 +17,13 @@ namespace BriviMex
     /// <summary>
     /// Parameter names: 0 component, 1 input, 2 output (also the dialog title).
     /// </summary>
-    private static List<string> sectorNames = new List<string> { "Object Type Filters", "Clear", "Object Types" };
+    private static List<string> displayNames = new List<string> { "Object Type Filters", "Clear", "Object Types" };
 
     /// <summary>
     /// Nicknames and short texts: 0 component, 1 input, 2 output, 3 unused, 4 menu item, 5 and 6 the
     /// messages for names and codes, 7 the dialog message.
     /// </summary>
-    private static List<string> nullName = new List<string> { "TypeFilter", "C", "T", "", "Output Codes", "Names", "Codes", "Check the object types to output." };
+    private static List<string> shortTexts = new List<string> { "TypeFilter", "C", "T", "", "Output Codes", "Names", "Codes", "Check the object types to output." };
 
     /// <summary>
     /// Help texts: 0 component, 1 input, 2 output, 3 menu tooltip, 4 appended to the help.
@@ -59,7 +59,7 @@ namespace BriviMex
 
     private IEnumerable<object> outputValues;
 
-    public ObjectTypeFilters() : base(sectorNames[0], nullName[0], helpTexts[0], "Lanlalor", "Document")
+    public ObjectTypeFilters() : base(displayNames[0], shortTexts[0], helpTexts[0], "Lanlalor", "Document")
     {
       objectTypeNames = objectTypes.Select(t => t.ToString()).ToList();
       checkedStates = objectTypes.Select(t => false).ToList();
@@ -71,7 +71,7 @@ namespace BriviMex
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
 
-      pManager.AddBooleanParameter(sectorNames[1], nullName[1], paramNames[1], GH_ParamAccess.item /*we use 'item' when the parameter takes a single value only*/, false);
+      pManager.AddBooleanParameter(displayNames[1], shortTexts[1], paramNames[1], GH_ParamAccess.item /*we use 'item' when the parameter takes a single value only*/, false);
 
     }
 
@@ -81,7 +81,7 @@ namespace BriviMex
     protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
     {
 
-      pManager.AddGenericParameter(sectorNames[2], nullName[2], paramNames[2], GH_ParamAccess.list );
+      pManager.AddGenericParameter(displayNames[2], shortTexts[2], paramNames[2], GH_ParamAccess.list );
 
     }
 
@@ -90,15 +90,15 @@ namespace BriviMex
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void instantdMenuItem(object sender, EventArgs e)
+    private void OnOutputModeClicked(object sender, EventArgs e)
     {
 
-      bool isInstanding = GetValue("instantd", false);
+      bool outputCodes = GetValue("instantd", false);
 
       // The undo event is recorded before the value changes, so undo brings back the mode that was
       // active before this click.
-      if (isInstanding)
-        RecordUndoEvent(nullName[4]);
+      if (outputCodes)
+        RecordUndoEvent(shortTexts[4]);
       else
         RecordUndoEvent("BriviMexChanged");
 
@@ -119,9 +119,9 @@ namespace BriviMex
 
       base.AppendAdditionalComponentMenuItems(menu);
 
-      var altheMenu = (System.Windows.Forms.ToolStripMenuItem)Menu_AppendItem(menu, nullName[4], instantdMenuItem, true, GetValue("instantd", true));
+      var outputCodesItem = Menu_AppendItem(menu, shortTexts[4], OnOutputModeClicked, true, GetValue("instantd", true));
 
-      altheMenu.ToolTipText = helpTexts[3];
+      outputCodesItem.ToolTipText = helpTexts[3];
 
     }
 
@@ -132,13 +132,9 @@ namespace BriviMex
 
     {
 
-      string axisSetting;
-
-      // The component message shows the current mode, with nullName[6] for numeric codes and
-      // nullName[5] for names.
-      axisSetting = Convert.ToBoolean(GetValue("instantd", true)) ? nullName[6] : nullName[5];
-
-      Message = axisSetting;
+      // The component message shows the current mode, with shortTexts[6] for numeric codes and
+      // shortTexts[5] for names.
+      Message = GetValue("instantd", true) ? shortTexts[6] : shortTexts[5];
 
     }
 
@@ -199,7 +195,7 @@ namespace BriviMex
 
       }
 
-      checkedArray = Rhino.UI.Dialogs.ShowCheckListBox(sectorNames[2], nullName[7], objectTypes, checkedStates);
+      checkedArray = Rhino.UI.Dialogs.ShowCheckListBox(displayNames[2], shortTexts[7], objectTypes, checkedStates);
 
       // A null result means the dialog was cancelled. The stored selection stays as it was and no
       // recompute is triggered.
@@ -332,10 +328,10 @@ namespace BriviMex
       Params.Input[0].Description = pa[1];
       Params.Output[0].Description = pa[2];
 
-      var bF = Params.Output[0] as Grasshopper.Kernel.GH_ActiveObject;
+      var activeObject = Params.Output[0] as Grasshopper.Kernel.GH_ActiveObject;
       // The icon override applies only when the output parameter is a GH_ActiveObject.
-      if (bF != null)
-        bF.SetIconOverride(BriviMex.Properties.Resources.ovNHKJZMvC());
+      if (activeObject != null)
+        activeObject.SetIconOverride(BriviMex.Properties.Resources.ovNHKJZMvC());
 
     }
     /// <summary>
@@ -346,7 +342,7 @@ namespace BriviMex
     /// <summary>
     /// Represents the icon from project resources.
     /// </summary>
-    protected override System.Drawing.Bitmap Icon { get { return (System.Drawing.Bitmap)BriviMex.Properties.Resources.Q2RHhp7QK8(); } }
+    protected override System.Drawing.Bitmap Icon { get { return BriviMex.Properties.Resources.Q2RHhp7QK8(); } }
 
     /// <summary>
     /// Each component must have a unique Guid to identify it.

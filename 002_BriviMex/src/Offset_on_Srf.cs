@@ -149,24 +149,24 @@ namespace BriviMex
         /// <param name="curve"></param>
         /// <param name="distance"></param>
         /// <returns></returns>
-        private static SolveResults ComputeOffset(object surface, object curve, double distance)
+        private static SolveResults ComputeOffset(BrepFace surface, Curve curve, double distance)
         {
             SolveResults r = new SolveResults();
 
             // A zero distance or an invalid surface or curve skips the offset and returns the
             // input curve unchanged, so the output is never empty for these inputs.
-            if (distance == 0.0 || (surface as BrepFace).IsValid == false || (curve as Curve).IsValid == false)
+            if (distance == 0.0 || surface.IsValid == false || curve.IsValid == false)
             {
-                r.Value = (curve as Curve);
+                r.Value = curve;
                 return r;
             }
 
-            Curve crv = (curve as Curve);
+            Curve crv = curve;
             
             // The offset uses the active document's absolute tolerance, so results depend on the
             // document's units and tolerance settings.
             double d = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            crv = LanlalorCurve.MyOffsetOnSurface(crv, surface as BrepFace, distance, d);
+            crv = LanlalorCurve.MyOffsetOnSurface(crv, surface, distance, d);
             r.Value = crv;
 
             return r;

@@ -82,8 +82,8 @@ namespace BriviMex
             var eng = new List<string>();
             // Each Match is reduced to its Value; an input with no matches yields an empty list,
             // not null.
-            foreach (Match num in LanlalorString.PickEnglish(text))
-                eng.Add(num.Value);
+            foreach (Match match in LanlalorString.PickEnglish(text))
+                eng.Add(match.Value);
 
             return eng;
         }
@@ -108,8 +108,7 @@ namespace BriviMex
         {
             get
             {
-                System.Drawing.Bitmap result = global::BriviMex.Properties.Resources.WSN5UUcLsK();
-                return result;
+                return global::BriviMex.Properties.Resources.WSN5UUcLsK();
             }
         }
         /// <summary>

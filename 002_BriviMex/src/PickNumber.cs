@@ -108,8 +108,7 @@ namespace BriviMex
         {
             get
             {
-                System.Drawing.Bitmap result = global::BriviMex.Properties.Resources.Uqd5pv5eBl();
-                return result;
+                return global::BriviMex.Properties.Resources.Uqd5pv5eBl();
             }
         }
         /// <summary>

@@ -129,7 +129,7 @@ namespace BriviMex
         {
             get
             {
-                return (Bitmap)Properties.Resources.fD65IbFgXX();
+                return Properties.Resources.fD65IbFgXX();
             }
         }
 
@@ -145,7 +145,7 @@ namespace BriviMex
         {
             get
             {
-                return new Guid((string)StringTable.Default.p3FUn4AA20(4150));
+                return new Guid(StringTable.Default.p3FUn4AA20(4150));
             }
         }
     }

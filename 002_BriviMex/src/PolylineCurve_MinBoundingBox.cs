@@ -83,15 +83,15 @@ namespace BriviMex
         /// <summary>
         /// Main function that computes minimum Bounding Box of a curve.
         /// </summary>
-        /// <param name="b">Curve to compute BB</param>
+        /// <param name="curve">Curve to compute BB</param>
         /// <returns><see cref="SolveResults"> Solution results which contain the minimum rectangle and its plane.</see></returns>
-        private SolveResults Lanlalor_MinBoundingBox(Curve b)
+        private SolveResults Lanlalor_MinBoundingBox(Curve curve)
         {
             SolveResults results = new SolveResults();
 
             // Flatness is checked against the model absolute tolerance captured once in the static
             // constructor, so a later change to the document tolerance is not seen.
-            if (!b.IsPlanar(tolerance))
+            if (!curve.IsPlanar(tolerance))
             {
                 results.MinPlane = Plane.Unset;
                 results.MinRectangle = Rectangle3d.Unset;
@@ -101,7 +101,7 @@ namespace BriviMex
             // WorldXY is only a starting value; GetMinBoundingBox replaces it through the out
             // argument with the plane of the rectangle it returns.
             Plane tempMinPlane = Plane.WorldXY;
-            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(b, out tempMinPlane);
+            Rectangle3d tempMinRectangle = LanlalorPolyLineCurve.GetMinBoundingBox(curve, out tempMinPlane);
 
             results.MinPlane = tempMinPlane;
             results.MinRectangle = tempMinRectangle;

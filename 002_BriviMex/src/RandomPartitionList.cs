@@ -77,7 +77,7 @@ namespace BriviMex
             
             // Both output trees reuse the path of the data input, so grouped items and their
             // indices line up branch for branch.
-            GH_Path path = (GH_Path)DA.ParameterTargetPath(
+            GH_Path path = DA.ParameterTargetPath(
                 0);
 
              List<double> ratio = new List<double>();

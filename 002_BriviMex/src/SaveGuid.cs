@@ -125,8 +125,7 @@ namespace BriviMex
                 else
                 {
                     // 保存データがなかった場合は空のツリー
-                    GH_Structure<GH_Guid> sgu = new GH_Structure<GH_Guid>();
-                    DA.SetDataTree(0, sgu);
+                    DA.SetDataTree(0, new GH_Structure<GH_Guid>());
                 }
             }
         }
@@ -140,34 +139,34 @@ namespace BriviMex
             {
                 SaveDialog dialog = new SaveDialog();
                 dialog.Holder = holder;
-                Label label = new Label();
-                Label label2 = new Label();
+                Label nameIconLabel = new Label();
+                Label nameLabel = new Label();
                 dialog.tBox = new TextBox();
                 dialog.bBut1 = new Button();
-                Button button2 = new Button();
+                Button closeButton = new Button();
                 dialog.listView1 = new ListView();
 
                 holder.Window.Size = new Size(530, 560);
-                Point location2 = holder.Window.Location;
+                Point location = holder.Window.Location;
 
-                label.Location = new Point(location2.X + 20, location2.Y + 14);
-                label.Size = new Size(16, 16);
-                label.Image = (Image)Resources.RHs51L9nJ5();
-                label.ImageAlign = ContentAlignment.MiddleCenter;
-                holder.Window.Controls.Add(label);
+                nameIconLabel.Location = new Point(location.X + 20, location.Y + 14);
+                nameIconLabel.Size = new Size(16, 16);
+                nameIconLabel.Image = Resources.RHs51L9nJ5();
+                nameIconLabel.ImageAlign = ContentAlignment.MiddleCenter;
+                holder.Window.Controls.Add(nameIconLabel);
 
-                label2.Location = new Point(location2.X + 36, location2.Y + 10);
-                label2.Size = new Size(150, 25);
-                label2.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
-                label2.Text = LookupString(42464);
-                holder.Window.Controls.Add(label2);
+                nameLabel.Location = new Point(location.X + 36, location.Y + 10);
+                nameLabel.Size = new Size(150, 25);
+                nameLabel.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
+                nameLabel.Text = LookupString(42464);
+                holder.Window.Controls.Add(nameLabel);
 
-                dialog.tBox.Location = new Point(location2.X + 20, location2.Y + 40);
+                dialog.tBox.Location = new Point(location.X + 20, location.Y + 40);
                 dialog.tBox.Size = new Size(470, 40);
                 dialog.tBox.TextChanged += new EventHandler(dialog.OnNameTextChanged);
                 holder.Window.Controls.Add(dialog.tBox);
 
-                dialog.bBut1.Location = new Point(location2.X + 305, location2.Y + 70);
+                dialog.bBut1.Location = new Point(location.X + 305, location.Y + 70);
                 dialog.bBut1.Size = new Size(90, 30);
                 dialog.bBut1.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
                 dialog.bBut1.Text = LookupString(33152);
@@ -175,29 +174,29 @@ namespace BriviMex
                 dialog.bBut1.Click += new EventHandler(dialog.OnPickObjectsClick);
                 holder.Window.Controls.Add(dialog.bBut1);
 
-                button2.Location = new Point(location2.X + 400, location2.Y + 70);
-                button2.Size = new Size(90, 30);
-                button2.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
-                button2.Text = LookupString(42498);
-                button2.Click += new EventHandler(holder.OnCloseClick);
-                holder.Window.Controls.Add(button2);
+                closeButton.Location = new Point(location.X + 400, location.Y + 70);
+                closeButton.Size = new Size(90, 30);
+                closeButton.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
+                closeButton.Text = LookupString(42498);
+                closeButton.Click += new EventHandler(holder.OnCloseClick);
+                holder.Window.Controls.Add(closeButton);
 
-                Label label3 = new Label();
-                label3.Location = new Point(location2.X + 20, location2.Y + 129);
-                label3.Size = new Size(16, 16);
-                label3.Image = (Image)Resources.MpkH2nsn4k();
-                label3.ImageAlign = ContentAlignment.MiddleCenter;
-                holder.Window.Controls.Add(label3);
+                Label listIconLabel = new Label();
+                listIconLabel.Location = new Point(location.X + 20, location.Y + 129);
+                listIconLabel.Size = new Size(16, 16);
+                listIconLabel.Image = Resources.MpkH2nsn4k();
+                listIconLabel.ImageAlign = ContentAlignment.MiddleCenter;
+                holder.Window.Controls.Add(listIconLabel);
 
-                Label label4 = new Label();
-                label4.Location = new Point(location2.X + 36, location2.Y + 125);
-                label4.Size = new Size(150, 25);
-                label4.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
-                label4.Text = LookupString(42514);
-                holder.Window.Controls.Add(label4);
+                Label listLabel = new Label();
+                listLabel.Location = new Point(location.X + 36, location.Y + 125);
+                listLabel.Size = new Size(150, 25);
+                listLabel.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
+                listLabel.Text = LookupString(42514);
+                holder.Window.Controls.Add(listLabel);
 
                 dialog.listView1.View = View.Details;
-                dialog.listView1.Location = new Point(location2.X + 20, location2.Y + 155);
+                dialog.listView1.Location = new Point(location.X + 20, location.Y + 155);
                 dialog.listView1.Size = new Size(470, 300);
                 dialog.listView1.GridLines = true;
                 dialog.listView1.FullRowSelect = true;
@@ -206,40 +205,40 @@ namespace BriviMex
                 dialog.listView1.Columns.Add(LookupString(42554), 160, HorizontalAlignment.Center);
                 // The same array is reused for every row; this works because ListViewItem copies
                 // the strings into its own subitems.
-                string[] array = new string[3];
-                int num = 0;
+                string[] rowTexts = new string[3];
+                int rowNumber = 0;
                 foreach (string key in GuidStore.Keys)
                 {
                     // The first column is a running row number; the second column holds the key,
                     // which the Save and Remove handlers read through SubItems[1].
-                    array[0] = num.ToString();
-                    array[1] = key;
-                    array[2] = GuidStore[key].Count().ToString();
-                    ListViewItem value = new ListViewItem(array);
+                    rowTexts[0] = rowNumber.ToString();
+                    rowTexts[1] = key;
+                    rowTexts[2] = GuidStore[key].Count().ToString();
+                    ListViewItem value = new ListViewItem(rowTexts);
                     dialog.listView1.Items.Add(value);
-                    num++;
+                    rowNumber++;
                 }
 
                 holder.Window.Controls.Add(dialog.listView1);
 
-                Button button3 = new Button();
-                button3.Location = new Point(location2.X + 305, location2.Y + 460);
-                button3.Size = new Size(90, 30);
-                button3.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
-                button3.Text = LookupString(29464);
-                holder.Window.Controls.Add(button3);
-                button3.Click += new EventHandler(dialog.OnSaveClick);
+                Button saveButton = new Button();
+                saveButton.Location = new Point(location.X + 305, location.Y + 460);
+                saveButton.Size = new Size(90, 30);
+                saveButton.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
+                saveButton.Text = LookupString(29464);
+                holder.Window.Controls.Add(saveButton);
+                saveButton.Click += new EventHandler(dialog.OnSaveClick);
 
-                Button button4 = new Button();
-                button4.Location = new Point(location2.X + 400, location2.Y + 460);
-                button4.Size = new Size(90, 30);
-                button4.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
-                button4.Text = LookupString(9816);
-                holder.Window.Controls.Add(button4);
-                button4.Click += new EventHandler(dialog.OnRemoveClick);
+                Button removeButton = new Button();
+                removeButton.Location = new Point(location.X + 400, location.Y + 460);
+                removeButton.Size = new Size(90, 30);
+                removeButton.Font = new Font(LookupString(42430), 10f, FontStyle.Regular);
+                removeButton.Text = LookupString(9816);
+                holder.Window.Controls.Add(removeButton);
+                removeButton.Click += new EventHandler(dialog.OnRemoveClick);
 
                 holder.Window.Text = LookupString(33164);
-                holder.Window.Icon = System.Drawing.Icon.FromHandle(((Bitmap)Resources.HvgwjvfJjg()).GetHicon());
+                holder.Window.Icon = System.Drawing.Icon.FromHandle(Resources.HvgwjvfJjg().GetHicon());
                 holder.Window.MinimizeBox = false;
                 holder.Window.MaximizeBox = false;
                 holder.Window.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -482,15 +481,14 @@ namespace BriviMex
         {
             get
             {
-                string result = base.Description + UpdataParam[3];
-                return result;
+                return base.Description + UpdataParam[3];
             }
         }
         protected override Bitmap Icon
         {
             get
             {
-                return (Bitmap)Resources.sL45gGf6sQ();
+                return Resources.sL45gGf6sQ();
             }
         }
         public override GH_Exposure Exposure
@@ -510,7 +508,7 @@ namespace BriviMex
 
         internal static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
 
         private sealed class SaveDialog
@@ -594,7 +592,7 @@ namespace BriviMex
                         picker.PickerForm.Controls.Add(closeButton);
 
                         picker.PickerForm.Text = LookupString(33164);
-                        picker.PickerForm.Icon = System.Drawing.Icon.FromHandle(((Bitmap)Resources.HvgwjvfJjg()).GetHicon());
+                        picker.PickerForm.Icon = System.Drawing.Icon.FromHandle(Resources.HvgwjvfJjg().GetHicon());
                         picker.PickerForm.MinimizeBox = false;
                         picker.PickerForm.MaximizeBox = false;
                         picker.PickerForm.FormBorderStyle = FormBorderStyle.FixedSingle;

@@ -70,8 +70,7 @@ namespace BriviMex
             get
             {
                 // GetParam must be set with at least three entries before help is requested.
-                var helpDescription = Description + GetParam[2];
-                return helpDescription;
+                return Description + GetParam[2];
             }
         }
 
@@ -179,8 +178,7 @@ namespace BriviMex
         {
             get
             {
-                var icon = Properties.Resources.SelectGuid;
-                return icon;
+                return Properties.Resources.SelectGuid;
             }
         }
 

@@ -81,10 +81,9 @@ namespace BriviMex
         {
             get
             {
-                var tt = this.Description;
                 // The help text is the current description plus entry 6 of ComponentInfo2 and a
                 // blank line.
-                return tt + ComponentInfo2[6] + "\n\n";
+                return this.Description + ComponentInfo2[6] + "\n\n";
             }
         }
 

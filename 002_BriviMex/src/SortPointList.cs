@@ -60,12 +60,12 @@ namespace BriviMex
             }
             else
             {
-                List<int> parameterList = new List<int>();
+                List<int> indexList = new List<int>();
                 // The original uncculled list is ordered here, so duplicates removed for the fit
-                // still appear in the output, and parameterList receives each sorted point's index
+                // still appear in the output, and indexList receives each sorted point's index
                 // in the input list.
-                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, out parameterList);
-                DA.SetDataList(1, parameterList);
+                List<Point3d> sortedList = LanlalorPoint.SortAlongCurve(points, crv, out indexList);
+                DA.SetDataList(1, indexList);
                 DA.SetDataList(0, sortedList);
                 return;
             }
@@ -78,9 +78,9 @@ namespace BriviMex
         public void UpdateParam(List<string> pa)
         {
             Description = pa[0];
-            ((IGH_InstanceDescription)this.Params.Input[0]).Description = pa[1];
-            ((IGH_InstanceDescription)this.Params.Output[0]).Description = pa[2];
-            ((IGH_InstanceDescription)this.Params.Output[1]).Description = pa[3];
+            this.Params.Input[0].Description = pa[1];
+            this.Params.Output[0].Description = pa[2];
+            this.Params.Output[1].Description = pa[3];
         }
 
         public override GH_Exposure Exposure

@@ -56,8 +56,7 @@ namespace BriviMex
         {
             // The pre-solve pass of a task-capable component is skipped, so all work happens in
             // the solve pass, either with tasks or serially.
-            Boolean PreSolve = InPreSolve;
-            if (PreSolve) return;
+            if (InPreSolve) return;
 
             List<Curve> CrvList = new List<Curve>();
             GH_Path p;
@@ -74,7 +73,7 @@ namespace BriviMex
 
             // The output trees are rooted at the path of the input branch being solved, so each
             // input list maps to its own sub-branches.
-            p = (GH_Path)DA.ParameterTargetPath(0);
+            p = DA.ParameterTargetPath(0);
             p3list = new List<List<Point3d>>();
             // Both split routines fill p3list through the ref argument, and the point tree is
             // built from its rows. p3list lines up branch for branch with Output only if each
@@ -132,8 +131,7 @@ namespace BriviMex
         {
             get
             {
-                System.Drawing.Bitmap CompIcon = Resources._04;
-                return CompIcon;
+                return Resources._04;
             }
         }
 
@@ -143,8 +141,7 @@ namespace BriviMex
         public override GH_Exposure Exposure
         {
             get {
-                GH_Exposure CompExposure = GH_Exposure.senary;
-                return CompExposure;
+                return GH_Exposure.senary;
             }
         }
 
@@ -154,14 +151,13 @@ namespace BriviMex
         public override Guid ComponentGuid
         {
             get {
-                Guid CompGuid = new System.Guid("{7f139bd1-f388-4c7e-8ce1-e6758be64576}");
-                return CompGuid;
+                return new System.Guid("{7f139bd1-f388-4c7e-8ce1-e6758be64576}");
             }
         }
 
         internal static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
     }
 }

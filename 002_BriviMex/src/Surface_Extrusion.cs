@@ -21,8 +21,7 @@ namespace BriviMex
         {
             get
             {
-                System.Drawing.Bitmap icon = Resources.extrusion;
-                return icon;
+                return Resources.extrusion;
             }
         }
         /// <summary>
@@ -204,7 +203,7 @@ namespace BriviMex
                 {
                     // ToList forces the Select to run, so every stored extrusion is added to the
                     // document with the given attributes.
-                    var m = extrusions.Select(o => objs.AddExtrusion(o, att)).ToList();
+                    extrusions.Select(o => objs.AddExtrusion(o, att)).ToList();
                 }
             }
             else {
@@ -253,7 +252,7 @@ namespace BriviMex
         /// <summary>
         /// ソリッドプレビューまたはノーマルプレビューにするかどうかを選ぶ
         /// </summary>
-        private void OnPreviewClicked(Object b, EventArgs c)
+        private void OnPreviewClicked(Object sender, EventArgs e)
         {
             if (GetValue("Solid", false)) {
                 RecordUndoEvent("Preview");
@@ -271,7 +270,7 @@ namespace BriviMex
         /// <summary>
         /// 即時モードまたは保留モードにするかどうかを選ぶ
         /// </summary>
-        private void OnStateClicked(Object b, EventArgs c)
+        private void OnStateClicked(Object sender, EventArgs e)
         {
             if (GetValue("State", false)) {
                 RecordUndoEvent("State");

@@ -67,7 +67,7 @@ namespace BriviMex {
             Bounds = BoundingBox.Empty;
             // Starting from a unit box keeps the clipping box valid even when no label has been
             // drawn yet.
-            Bounds.Union(new Point3d(0, 0, 0));
+            Bounds.Union(Point3d.Origin);
             Bounds.Union(new Point3d(1, 1, 1));
         }
 
@@ -172,7 +172,7 @@ namespace BriviMex {
         public override Guid ComponentGuid => new Guid("FEC41ACC-00C9-41E7-AE1A-5A9B00BB8AF0");
 
         static Text_Tag_Camera() {
-            List<string> v1 = new List<string> {
+            DefaultDescriptions = new List<string> {
                 "基于摄像机的文字标记组件",
                 "",
                 "",
@@ -180,8 +180,7 @@ namespace BriviMex {
                 "E",
                 "按下切换: 坐标状态（世界坐标/相机坐标）"
             };
-            DefaultDescriptions = v1;
-            List<string> vt1 = new List<string> {
+            AlternateDescriptions = new List<string> {
                 "Frame Text From Camera",
                 "",
                 "",
@@ -189,7 +188,6 @@ namespace BriviMex {
                 "E",
                 "Toggle the World Coordinate"
             };
-            AlternateDescriptions = vt1;
         }
     }
 }

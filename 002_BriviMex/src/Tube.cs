@@ -98,7 +98,7 @@ namespace BriviMex
             // The second radius comes from the Height input. CreatePipeExtrusion builds the wall
             // between that radius and the cylinder's radius, and the two true arguments cap both
             // ends.
-            var handle  = (Extrusion)Extrusion.CreatePipeExtrusion(cylind,h,true,true);
+            var handle  = Extrusion.CreatePipeExtrusion(cylind,h,true,true);
             
             // Only non-null results are kept for baking, but SetData still receives the handle
             // either way.
@@ -109,8 +109,7 @@ namespace BriviMex
         public override void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids)
         {
 
-            var Handle_Solid = true;
-            Handle_Solid = this.GetValue("solid", true);
+            var Handle_Solid = this.GetValue("solid", true);
 
             if (Handle_Solid)
             {
@@ -122,7 +121,7 @@ namespace BriviMex
                 }
                 // Each stored extrusion is added to the document as an extrusion object, but
                 // obj_ids is not filled with the new ids in this branch.
-                var newObj = pipeExtrusions.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
+                pipeExtrusions.Select(o => doc.Objects.AddExtrusion(o, att)).ToList();
             }
             else {
 
@@ -207,9 +206,9 @@ namespace BriviMex
         private void FinalizeToItem(object sender, EventArgs e)
         {
 
-            var DCurve = GetValue("Finalize", false);
+            var finalize = GetValue("Finalize", false);
 
-            switch (DCurve)
+            switch (finalize)
             {
                 case true:
                     RecordUndoEvent("Finalize");

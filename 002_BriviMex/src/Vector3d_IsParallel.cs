@@ -34,21 +34,21 @@ namespace BriviMex
             Vector3d v2 = Vector3d.Unset;
             double angleTolerance = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
             double check = 0;
-            bool flag;
+            bool invalidInput;
 
             if (DA.GetData(0, ref v1) && DA.GetData(1, ref v2))
             {
                 if (DA.GetData(2, ref angleTolerance))
                 {
-                    if (v1 == Vector3d.Unset) flag = true;
-                    else if (v2 == Vector3d.Unset) flag = true;
-                    else flag = false;
+                    if (v1 == Vector3d.Unset) invalidInput = true;
+                    else if (v2 == Vector3d.Unset) invalidInput = true;
+                    else invalidInput = false;
                 }
-                else flag = true;
+                else invalidInput = true;
             }
-            else flag = true;
+            else invalidInput = true;
 
-            if (!flag)
+            if (!invalidInput)
             {
                 check = v1.IsParallelTo(v2, angleTolerance);
 
@@ -63,8 +63,7 @@ namespace BriviMex
         {
             get
             {
-                System.Drawing.Bitmap icon = (System.Drawing.Bitmap)Properties.Resources.qrhHqlB3mo();//Add image BriviMex/Properties/Resources
-                return icon;
+                return Properties.Resources.qrhHqlB3mo();//Add image BriviMex/Properties/Resources
             }
         }
         public override GH_Exposure Exposure//表示場所
@@ -136,7 +135,7 @@ namespace BriviMex
 
         internal static string LookupString(int id)
         {
-            return (string)StringTable.Default.p3FUn4AA20(id);
+            return StringTable.Default.p3FUn4AA20(id);
         }
     }
 #endregion
