@@ -30,7 +30,7 @@ namespace BriviMex
         private List<List<Guid>> _getOutGuid = new List<List<Guid>>();
         private List<List<GeometryBase>> _getOutGeom = new List<List<GeometryBase>>();
         private List<List<ObjectAttributes>> _getOutGeoAttri = new List<List<ObjectAttributes>>();
-        private List<List<String>> _getTypeGuid = new List<List<String>>();
+        private List<List<String>> _getTypeNames = new List<List<String>>();
 
         public GetGuid() : base("GetGuid", "GetGuid", _defaultParams[0], "Lanlalor", "Document")
         {
@@ -202,7 +202,7 @@ namespace BriviMex
                             objectAttributes = new List<ObjectAttributes>();
                             var g = o.Value.Select(g4 => ToGuid(g4)).Select(g3 => doc.Objects.Find(g3)).Where(g3 => g3 != null);
                             // With no Guids the key still gets empty branches, keeping branch
-                            // positions aligned with the type names in _getTypeGuid.
+                            // positions aligned with the type names in _getTypeNames.
                             if (g.Count() == 0)
                             {
                                 this._getOutGuid.Add(new List<Guid>());
@@ -222,13 +222,13 @@ namespace BriviMex
                         // One type name is added per branch the key has built, so type names and
                         // branches follow the same order even where a key gives a branch per
                         // block instance or point cloud.
-                        while (this._getTypeGuid.Count < this._getOutGuid.Count) this._getTypeGuid.Add(new List<string>() { o.Key });
+                        while (this._getTypeNames.Count < this._getOutGuid.Count) this._getTypeNames.Add(new List<string>() { o.Key });
                     }
 
                     DA.SetDataTree(0, LanlalorDataTree.ListToTree<Guid>(this._getOutGuid));
                     DA.SetDataTree(1, LanlalorDataTree.ListToTree<GeometryBase>(this._getOutGeom));
                     DA.SetDataTree(2, LanlalorDataTree.ListToTree<ObjectAttributes>(this._getOutGeoAttri));
-                    DA.SetDataTree(3, LanlalorDataTree.ListToTree<string>(this._getTypeGuid));
+                    DA.SetDataTree(3, LanlalorDataTree.ListToTree<string>(this._getTypeNames));
                 }
             }
             catch (Exception)
@@ -451,7 +451,7 @@ namespace BriviMex
             this._getOutGeoAttri.Clear();
             this._getOutGuid.Clear();
             this._getOutGeom.Clear();
-            this._getTypeGuid.Clear();
+            this._getTypeNames.Clear();
         }
 
         public override void CreateAttributes()
