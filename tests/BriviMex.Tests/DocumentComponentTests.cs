@@ -417,14 +417,21 @@ namespace BriviMex.Tests
             Host.Resolve(c);
         }
 
-        [Fact]
-        public void SaveGuidForgetsTheGripsOfAReplacedOrRemovedSet()
+        // SaveGuid on the second grip of curve A, after one click on its menu toggle.
+        static GH_Component SaveGuidOnAGripOfA(out string grip)
         {
             TwoCurves();
             doc.Objects.Find(A).GripsOn = true;
-            var grip = doc.Objects.Find(A).GetGrips()[1].Id.ToString();
+            grip = doc.Objects.Find(A).GetGrips()[1].Id.ToString();
             var c = Host.Solve("SaveGuid", grip);
             Example.Program.ClickMenu(c, Token(42862));
+            return c;
+        }
+
+        [Fact]
+        public void SaveGuidForgetsTheGripsOfAReplacedOrRemovedSet()
+        {
+            var c = SaveGuidOnAGripOfA(out var grip);
             StoreSet(c, "set", false);
             Input(c, A + ";" + B);
             StoreSet(c, "set", true);
@@ -448,11 +455,7 @@ namespace BriviMex.Tests
         [Fact]
         public void SaveGuidKeepsTheGripForASecondSaveAndRestoresPastADeletedOwner()
         {
-            TwoCurves();
-            doc.Objects.Find(A).GripsOn = true;
-            var grip = doc.Objects.Find(A).GetGrips()[1].Id.ToString();
-            var c = Host.Solve("SaveGuid", grip);
-            Example.Program.ClickMenu(c, Token(42862));
+            var c = SaveGuidOnAGripOfA(out var grip);
             StoreSet(c, "one", false);
             StoreSet(c, "two", false);
             ChooseSets(c, "two");
